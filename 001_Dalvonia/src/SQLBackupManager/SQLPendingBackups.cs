@@ -1,0 +1,206 @@
+using System;
+using System.Threading;
+using ZetaLongPaths;
+using System.Data.SQLite;
+using Dalvonia.SQLBackupManager;
+using Dalvonia.CommonTypes;
+using SharedLib;
+
+
+namespace Dalvonia.SQLBackupManager
+{
+    /// <summary>
+    /// Local SQLite store of backup jobs, one row per job, backup type and database; a row keeps
+    /// Finished = 0 until FlagRow sets it to 1.
+    /// </summary>
+    public class SQLPendingBackups
+    {
+        #region METHODS
+
+        public SQLPendingBackups() {}
+        /// <summary>
+        /// Only Instance() calls this, so one connection is shared by every caller; open failures
+        /// are logged and leave myConnection unopened rather than throwing.
+        /// </summary>
+        private SQLPendingBackups(string pendingBackupsFile)
+        {
+            SQLiteConnectionStringBuilder connectionString = new SQLiteConnectionStringBuilder();
+            connectionString.DataSource = pendingBackupsFile;
+
+            try
+            {
+                myConnection = new SQLiteConnection(connectionString.ConnectionString);
+                myConnection.Open();
+
+                // The table is created only when the file exists after Open; opening a SQLite path
+                // normally creates the file, so this check usually passes.
+                if (ZlpIOHelper.FileExists(pendingBackupsFile))
+                    CreateTable();
+            } catch (Exception ex) { CoreStaticMembers.ologger.LogException(ex.Message, ex); }
+         }
+
+        /// <summary>
+        /// Lazy singleton guarded by padlock; the first call fixes the database path for as long as
+        /// the instance lives.
+        /// </summary>
+        public static SQLPendingBackups Instance()
+        {
+            lock (padlock)
+            {
+                if (instance != null)
+                    return instance;
+
+                instance = new SQLPendingBackups(Dalvonia.CommonTypes.Settings.GetInstance()._DalvoniaPaths.PendingSQLBackupDBPath);
+                return instance;
+            }
+        }
+        /// <summary>
+        /// Clears the cached instance without taking padlock or closing myConnection, so the next
+        /// Instance() opens a new connection beside the old one.
+        /// </summary>
+        public static void DestroyedInstance()
+        {
+            instance = null;
+        }
+
+        private void CreateTable()
+        {            
+            try
+            {
+                new SQLiteCommand("CREATE TABLE IF NOT EXISTS Jobs (HashKey TEXT PRIMARY KEY, JobID TEXT, BackupType INT, InsertionDate TEXT, Finished INT)", myConnection).ExecuteNonQuery();
+            } catch (Exception ex) { CoreStaticMembers.ologger.LogException(ex.Message, ex); }
+            
+        }
+
+
+        /// <summary>
+        /// Key is the decimal string of this value, e.g. job "A", type 1, database "DB" hashes the
+        /// text "A_1_DB"; the hash result must parse as a UInt64 or Convert throws.
+        /// </summary>
+        public static ulong CalculateHash(string JobID, int BkpType, string DatabaseName)
+        {
+            return Convert.ToUInt64(HashGenerator.sComputeHashForString(JobID + "_" + (int)BkpType + "_" + DatabaseName, false));
+        }
+
+        /// <summary>
+        /// INSERT OR REPLACE makes a duplicate HashKey overwrite the old row and resets Finished to
+        /// 0 and the insertion date to now.
+        /// </summary>
+        public void InsertRow(string HashKey, string JobID, int BackupType)
+        {
+            lock (TableLock)
+            {
+                try
+                {
+                    int FlagFinished = 0;
+
+                    // Written in the current culture's format, so DateTime() in
+                    // RetrieveAllPendingJobs can only order rows whose text SQLite can parse.
+                    string dateTimeNow = DateTime.UtcNow.ToString();
+
+                    SQLiteCommand insertCmd = new SQLiteCommand(string.Format("INSERT or REPLACE into  Jobs (HashKey, JobID, BackupType, InsertionDate, Finished) VALUES " +
+                        "(@HashKey, @JobID, @BackupType, @InsertionDate, @Finished)", new object[0]), myConnection);
+
+                    insertCmd.Connection = myConnection;
+
+                    insertCmd.Parameters.Add(new SQLiteParameter("@HashKey", HashKey));
+                    insertCmd.Parameters.Add(new SQLiteParameter("@JobID", JobID));
+                    insertCmd.Parameters.Add(new SQLiteParameter("@BackupType", BackupType));
+                    insertCmd.Parameters.Add(new SQLiteParameter("@InsertionDate", dateTimeNow));
+                    insertCmd.Parameters.Add(new SQLiteParameter("@Finished", FlagFinished));
+
+                    insertCmd.ExecuteNonQuery();
+                }
+                catch (Exception ex) { CoreStaticMembers.ologger.LogException(ex.Message, ex); }
+            }
+                      
+        }
+        /// <summary>
+        /// Runs without TableLock and without a try block, so a database error here reaches the
+        /// caller.
+        /// </summary>
+        public void FlagRow(string ID, int backupType, string DatabaseName)
+        {
+            int FlagFinished = 1;
+            string HashKey = CalculateHash(ID, backupType, DatabaseName).ToString();
+                   
+            SQLiteCommand insertCmd = new SQLiteCommand("UPDATE Jobs SET [Finished]=$Finished WHERE [HashKey]=$HashKey",myConnection);
+            insertCmd.Parameters.AddWithValue("$HashKey", HashKey);
+            insertCmd.Parameters.AddWithValue("$Finished", FlagFinished);
+
+            insertCmd.ExecuteNonQuery();
+        }
+
+        /// <summary>
+        /// The count runs under TableLock but the delete runs after the lock is released, so
+        /// another thread may change the table in between.
+        /// </summary>
+        public void RemoveRow(string ID, int backupType, string DatabaseName)
+        {
+            string HashKey = "";
+            int nCount = 0;
+            lock (TableLock)
+            {
+                try
+                {
+                    HashKey = CalculateHash(ID, backupType, DatabaseName).ToString();
+                    SQLiteCommand cmdCount = new SQLiteCommand("SELECT COUNT(*) FROM Jobs WHERE [HashKey]=$HashKey", myConnection);
+                    cmdCount.Parameters.AddWithValue("$HashKey", HashKey);
+
+                    nCount = Convert.ToInt32(cmdCount.ExecuteScalar());
+                }
+                catch (Exception ex) { CoreStaticMembers.ologger.LogException(ex.Message, ex); }
+            }
+            
+            // A nonzero count is required, so finished rows are only purged when a matching row
+            // still exists.
+            if (nCount > 0)
+            {
+                try
+                {
+                    int FlaggedFinished = 1;
+                    // Besides the matching row, this also deletes every other row already flagged
+                    // finished.
+                    SQLiteCommand delete = new SQLiteCommand("DELETE FROM Jobs WHERE [HashKey]=$HashKey OR [Finished]=$Finished", myConnection);
+                    delete.Parameters.AddWithValue("$HashKey", HashKey);
+                    delete.Parameters.AddWithValue("$Finished", FlaggedFinished);
+
+                    delete.ExecuteNonQuery();
+                } catch (Exception ex) { CoreStaticMembers.ologger.LogException(ex.Message, ex); }
+            }
+            
+        }
+
+        /// <summary>
+        /// LIMIT 1 with DESC means only the single most recently inserted row is queued, whatever
+        /// its Finished flag.
+        /// </summary>
+        public void RetrieveAllPendingJobs()
+        {
+            SQLiteCommand select = new SQLiteCommand("SELECT * from Jobs ORDER BY DateTime(InsertionDate) DESC Limit 1", myConnection);
+            SQLiteDataReader reader = select.ExecuteReader();
+            while (reader.Read())
+            {
+                Job ibJob = new Job();
+                ibJob.JobID =  reader.GetString(reader.GetOrdinal("JobID"));
+                ibJob.BkpType = (SharedClass.BackupType)reader.GetInt32(reader.GetOrdinal("BackupType"));
+                
+                SQLBackupManager.AddJobtoQ(ibJob);
+            }
+        }
+
+
+        #endregion
+
+        #region FIELDS
+
+        private static Mutex SyncLock = new Mutex();
+        private static SQLPendingBackups instance = null;
+        private static readonly object padlock = new object();
+        private static readonly object TableLock = new object();
+
+        public SQLiteConnection myConnection;
+
+        #endregion
+    }
+}

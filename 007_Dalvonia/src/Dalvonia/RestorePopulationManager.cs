@@ -1,0 +1,23 @@
+using System.Collections.Concurrent;
+using Newtonsoft.Json;
+ 
+using GetFilesAndFolders;
+using Dalvonia.CommonTypes;
+using ZetaLongPaths;
+using ZlpIOHelper = ZetaLongPaths.ZlpIOHelper;
+
+
+namespace Dalvonia
+{
+    /// <summary>
+    /// Contains no members apart from an empty constructor.
+    /// </summary>
+    class RestorePopulationManager
+    {
+        public RestorePopulationManager()
+        {
+
+        }
+
+    }
+}
