@@ -36,9 +36,9 @@ namespace Dalvonia
         public static extern int DwmSetWindowAttribute(IntPtr hwnd, int attr, ref int attrValue, int attrSize);
 
         /// <summary>
-        /// Color.ToArgb packs the channels as 0xAARRGGBB. For example, Color.Red gives 0xFFFF0000.
+        /// DWM takes a COLORREF, 0x00BBGGRR. For example, Color.Red gives 0x000000FF.
         /// </summary>
-        private static int ColorToInt(Color color) => color.ToArgb();
+        private static int ColorToInt(Color color) => ColorTranslator.ToWin32(color);
 
         /// <summary>
         /// Does nothing below major version 10. darkMode is passed by ref only because the native

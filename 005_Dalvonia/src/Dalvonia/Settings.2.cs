@@ -747,6 +747,9 @@ namespace Dalvonia
                     catch { return string.Empty; }
 
                 case SettingsType.FeaturesSetting:
+                case SettingsType.String:
+                case SettingsType.Settings_File_Read_Only:
+                case SettingsType.APP_SETTINGS:
                     // Not converted to a string, so a non-string value makes the (string) casts in
                     // the callers throw. Those callers then fall back to their catch defaults.
                     try { return _FeaturesSetting[Key]; }
@@ -758,7 +761,10 @@ namespace Dalvonia
         public enum SettingsType
         {
             OnlineSetup,
-            FeaturesSetting
+            FeaturesSetting,
+            String,
+            Settings_File_Read_Only,
+            APP_SETTINGS
         }
 
         /// <summary>

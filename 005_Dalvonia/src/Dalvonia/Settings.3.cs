@@ -1,19 +1,11 @@
 using System;
 using System.Collections.Generic;
-using SharedLib.Win32;
-using SharedLib.Net;
 using System.Windows.Forms;
 using System.IO;
 using ZetaLongPaths;
-using LogManager;
 using System.Security;
-using Dalvonia.Protection;
 using System.Resources;
-using Xceed.Compression;
-using Xceed.Zip;
-using PritaFen;
 using System.Runtime.CompilerServices;
-using SharedLib;
 
 namespace Dalvonia
 {

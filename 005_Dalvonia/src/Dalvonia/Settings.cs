@@ -6,7 +6,6 @@ using System.Security.Cryptography;
 using System.Text;
 using DalvoniaSharedLib;
 using System.Collections.Generic;
-using DalvoniaLogManager;
 
 namespace Dalvonia
 {
@@ -633,11 +632,11 @@ namespace Dalvonia
                     try
                     {
                         XmlNode updateLevelNode = xmlDocument.SelectSingleNode("Config/UpdateLevel");
-                        _Configurations.updateLevel = (DalvoniaSharedLib.Configurations.UpdateLevel)(updateLevelNode != null ? Convert.ToInt32(updateLevelNode.InnerText) : (int)DalvoniaSharedLib.Configurations.UpdateLevel.Regular);
+                        _Configurations.updateLevel = (Configurations.UpdateLevel)(updateLevelNode != null ? Convert.ToInt32(updateLevelNode.InnerText) : (int)Configurations.UpdateLevel.Regular);
                     }
                     catch
                     {
-                        _Configurations.updateLevel = DalvoniaSharedLib.Configurations.UpdateLevel.Regular;
+                        _Configurations.updateLevel = Configurations.UpdateLevel.Regular;
                     }
 
                     try
@@ -720,11 +719,11 @@ namespace Dalvonia
                         // If no condition matches, for example when both quotas are zero,
                         // StorageType keeps its previous value.
                         if (_OnlineSettings.TotalSpaceAccount > 0 && _OnlineSettings.TotalColdStorageAccount != 0)
-                            _Configurations.StorageType = int.Parse(StorageType.InstantAndColdStorage.ToString());
+                            _Configurations.StorageType = (int)StorageType.InstantAndColdStorage;
                         else if (_OnlineSettings.TotalSpaceAccount > 0 && _OnlineSettings.TotalColdStorageAccount == 0)
-                            _Configurations.StorageType = int.Parse(StorageType.InstantStorage.ToString());
+                            _Configurations.StorageType = (int)StorageType.InstantStorage;
                         else if (_OnlineSettings.TotalSpaceAccount <= 0 && _OnlineSettings.TotalColdStorageAccount != 0)
-                            _Configurations.StorageType = int.Parse(StorageType.ColdStorage.ToString());
+                            _Configurations.StorageType = (int)StorageType.ColdStorage;
                     }
 
                     try

@@ -1,23 +1,12 @@
-using Microsoft.WindowsAPICodePack.Dialogs;
 using System;
 using System.Drawing;
 using System.Security.Principal;
 using System.Web;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Dalvonia.Communicate;
 using Dalvonia.CommonTypes;
-using Dalvonia.Config;
-using Dalvonia.DevNetGlobalCache;
-using Dalvonia.Engine;
 using Dalvonia.Forms.SocialLogin;
-using Dalvonia.Helpers;
-using Dalvonia.JSON;
-using Dalvonia.ListViewLib;
 using Dalvonia.Theme;
-using Dalvonia.Ucs;
-using Dalvonia.Utility;
-using Dalvonia.ZPlatform;
 using DalvoniaSharedLib;
 
 namespace Dalvonia
@@ -221,7 +210,7 @@ namespace Dalvonia
         /// </summary>
         private void Method_KeyDown(object sender, KeyEventArgs e)
         {
-            if (_CurrentPage == Pages.PageAuthenticate)
+            if (_CurrentPage == Pages.PageAuth)
                 if (e.KeyCode == Keys.Enter)
                     AuthenticateUser();
         }
@@ -387,7 +376,7 @@ namespace Dalvonia
                     ImgSignInLoaderRestore.BackColor = ThemeLoader.GetColor(ColorIds.ControlButtonFocusColor);
                     // The disabled image is swapped in because the button is disabled above and
                     // keeps its themed look.
-                    btnAuthBack.Image = GHelper.GetResourceImage("IMG_BACK_DISABLED", this);
+                    btnAuthBack.Image = (Image)GHelper.GetResourceImage("IMG_BACK_DISABLED", this);
 
                     // AuthIdle records which of the two states is showing. The idle switch sets it
                     // back to true.
@@ -432,7 +421,7 @@ namespace Dalvonia
                     // The idle back button uses the CANCEL_UI_BUTTON image, while
                     // InitializeAuthPanel sets IMG_BACK. After one sign-in attempt the image
                     // therefore differs from the initial one.
-                    btnAuthBack.Image = GHelper.GetResourceImage("CANCEL_UI_BUTTON", this);
+                    btnAuthBack.Image = (Image)GHelper.GetResourceImage("CANCEL_UI_BUTTON", this);
 
                     AuthIdle = true;
                 }
@@ -470,6 +459,7 @@ namespace Dalvonia
             if (String.IsNullOrEmpty(serverURL))
             {
                 browserManager_eventServerURLError(DalvoniaErrorCodes.LookupFailed);
+                return;
             }
             // The server URL must be stored on _UserInfo before GetMachines runs, because the
             // machine listing follows on from this lookup.
@@ -482,6 +472,7 @@ namespace Dalvonia
             if (String.IsNullOrEmpty(serverURL))
             {
                 sqlbrowserManager_eventSQLServerURLError(DalvoniaErrorCodes.LookupFailed);
+                return;
             }
             // This is the same sequence for the SQL path: store the server, then list the SQL
             // machines.
@@ -512,7 +503,7 @@ namespace Dalvonia
             // Tag 0 makes the back button return to an earlier page. Any other value makes it
             // close the form; see btnAuthBack_Click.
             btnAuthBack.Tag = (int)0;
-            btnAuthBack.Image = GHelper.GetResourceImage("IMG_BACK", this);
+            btnAuthBack.Image = (Image)GHelper.GetResourceImage("IMG_BACK", this);
             btnAuthBack.Text = GHelper.GetResourceString("BTN_BACK", true);
 
             // The leading spaces keep the caption apart from the button image.
@@ -520,10 +511,10 @@ namespace Dalvonia
             btnGoogleSignin.Text = "  " + GHelper.GetResourceString("IDS_GPLUS", true);
             lblSocialMediaRestore.Text = GHelper.GetResourceString("IDS_SIGNIN_SOCIAL_INFO", true);
 
-            btnFacebook.Image = GHelper.GetResourceImage("FB", this);
-            btnGoogleSignin.Image = GHelper.GetResourceImage("GPLUS", this);
+            btnFacebook.Image = (Image)GHelper.GetResourceImage("FB", this);
+            btnGoogleSignin.Image = (Image)GHelper.GetResourceImage("GPLUS", this);
 
-            ImgSignInLoaderRestore.Image = GHelper.GetResourceImage("SIGNIN_MINI_LOADER", this);
+            ImgSignInLoaderRestore.Image = (Image)GHelper.GetResourceImage("SIGNIN_MINI_LOADER", this);
 
             // When social sign-in is allowed, the social panel is placed directly under the auth
             // controls and left-aligned with them. Otherwise it is hidden.

@@ -1,15 +1,8 @@
 namespace Dalvonia
 {
-   using ExtendedWebBrowser2;
-   using FailedFilesForm;
    using GetFilesAndFolders;
-   using LimitedArea;
-   using LogMe;
    using Microsoft.Win32;
-   using Newtonsoft.Json;
-   using Reporter.Win.Forms;
    using Restore;
-   using Security.Cryptography;
    using System;
    using System.Collections;
    using System.Collections.Generic;
@@ -19,19 +12,12 @@ namespace Dalvonia
    using System.Security;
    using System.Security.AccessControl;
    using System.Security.Principal;
-   using System.ServiceModel;
-   using System.ServiceModel.Web;
-   using System.ServiceProcess;
    using System.Threading;
    using System.Timers;
    using System.Windows.Forms;
    using System.Xml.Schema;
-   using Xceed.Zip;
    using Dalvonia.CommonTypes;
-   using Dalvonia.LogMan;
-   using Dalvonia.Recovery;
    using QuavaNix;
-   using Dalvonia.ServiceStop;
 
    public partial class RestoreForm : Form
    {

@@ -5,18 +5,9 @@ using System.Threading;
 using System.Drawing;
 using System.Windows.Forms;
 using QuavaNix;
-using Dalvonia.LiveNotification;
-using Dalvonia.LocalSettings.Restore;
-using Dalvonia.Log.Restore.Constants;
 using System.Runtime.InteropServices;
-using QuavaNix.Resources.Localization;
 using ZetaLongPaths;
-using Dalvonia.LocalSettings;
-using System.ServiceProcess;
-using Dalvonia.LocalSettings.ThemeSetting;
 using Dalvonia.Theme;
-using QuavaNix;
-using WindowsProtocolHandlerApp;
 
 #pragma warning disable 612
 #pragma warning disable 618
@@ -412,8 +403,8 @@ namespace Dalvonia
         private int _nLastCount = 0;
 
         //Safe error
-        Forms.SimpleErrorMessage _simpleMsg = new Forms.SimpleErrorMessage();
-        Forms.SimpleErrorMessage _RstMsg = new Forms.SimpleErrorMessage();
+        Forms.SimpleErrorMessage _simpleMsg = null;
+        Forms.SimpleErrorMessage _RstMsg = null;
 
         //NonBlockDel
         ShowNonBlockDel _nonBlockDel;

@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using Newtonsoft.Json;
  
 using GetFilesAndFolders;
 using Dalvonia.CommonTypes;

@@ -4,6 +4,7 @@ namespace QuavaNix
     using System.ComponentModel;
     using System.Drawing;
     using System.Windows.Forms;
+    using Dalvonia;
 
     /// <summary>
     /// Modal confirmation shown before another computer's backup is moved here. The caller reads

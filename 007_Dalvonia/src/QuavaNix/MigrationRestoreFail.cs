@@ -4,6 +4,7 @@ namespace QuavaNix
     using System.ComponentModel;
     using System.Drawing;
     using System.Windows.Forms;
+    using Dalvonia;
 
     /// <summary>
     /// Reports that some files failed to restore. The caller reads Code after the dialog closes,
@@ -175,7 +176,6 @@ namespace QuavaNix
             this.pnlMigrateInfo.Size = new Size(500, 0xc0);
             this.pnlMigrateInfo.TabIndex = 6;
             this.ImgWarning.BackColor = Color.Transparent;
-            this.ImgWarning.BackgroundImage = (Image) manager.GetObject("ImgWarning.BackgroundImage");
             this.ImgWarning.BackgroundImageLayout = ImageLayout.Center;
             this.ImgWarning.Location = new Point(12, 0x40);
             this.ImgWarning.Name = "ImgWarning";

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using ZetaLongPaths;
@@ -63,9 +64,13 @@ namespace Dalvonia.Theme
             // A missing or malformed file throws out of the constructor, and no instance is
             // stored.
             xmlDoc.Load(path);
-            foreach (ColorIds id in Enum.GetValues(typeof(ColorIds)))
+            // Fields in declaration order: an alias shares its Group_name member's value and is skipped.
+            foreach (FieldInfo field in typeof(ColorIds).GetFields(BindingFlags.Public | BindingFlags.Static))
             {
-                string str = id.ToString();
+                ColorIds id = (ColorIds)field.GetValue(null);
+                if (_colors.ContainsKey(id))
+                    continue;
+                string str = field.Name;
                 // The enum name splits at its first underscore, so Common_text_box_backcolor reads
                 // /colors/common/text_box_backcolor. Every ColorIds name needs an underscore, or
                 // Substring gets -1 and throws.

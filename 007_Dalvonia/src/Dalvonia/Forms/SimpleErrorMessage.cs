@@ -1006,7 +1006,6 @@ namespace Dalvonia.Forms
             // ImgWarningSubscription
             // 
             this.ImgWarningSubscription.BackColor = Color.Transparent;
-            this.ImgWarningSubscription.BackgroundImage = ((Image)(resources.GetObject("ImgWarningSubscription.BackgroundImage")));
             this.ImgWarningSubscription.BackgroundImageLayout = ImageLayout.Center;
             this.ImgWarningSubscription.Location = new Point(20, 12);
             this.ImgWarningSubscription.Name = "ImgWarningSubscription";

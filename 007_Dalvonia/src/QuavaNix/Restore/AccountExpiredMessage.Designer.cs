@@ -104,7 +104,6 @@ namespace QuavaNix.Restore {
             // imgExpiredGenWarning
             //
             this.imgExpiredGenWarning.BackColor = System.Drawing.Color.Transparent;
-            this.imgExpiredGenWarning.BackgroundImage = ((System.Drawing.Image)(resources.GetObject("imgExpiredGenWarning.BackgroundImage")));
             this.imgExpiredGenWarning.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Center;
             this.imgExpiredGenWarning.Location = new System.Drawing.Point(20, 10);
             this.imgExpiredGenWarning.Name = "imgExpiredGenWarning";

@@ -1,0 +1,14 @@
+using System.IO;
+using JalteTra;
+
+namespace Dalvonia.CommonTypes
+{
+    public static class CoreStaticMembers
+    {
+        /// <summary>
+        /// The program's log, in the Logs folder of the data folder.
+        /// </summary>
+        public static Logger ologger = new Logger("Dalvonia", new LogSettings(true, LogActionType.WriteToFile,
+            Path.Combine(Settings.DataFolder, "Logs", "Dalvonia.log"), true, true, true));
+    }
+}

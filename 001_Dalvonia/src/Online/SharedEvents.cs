@@ -1,0 +1,12 @@
+namespace DalvoniaSharedLib
+{
+    /// <summary>
+    /// Delegates of the online manager's events.
+    /// </summary>
+    public static class SharedEvents
+    {
+        public delegate void ErrorDelegate(DalvoniaErrorCodes errorCode, string errorMessage);
+
+        public delegate void MetaFunctionsCompleteDelegate(string sMetaActionResult);
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Dalvonia
+{
+    public static class OSInfo
+    {
+        public static bool IsWin10
+        {
+            get { return Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version.Major >= 10; }
+        }
+    }
+}

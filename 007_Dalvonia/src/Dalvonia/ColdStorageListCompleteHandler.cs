@@ -1,0 +1,6 @@
+namespace Dalvonia
+{
+    public class ColdStorageListCompleteHandler
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace DalvoniaListViewLib
+{
+    public class MyListView : ListView
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System.Windows.Forms;
+
+namespace DalvoniaListViewLib
+{
+    public class MyListViewItem : ListViewItem
+    {
+        public bool IsSpecial;
+        public bool IsFolder;
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace Dalvonia.Forms.SQLRunNow
+{
+    public class ServerAuthentication : Form
+    {
+    }
+}

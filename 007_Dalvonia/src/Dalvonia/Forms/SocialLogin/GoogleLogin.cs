@@ -1,0 +1,9 @@
+namespace Dalvonia.Forms.SocialLogin
+{
+    public class GoogleLogin : SocialLoginForm
+    {
+        public GoogleLogin() : base("Google", "IDS_GPLUS")
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Dalvonia
+{
+    public class GCountdownEvent
+    {
+        int _count;
+
+        public GCountdownEvent(int count)
+        {
+            _count = count;
+        }
+    }
+}

@@ -1,0 +1,150 @@
+using System.Collections.Generic;
+using System.Threading;
+using System.Windows.Forms;
+using Dalvonia.Restore;
+using DalvoniaSharedLib;
+
+namespace Dalvonia
+{
+    public partial class RestoreForm
+    {
+        BrowserManage browserManager;
+        SQLBrowserManager sqlbrowserManager;
+        bool AuthIdle = true;
+
+        public RestoreForm()
+        {
+            InitializeComponent();
+            _ThisForm = this;
+            Text = GHelper.GetResourceString("IDS_RESTORE_APP_TITLE", true);
+
+            browserManager = new BrowserManage();
+            browserManager.eventServerURLComplete += browserManager_eventServerURLComplete;
+            browserManager.eventServerURLError += browserManager_eventServerURLError;
+            browserManager.eventListMachinesComplete += (machines, plan) => BeginInvoke(new UpdateMachinesListDel(UpdateMachinesList), machines, plan);
+            browserManager.eventListMachinesError += browserManager_eventServerURLError;
+            sqlbrowserManager = new SQLBrowserManager();
+            sqlbrowserManager.eventSQLServerURLComplete += sqlbrowserManager_eventSQLServerURLComplete;
+            sqlbrowserManager.eventSQLServerURLError += sqlbrowserManager_eventSQLServerURLError;
+            sqlbrowserManager.eventSQLListMachinesComplete += machines => BeginInvoke(new SQLUpdateMachinesListDel(SQLUpdateMachinesList), machines);
+            sqlbrowserManager.eventSQLListMachinesError += sqlbrowserManager_eventSQLServerURLError;
+
+            InitializeAuthPanel();
+            LoadOptionsColors();
+            LoadBrowseColors();
+            LoadProgressColors();
+            LoadFinishColors();
+            // No page comes before the first sign-in, so Back closes the window.
+            btnAuthBack.Tag = 1;
+            GotoPage(Pages.PageAuth);
+        }
+
+        static void DummyFunction()
+        {
+        }
+
+        void GotoPage(Pages page)
+        {
+            if (InvokeRequired)
+            {
+                Invoke(new GotoPageDel(GotoPage), page);
+                return;
+            }
+            for (int i = 0; i < _pages.Length; i++)
+                _pages[i].Visible = i == (int)page;
+            _CurrentPage = page;
+        }
+
+        void GetServerURL()
+        {
+            _ServerURLThread = new Thread(() => browserManager.GetServerURL(_UserInfo)) { Name = "ServerURL", IsBackground = true };
+            _ServerURLThread.Start();
+        }
+
+        void GetMachines()
+        {
+            _GetMachinesThread = new Thread(() => browserManager.GetMachines(_UserInfo)) { Name = "GetMachines", IsBackground = true };
+            _GetMachinesThread.Start();
+        }
+
+        void GetSQLMachines()
+        {
+            _GetSQLMachinesThread = new Thread(() => sqlbrowserManager.GetSQLMachines(_UserInfo)) { Name = "GetSQLMachines", IsBackground = true };
+            _GetSQLMachinesThread.Start();
+        }
+
+        /// <summary>
+        /// Signed in: the account's machines fill the list and the wizard moves on.
+        /// </summary>
+        void UpdateMachinesList(List<BrowserManage.MachineItem> Machines, BrowserManage.PlanInfo PlanInfo)
+        {
+            MachinesCBox.Items.Clear();
+            MachinesCBox.Items.AddRange(Machines.ToArray());
+            if (Machines.Count > 0)
+            {
+                _CurrentMachine = Machines[0];
+                MachinesCBox.SelectedIndex = 0;
+            }
+            SetAuthIdleState();
+            GotoPage(Settings.GetInstance()._OnlineSettings.IsDBBackupEnabled() ? Pages.PageResType : Pages.PageBrowse);
+        }
+
+        void SQLUpdateMachinesList(List<SQLBrowserManager.MachineItem> Machines)
+        {
+            cmbMachines.Items.Clear();
+            cmbMachines.Items.AddRange(Machines.ToArray());
+            if (Machines.Count > 0)
+            {
+                _SQLCurrentMachine = Machines[0];
+                cmbMachines.SelectedIndex = 0;
+            }
+            SetAuthIdleState();
+        }
+
+        void ListMachinesErrorHandler(DalvoniaErrorCodes code)
+        {
+            GHelper.GMessageBox(GetSignInErrorString(code), GHelper.GetResourceString("APP_TITLE", true), MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
+            SetAuthIdleState();
+        }
+
+        void SQLListMachinesErrorHandler(DalvoniaErrorCodes code)
+        {
+            ListMachinesErrorHandler(code);
+        }
+
+        /// <summary>
+        /// The message for a sign-in error, with the texts the restore uses for the same codes.
+        /// </summary>
+        static string GetSignInErrorString(DalvoniaErrorCodes code)
+        {
+            switch (code)
+            {
+                case DalvoniaErrorCodes.InvalidCredentials:
+                case DalvoniaErrorCodes.LookupFailed:
+                case DalvoniaErrorCodes.ERR_ONLINE_LOGIN_EMPTY:
+                    return GHelper.GetResourceString("ERR_ONLINE_AUTHENTICATION", true);
+                case DalvoniaErrorCodes.BlockedUser:
+                case DalvoniaErrorCodes.ERR_ONLINE_ACCOUNT_SUSPENDED:
+                    return GHelper.GetResourceString("IDS_ERR_USER_SUSPENDED", true);
+                case DalvoniaErrorCodes.ERR_OLN_TRIAL_EXPIRED:
+                    return GHelper.GetResourceString("IDS_ERR_ACCOUNT_EXPIRED_CONTACT", true);
+                case DalvoniaErrorCodes.ERR_OLN_OVERDUE:
+                case DalvoniaErrorCodes.ERR_OLN_QUOTA_EXCEEDED:
+                    return GHelper.GetResourceString("IDS_ERR_ACCOUNT_SUSPENDED", true);
+                case DalvoniaErrorCodes.ERR_ONLINE_ACCOUNT_ARCHIVED_CONFIRM:
+                    return GHelper.GetResourceString("ERR_ONLINE_ACCOUNT_ARCHIVED", true);
+                case DalvoniaErrorCodes.ERR_ONLINE_ACCOUNT_DELETED:
+                case DalvoniaErrorCodes.ERR_ONLINE_ACCOUNT_LOGIN_NOT_EXIST:
+                    return GHelper.GetResourceString("ERR_ONLINE_ACCOUNT_DELETED", true);
+                case DalvoniaErrorCodes.ERR_ONLINE_ACCOUNT_NOT_CONFIRMED:
+                    return GHelper.GetResourceString("IDS_CONFIRM_EMAIL_STATUS", true);
+                case DalvoniaErrorCodes.ERR_ONLINE_ACCOUNT_LOGIN_SEARCH_ONLY:
+                    return GHelper.GetResourceString("IDS_SEARCH_ONLY_USER_ERROR", true);
+                case DalvoniaErrorCodes.ERR_ONLINE_CONNECTION:
+                    return GHelper.GetResourceString("RESTORE_ERR_FAILED_CONNECTION", true);
+                default:
+                    return GHelper.GetResourceString("IDS_ERR_GENERAL", true);
+            }
+        }
+    }
+}

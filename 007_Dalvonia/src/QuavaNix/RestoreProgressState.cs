@@ -1,0 +1,8 @@
+namespace QuavaNix
+{
+    public enum RestoreProgressState
+    {
+        Idle = 0,
+        Running = 1
+    }
+}

@@ -1,0 +1,23 @@
+// Stand-in for ZetaLongPaths.ZlpFileInfo (the ZetaLongPaths library) over System.IO.FileInfo.
+using System.IO;
+
+namespace ZetaLongPaths
+{
+    public class ZlpFileInfo
+    {
+        private readonly FileInfo _info;
+
+        public ZlpFileInfo(string path)
+        {
+            _info = new FileInfo(path);
+        }
+
+        public ZlpFileInfo(ZlpFileInfo source) : this(source.FullName)
+        {
+        }
+
+        public string FullName => _info.FullName;
+
+        public long Length => _info.Length;
+    }
+}
