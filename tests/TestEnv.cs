@@ -41,6 +41,13 @@ namespace Dalvonia.Tests
                 ServerData = Path.Combine(root, "server");
                 Directory.CreateDirectory(Path.Combine(ServerData, "machines"));
                 File.WriteAllText(Path.Combine(ServerData, "accounts.xml"), Accounts);
+                WriteFile("m-ann-1/files/C/Docs/a.txt", "small", DateTime.UtcNow.AddDays(-1));
+                WriteFile("m-ann-1/files/C/Docs/b.txt", new string('b', 5000), DateTime.UtcNow.AddDays(-30));
+                WriteFile("m-ann-1/deleted/C/Docs/old.txt", "gone", DateTime.UtcNow.AddDays(-60));
+                for (int i = 1; i <= 1100; i++)
+                    WriteFile("m-ann-1/files/C/Docs/Big/f" + i.ToString("0000"), "x", DateTime.UtcNow);
+                Directory.CreateDirectory(Path.Combine(ServerData, "machines/m-ann-1/files/C/Empty"));
+                WriteFile("m-ann-2/files/D/Other.txt", "other", DateTime.UtcNow);
                 var probe = new TcpListener(IPAddress.Loopback, 0);
                 probe.Start();
                 Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
@@ -54,14 +61,23 @@ namespace Dalvonia.Tests
             }
         }
 
+        public static string WriteFile(string path, string content, DateTime modified)
+        {
+            string full = Path.Combine(ServerData, "machines", path);
+            Directory.CreateDirectory(Path.GetDirectoryName(full));
+            File.WriteAllText(full, content);
+            File.SetLastWriteTimeUtc(full, modified);
+            return full;
+        }
+
         public static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
         }
 
-        public static void Call(object owner, string name, params object[] args)
+        public static object Call(object owner, string name, params object[] args)
         {
-            owner.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(owner, args);
+            return owner.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(owner, args);
         }
 
         public static string Text(string key)

@@ -4,9 +4,7 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using Microsoft.SqlServer.Server;
-using Dalvonia.BackupManager;
 using Dalvonia.CommonTypes;
-using Dalvonia.RestoreManager;
 using DalvoniaSharedLib;
 using System.Linq;
 using ZetaLongPaths;
@@ -33,6 +31,7 @@ namespace Dalvonia
             public long FileSize;
             public DateTime modDate = DateTime.MinValue;
             public FileFlags.FlagsNumbers fileFlags;
+            public int Versions;
         }
 
         public delegate void ListViewFilesComplete(DalvoniaErrorCodes code, string sCurrentPath, List<FileInfoItem> items);
@@ -303,6 +302,7 @@ namespace Dalvonia
                             item.modDate = DateTime.MinValue;
                         }
                         item.fileFlags = (FileFlags.FlagsNumbers)Convert.ToInt64(node.Attributes.GetNamedItem("Flag").Value);
+                        item.Versions = node.Attributes.GetNamedItem("Versions") == null ? 0 : Convert.ToInt32(node.Attributes.GetNamedItem("Versions").Value);
                         // Folders never carry a modification date, whatever the server sends.
                         if ((item.fileFlags & FileFlags.FlagsNumbers.Folder) == FileFlags.FlagsNumbers.Folder)
                             item.modDate = DateTime.MinValue;

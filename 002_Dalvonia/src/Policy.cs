@@ -10,6 +10,19 @@ namespace Dalvonia
     {
         public enum Edition { Business = 1 }
 
+        /// <summary>
+        /// With bRemove, deletes the sign-in command that resumes an unfinished cold-storage restore
+        /// (its job is gone).
+        /// </summary>
+        public static void WriteRestoreRunCommandInRegistry(bool bRemove)
+        {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run"))
+            {
+                if (bRemove)
+                    key.DeleteValue("DalvoniaRestore", false);
+            }
+        }
+
         public static bool IsLightTheme()
         {
             return ThemeLoader.IsLightTheme();

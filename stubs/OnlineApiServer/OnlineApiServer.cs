@@ -11,7 +11,7 @@ using System.Xml.Linq;
 
 namespace OnlineApiServer
 {
-    public class OnlineApiServer
+    public partial class OnlineApiServer
     {
         // DalvoniaSharedLib.DalvoniaErrorCodes numbers (the protocol).
         private const int Success = 0, InvalidCredentials = 1, ClientException = 4;
@@ -75,6 +75,11 @@ namespace OnlineApiServer
         private void Handle(HttpListenerContext context)
         {
             string reply;
+            if (context.Request.HttpMethod == "GET")
+            {
+                ServeDownload(context);
+                return;
+            }
             try
             {
                 using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
@@ -112,6 +117,9 @@ namespace OnlineApiServer
                     return string.IsNullOrEmpty(userID) ? Reply(InvalidCredentials, "") : Reply(Success, new XElement("UserID", userID));
                 case "ListMachines":
                 case "GetSettings":
+                case "ListFiles":
+                case "ListFilesForDownload":
+                case "ListVersionsForDownload":
                     string password = field("AccountPassWord");
                     if (account == null || (password != (string)account.Attribute("Password") && !(social(account) && password == email)))
                         return Reply(InvalidCredentials, "");
@@ -120,7 +128,9 @@ namespace OnlineApiServer
                         return Reply(InvalidCredentials, new XElement("BlockedUser", "true"));
                     if (StateCodes.ContainsKey(state))
                         return Reply(StateCodes[state], state);
-                    return field("Action") == "ListMachines" ? Machines(account) : AccountSettings(account, state);
+                    if (field("Action").EndsWith("ForDownload"))
+                        return Downloads(account, field);
+                    return field("Action") == "ListFiles" ? ListFiles(account, field) : field("Action") == "ListMachines" ? Machines(account) : AccountSettings(account, state);
             }
             return Reply(ClientException, "Unknown MetaFunction " + field("Action"));
         }

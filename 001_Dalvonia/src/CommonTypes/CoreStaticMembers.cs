@@ -5,6 +5,8 @@ namespace Dalvonia.CommonTypes
 {
     public static class CoreStaticMembers
     {
+        public const int MAX_PATH = 260;
+
         /// <summary>
         /// The program's log, in the Logs folder of the data folder.
         /// </summary>

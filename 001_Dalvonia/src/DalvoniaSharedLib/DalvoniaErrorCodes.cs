@@ -40,6 +40,7 @@ namespace DalvoniaSharedLib
         ERR_RESTORE_LIMIT_EXCEEDED = 26,
         ERR_RESTORE_INTEGRITY = 27,
         RestoreFileNotInCloud = 28,
+        ERR_SERVER_CALL_PENDING = 29,
         ERR_ONLINE_AUTHENTICATION = InvalidCredentials,
         ERR_ONLINE_AUTHENTICATION_FAILED = InvalidCredentials
     }

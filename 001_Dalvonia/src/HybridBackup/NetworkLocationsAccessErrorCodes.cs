@@ -6,6 +6,7 @@ namespace Dalvonia.HybridBackup
         /// Success is the zero value, so a default instance reads as success.
         /// </summary>
         Success,
+        SUCCESS = Success,
         NotValidPath,
         ConnectionAlreadyExist,
         NotValidUsernameOrPassword,

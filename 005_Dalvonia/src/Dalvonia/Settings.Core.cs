@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
@@ -118,6 +119,17 @@ namespace Dalvonia
             Directory.CreateDirectory(DataFolder);
         }
 
+        /// <summary>
+        /// Reloads the saved configuration (the features defaults when none is saved).
+        /// </summary>
+        public bool LoadState()
+        {
+            return LoadConfigXML(null);
+        }
+
+        [DllImport("shell32.dll")]
+        public static extern int SHGetFolderPath(IntPtr hwndOwner, int nFolder, IntPtr hToken, int dwFlags, StringBuilder pszPath);
+
         public string GetBrandImagesPath()
         {
             return _DalvoniaPaths.BrandFolder;
@@ -137,6 +149,14 @@ namespace Dalvonia
         public bool IsIntelli()
         {
             return IsFeatureOn("AppConfig:Intelli");
+        }
+
+        /// <summary>
+        /// A system backup browses and restores other machines' backups of the account.
+        /// </summary>
+        public bool IsSystemBackup()
+        {
+            return IsFeatureOn("AppConfig:SystemBackup");
         }
 
         public bool IsPolar()

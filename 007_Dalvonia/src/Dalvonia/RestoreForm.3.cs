@@ -6,28 +6,16 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Security.AccessControl;
-using System.ServiceModel;
 using System.Threading;
 using System.Web;
 using System.Windows.Forms;
-using Core;
-using Core.Infrastructure;
-using Core.Infrastructure.Download;
-using Core.Infrastructure.Restore;
-using Core.Infrastructure.TreeViewItems;
-using GenieClient;
 using JalteTra;
 using GetFilesAndFolders;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Shell;
-using Settings;
-using SharedLib;
 using Transitions;
 using ZetaLongPaths;
 using Dalvonia;
 using Dalvonia.CommonTypes;
-using Dalvonia.Infrastructure;
-using Dalvonia.Manager;
 using Clipboard = System.Windows.Forms.Clipboard;
 using Control = System.Windows.Forms.Control;
 using File = System.IO.File;
@@ -42,13 +30,13 @@ namespace Dalvonia {
     public partial class RestoreForm : Form {
         #region Event Handlers
 
-        void StartSQLPopulation(Dictionary<string, RestoreWorkers.RestoreMachineSQLItemInfo> SQLfilesToPopulate)
+        void StartSQLPopulation(Dictionary<string, RestoreWorkers.RestoreMachineSQLItemInfo> SQLfilesToPopulate, Dictionary<string, RestoreWorkers.RestoreMachineItemInfo> filesToPopulate = null)
         {
             CoreStaticMembers.ologger.LogToFile("StartPopulation -- BEGIN");
 
             // Affects only this thread's culture.
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(string.Empty);
-            Settings.Settings.GetInstance().LoadState();
+            Settings.GetInstance().LoadState();
 
             //sends notification to the autostart mediator for the application to not close immediately after each restore no matter!
             if (RestoreStartedEvent != null)
@@ -76,6 +64,8 @@ namespace Dalvonia {
             populateForm.Visible = false;
 
             populateForm.SetSQLFilesToPopulate(SQLfilesToPopulate);
+            if (filesToPopulate != null)
+                populateForm.SetFilesToPopulate(filesToPopulate);
 
             populateForm.SetUserInfo(_ThisForm._UserInfo);
 
@@ -109,7 +99,7 @@ namespace Dalvonia {
                 if (populateForm.Failed)
                 {
                     // We will try to resume the CS job -- Ask the user to confirm
-                    if (populateForm.FailReason == PopulateFiles.PopulationError.ERR_SERVER_CALL_PENDING)
+                    if (populateForm.FailReason == DalvoniaSharedLib.DalvoniaErrorCodes.ERR_SERVER_CALL_PENDING)
                     {
                         // Populate thread will only fire this event if we are starting a new CS restore
                         // In this case we need to Force Cancel a previous CS job so that we can start this one
@@ -147,7 +137,7 @@ namespace Dalvonia {
 
             // Check population of SQL results
             PopulateFiles.ExitCode populationExitCode = populateForm.GetExitCode();
-            if (populationExitCode.ExitError != PopulateFiles.PopulationError.ERR_NONE)
+            if (populationExitCode.ExitError != PopulateFiles.PopulationError.ErrSuccess)
             {
                 CoreStaticMembers.ologger.LogToFile("Population failed with error code: " + populationExitCode.ExitError);
 
@@ -156,7 +146,7 @@ namespace Dalvonia {
                 // path. Otherwise the app closes and FinalizeRestore is not reached.
                 if (ContinueOldCSRestore && populateForm.IsFailIntegrity())
                 {
-                    if (Environment.UserInteractive || Settings.Settings.GetInstance().IsSystemBackup())
+                    if (Environment.UserInteractive || Settings.GetInstance().IsSystemBackup())
                     {
                         _restoreWorker.ClearWorker();
 
@@ -196,13 +186,13 @@ namespace Dalvonia {
             CoreStaticMembers.ologger.LogToFile("Delta list filteration completed");
 
 
-            _totalFilesCount = 1;
+            _totalFilesCount = FilesRestore ? (ulong)_restoreWorker.GetRestoreFilesCount() : 1;
             CoreStaticMembers.ologger.LogToFile("Total files count: " + _totalFilesCount);
 
             // Weighted total for the bar: 40% copy, 20% download, 40% database restore. For
             // example, copy 100, download 50 and DB 200 give 40 + 10 + 80 = 130. The SQL branch of
             // ComputeProgress uses the same 0.2/0.4/0.4 weights, so the two sides stay comparable.
-            _totalRestoreSize = (ulong)((float)(0.4 * _restoreWorker.nTotalCopySize) + (float)(0.2 * _restoreWorker.nTotalDownloadSize) + (float)(0.4 * _restoreWorker.nTotalDBRestoreSize));
+            _totalRestoreSize = FilesRestore ? (ulong)(0.7 * _restoreWorker.nTotalDownloadSize + 0.3 * _restoreWorker.nTotalCopySize) : (ulong)((float)(0.4 * _restoreWorker.nTotalCopySize) + (float)(0.2 * _restoreWorker.nTotalDownloadSize) + (float)(0.4 * _restoreWorker.nTotalDBRestoreSize));
             CoreStaticMembers.ologger.LogToFile("total restore size: " + _totalRestoreSize);
             var progressInfo = new ProgressInfo() { type = ProgressInfo.ProgressType.ERR_TYPE };
 
@@ -782,7 +772,7 @@ namespace Dalvonia {
                 return true;
 
             // System backups abort without a confirmation dialog.
-            if (!Settings.Settings.GetInstance().IsSystemBackup())
+            if (!Settings.GetInstance().IsSystemBackup())
             {
                 DialogResult dlgResult = GHelper.GMessageBox(
                 GHelper.GetResourceString("RESTORE_ABORT_WARNING", true), GHelper.GetResourceString("APP_TITLE", true),
@@ -1052,10 +1042,5 @@ namespace Dalvonia {
 
         #endregion
 
-        #region Members
-
-        private RestoreWorkers _restoreWorker;
-
-        #endregion
     }
 }

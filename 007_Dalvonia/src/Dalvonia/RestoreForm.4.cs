@@ -6,36 +6,19 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.Threading;
-using Microsoft.WindowsAPICodePack.Taskbar;
 using Transitions;
-using DalvoniaLinkHelper;
 using System.Resources;
-using Dalvonia.BitmapProcess;
-using DevNetGlobalCache;
 using global::Dalvonia.CommonTypes;
-using Dalvonia.ClientCommunication;
 using System.Timers;
-using AssemblyVersion;
 using Dalvonia.Forms;
-using Utility;
 using Microsoft.Win32;
-using MachineInformation;
 using System.Security.Cryptography;
-using Utility.Windows;
-using UpdateDatabaseStructure;
 using DalvoniaSharedLib;
-using Xceed.Zip.Licensing;
 using ZetaLongPaths;
-using System.ServiceModel;
 using System.Security.Authentication;
-using Xceed.Zip.ThrowHelper;
 using JalteTra;
-using QuavaNix.Licensing;
-using Dalvonia.BackupEncryption;
 using System.Linq;
-using ExceptionReporting;
 using QuavaNix;
-using QuavaNix.DownloadQueue;
 
 namespace Dalvonia
 {

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Web;
 using CoreStaticMembers = Dalvonia.CommonTypes.CoreStaticMembers;
-using CommonConstants = Dalvonia.CommonTypes.CommonConstants;
 using System.Collections.Concurrent;
 
 namespace Dalvonia

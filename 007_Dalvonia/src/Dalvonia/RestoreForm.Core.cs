@@ -30,8 +30,9 @@ namespace Dalvonia
             sqlbrowserManager.eventSQLListMachinesError += sqlbrowserManager_eventSQLServerURLError;
 
             InitializeAuthPanel();
-            LoadOptionsColors();
+            IntializeRestoreOptionsPanel();
             LoadBrowseColors();
+            InitializeBrowsePanel();
             LoadProgressColors();
             LoadFinishColors();
             // No page comes before the first sign-in, so Back closes the window.

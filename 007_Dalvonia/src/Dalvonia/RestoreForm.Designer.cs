@@ -76,6 +76,7 @@ namespace Dalvonia
             StartPosition = FormStartPosition.CenterScreen;
             KeyPreview = true;
             KeyDown += Method_KeyDown;
+            FormClosing += RestoreForm_FormClosing;
 
             // Sign in
             panelAuth = Page(out pnlAuthHeader, out lblRestoreTitleAuth, out ColorBandAuth, out pnlAuthFooter);
@@ -114,6 +115,9 @@ namespace Dalvonia
             btnRestoreTypeFiles = Btn(pnlRestoreType, 180, 160, 180, 80);
             btnRestoreTypeSQL = Btn(pnlRestoreType, 400, 160, 180, 80);
             btnRestoreTypeClose = Btn(pnlRestoreTypeFooter, 10, 8, 120, 34);
+            btnRestoreTypeFiles.Click += btnRestoreTypeFiles_Click;
+            btnRestoreTypeSQL.Click += btnRestoreTypeSQL_Click;
+            btnRestoreTypeClose.Click += (s, e) => Close();
 
             // Browse
             panelBrowse = Page(out pnlBrowseHeader, out lblRestoreTitleBrowse, out pnlBrowseAccent, out pnlBrowseFooter);
@@ -122,28 +126,40 @@ namespace Dalvonia
             lblComputerName = Add<Label>(panelNavServer, 20, 10, 120, 20);
             MachinesCBox = Add<ComboBox>(panelNavServer, 140, 7, 300, 24);
             MachinesCBox.DropDownStyle = ComboBoxStyle.DropDownList;
+            MachinesCBox.SelectedIndexChanged += MachinesCBox_SelectedIndexChanged;
             btnRefresh = Btn(panelNavServer, 450, 6, 90, 26);
+            btnRefresh.Click += (s, e) => ListFolder(_sCurrentParentPath);
             ImgRunningLoader = Add<PictureBox>(panelNavServer, 550, 6, 26, 26);
             ImgRunningLoader.Visible = false;
             pnlNavContainer = Add<Panel>(panelBrowse, 20, 108, 720, 28);
             pnlLeft = Add<Panel>(pnlNavContainer, 0, 0, 30, 28);
             imgLeftCrumb = Add<PictureBox>(pnlLeft, 0, 0, 30, 28);
+            imgLeftCrumb.Click += imgLeftCrumb_Click;
             pnlRight = Add<Panel>(pnlNavContainer, 30, 0, 690, 28);
             ImgRightBar = Add<PictureBox>(pnlRight, 0, 0, 28, 28);
             myListView1 = Add<DalvoniaListViewLib.MyListView>(panelBrowse, 20, 140, 720, 230);
             myListView1.View = View.Details;
             myListView1.FullRowSelect = true;
-            myListView1.StateImageList = CheckStates;
+            // The check boxes are the items' images (Mono draws no state images without CheckBoxes).
+            myListView1.SmallImageList = CheckStates;
+            myListView1.DoubleClick += myListView1_DoubleClick;
+            myListView1.ColumnClick += myListView1_ColumnClick;
+            myListView1.MouseClick += myListView1_MouseClick;
             myListView1.Columns.AddRange(new ColumnHeader[] { _Name = new ColumnHeader { Text = "Name", Width = 330 }, Date = new ColumnHeader { Text = "Date", Width = 150 },
                 _Size = new ColumnHeader { Text = "Size", Width = 100 }, _versions = new ColumnHeader { Text = "Versions", Width = 110 } });
             lblNoItems = Add<Label>(panelBrowse, 21, 190, 718, 60);
             lblNoItems.TextAlign = ContentAlignment.MiddleCenter;
             lblNoItems.Visible = false;
             ckbShowDeleted = Add<CheckBox>(panelBrowse, 20, 374, 250, 22);
+            ckbShowDeleted.CheckedChanged += ckbShowDeleted_CheckedChanged;
             lnkSelectAll = Add<LinkLabel>(panelBrowse, 480, 376, 120, 20);
+            lnkSelectAll.LinkClicked += (s, e) => SetAllChecked(CheckState.Checked);
             lnkClearAll = Add<LinkLabel>(panelBrowse, 620, 376, 120, 20);
+            lnkClearAll.LinkClicked += (s, e) => SetAllChecked(CheckState.Unchecked);
             btnAddItemSelected = Btn(panelBrowse, 20, 400, 120, 28);
+            btnAddItemSelected.Click += btnAddItemSelected_Click;
             btnRemoveItemSelected = Btn(panelBrowse, 150, 400, 120, 28);
+            btnRemoveItemSelected.Click += btnRemoveItemSelected_Click;
             myListView2 = Add<DalvoniaListViewLib.MyListView>(panelBrowse, 20, 432, 720, 130);
             myListView2.View = View.Details;
             myListView2.FullRowSelect = true;
@@ -154,6 +170,9 @@ namespace Dalvonia
             btnBrowserClose = Btn(pnlBrowseFooter, 10, 8, 120, 34);
             btnSignInDiff = Btn(pnlBrowseFooter, 280, 8, 200, 34);
             btnRestoreViewNext = Btn(pnlBrowseFooter, 630, 8, 120, 34);
+            btnBrowserClose.Click += (s, e) => Close();
+            btnSignInDiff.Click += btnSignInDiff_Click;
+            btnRestoreViewNext.Click += btnRestoreViewNext_Click;
 
             // Options
             panelOptions = Page(out pnlOptionsHeader, out lblRestoreOptionsTitle, out pnlOptionsAccent, out pnlOptionsFooter);
@@ -188,6 +207,18 @@ namespace Dalvonia
             panelResOptReplaceExpandable.BringToFront();
             btnRestoreOptionsBack = Btn(pnlOptionsFooter, 10, 8, 120, 34);
             btnRestoreOptionsNext = Btn(pnlOptionsFooter, 630, 8, 120, 34);
+            rbRestoreOriginal.CheckedChanged += rbRestoreOriginalCheckChanged;
+            btnBrowse.Click += btnBrowse_Click;
+            btnRestoreOptionExpand.Click += btnRestoreOptionExpand_Click;
+            ckbEnableDateRange.CheckedChanged += DateRangeOptionChanged;
+            ckbRangeFrom.CheckedChanged += DateRangeOptionChanged;
+            ckbRangeTo.CheckedChanged += DateRangeOptionChanged;
+            rdbUseLastBackupDate.Checked = true;
+            ckbResOptHybrid.CheckedChanged += ckbResOptHybrid_CheckedChanged;
+            btnHybridChange.Click += btnHybridChange_Click;
+            btnRestoreOptionsBack.Click += (s, e) => IsVersionRestore = false;
+            btnRestoreOptionsBack.Click += btnRestoreOptionsBack_Click;
+            btnRestoreOptionsNext.Click += btnRestoreOptionsNext_Click;
 
             // SQL databases
             pnlSQLRestore = Page(out pnlSQLRestoreHeader, out lblSQLRestoreTitle, out ColorBandSQLRestore, out pnlSQLRestoreFooter);
@@ -267,6 +298,7 @@ namespace Dalvonia
             lblFailedCountTitle = Add<Label>(panel9, 0, 120, 180, 22);
             lblFailedCount = Add<Label>(panel9, 180, 120, 500, 22);
             btnAbortRestore = Btn(pnlProgressFooter, 630, 8, 120, 34);
+            btnAbortRestore.Click += BtnAbortRestoreClick;
 
             // Finish
             panelRestoreFinished = Page(out pnlFinishHeader, out lblRestoreFinishedPanelTitle, out pnlFinishAccent, out pnlFinishFooter);
@@ -288,6 +320,8 @@ namespace Dalvonia
             lblRestoreFinishedFailed = Add<Label>(panel14, 180, 120, 500, 22);
             btnShowLog = Btn(panelRestoreFinished, 40, 350, 150, 34);
             btnFinish = Btn(pnlFinishFooter, 630, 8, 120, 34);
+            btnShowLog.Click += (s, e) => LinkBuilder.GetInstance().GoURL(RestoreLogPath);
+            btnFinish.Click += (s, e) => Close();
 
             _pages = new Panel[] { panelAuth, pnlRestoreType, panelBrowse, panelOptions, pnlSQLRestore, pnlSQLRestoreOptions, panelRestoreProgress, panelRestoreFinished };
             foreach (FieldInfo field in typeof(RestoreForm).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))

@@ -14,18 +14,10 @@ using System.Threading;
 using System.Windows.Forms;
 using JalteTra;
 using DalvoniaListViewLib;
-using Newtonsoft.Json;
 using Transitions;
 using Dalvonia.CommonTypes;
-using Dalvonia.CommonWebTypes;
-using Dalvonia.ContainerModel;
-using Dalvonia.Database.Cache;
 using Dalvonia.HybridBackup;
-using Dalvonia.ImageList;
-using Dalvonia.Media;
-using Dalvonia.Remote;
 using Dalvonia.Theme;
-using Dalvonia.Win32;
 using ZetaLongPaths;
 using DalvoniaSharedLib;
 using PathHelper = DalvoniaSharedLib.PathHelper;
@@ -160,8 +152,6 @@ namespace Dalvonia
 			GotoPage(Pages.PageBrowse);
 		}
 
-		delegate void ShowOriginalDestinationRootErrorDelegate(string RootDrive);
-		ShowOriginalDestinationRootErrorDelegate _delRootError;
 		void ShowOriginalDestinationRootError(string RootDrive)
 		{
 			// The message box must run on the UI thread. Calls from other threads are marshalled
@@ -179,7 +169,7 @@ namespace Dalvonia
 
 			// When the path has no root, the formatted string is just the separator, one character
 			// long. The length check then keeps the caller's path for the message.
-			string sRootDrive = String.Format("{0}{1}", ZlpPathHelper.GetPathRoot(RootDrive), Path.DirectorySeparatorChar);
+			string sRootDrive = String.Format("{0}{1}", ZlpPathHelper.GetPathRoot(RootDrive), System.IO.Path.DirectorySeparatorChar);
 			if(!string.IsNullOrEmpty(sRootDrive) && sRootDrive.Length > 1)
 				RootDrive = sRootDrive;
 			GHelper.GMessageBox(string.Format(GHelper.GetResourceString("IDS_ERR_RESTORE_DRIVE_NOT_FOUND", true), RootDrive),
@@ -244,7 +234,7 @@ namespace Dalvonia
 			// media, and DriveInfo throws for a root it cannot parse; both count as unreachable.
 			if (VerifyRestoreRequirements.IsLocalDrive(_LocalPath))
 			{
-				string _TestLocalPath = String.Format("{0}{1}", ZlpPathHelper.GetPathRoot(_LocalPath), Path.DirectorySeparatorChar);
+				string _TestLocalPath = String.Format("{0}{1}", ZlpPathHelper.GetPathRoot(_LocalPath), System.IO.Path.DirectorySeparatorChar);
 				try
 				{
 					DriveInfo di = new DriveInfo(_TestLocalPath);
@@ -265,7 +255,7 @@ namespace Dalvonia
 				// For a UNC path only the server and share root is tested. If it does not appear
 				// to exist, creating it is tried, and any failure is logged and reported as
 				// unreachable.
-				string _TestUNCPath = String.Format("{0}{1}", ZlpPathHelper.GetPathRoot(_LocalPath), Path.DirectorySeparatorChar);
+				string _TestUNCPath = String.Format("{0}{1}", ZlpPathHelper.GetPathRoot(_LocalPath), System.IO.Path.DirectorySeparatorChar);
 				if (string.IsNullOrEmpty(_TestUNCPath))
 				{
 					_TestUNCPath = _LocalPath;

@@ -6,7 +6,7 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Drawing;
 using System.ComponentModel;
-using Dalvonia.GUIHelpers;
+using Dalvonia;
 using Dalvonia.HybridBackup;
 using Dalvonia.Theme;
 
@@ -591,7 +591,6 @@ namespace QuavaNix
             // ImgLoader
             // 
             this.ImgLoader.BackColor = System.Drawing.Color.Transparent;
-            this.ImgLoader.Image = ((System.Drawing.Image)(resources.GetObject("ImgLoader.Image")));
             this.ImgLoader.Location = new System.Drawing.Point(40, 40);
             this.ImgLoader.Margin = new System.Windows.Forms.Padding(2);
             this.ImgLoader.Name = "ImgLoader";

@@ -43,9 +43,12 @@ namespace QuavaNix
             Application.Exit();
         }
 
+        /// <summary>
+        /// Mono reports no interactive session; there a display means a user sees the window.
+        /// </summary>
         public static bool IsInteractive()
         {
-            return Environment.UserInteractive;
+            return Environment.UserInteractive || Environment.GetEnvironmentVariable("DISPLAY") != null;
         }
     }
 }

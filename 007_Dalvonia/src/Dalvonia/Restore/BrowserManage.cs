@@ -31,6 +31,7 @@ namespace Dalvonia.Restore
             public MachineInfo.MachineFlags MachineFlags;
             public MachineInfo.MachineStatusFlags MachineStatus;
             public MachineInfo.MachineSubType MachineSubType;
+            public Dictionary<RestoreOptions.MachinePaths, string> MachinePaths = new Dictionary<RestoreOptions.MachinePaths, string>();
 
             public bool isMobile()
             {
