@@ -20,7 +20,7 @@ namespace Dalvonia.Tests
 
         internal static FormHost<RestoreForm> SignedIn(string email = "ann@test.local", string password = "annpass1")
         {
-            var host = new FormHost<RestoreForm>(() => new RestoreForm());
+            var host = TestEnv.Wizard();
             host.Do(f =>
             {
                 TestEnv.Field<TextBox>(f, "txtUserName").Text = email;
@@ -64,11 +64,11 @@ namespace Dalvonia.Tests
             {
                 Assert.Equal(new[] { "C" }, Listed(host));
                 host.Do(f => { View(f).Items[0].Selected = true; TestEnv.Call(f, "myListView1_DoubleClick", null, EventArgs.Empty); });
-                Assert.Equal(new[] { "Docs", "Empty" }, Listed(host));
+                Assert.Equal(new[] { "Docs", "Empty", "Restore" }, Listed(host));
                 Assert.Equal(new[] { "a.txt", "b.txt", "Big" }, Open(host, "C/Docs").OrderBy(n => n).ToArray());
                 Assert.Contains("Docs ›", host.Get(f => string.Join("|", TestEnv.Field<Panel>(f, "pnlRight").Controls.OfType<LinkLabel>().Select(l => l.Text))));
                 host.Do(f => TestEnv.Call(f, "imgLeftCrumb_Click", null, EventArgs.Empty));
-                Assert.Equal(new[] { "Docs", "Empty" }, Listed(host));
+                Assert.Equal(new[] { "Docs", "Empty", "Restore" }, Listed(host));
                 Assert.Equal("C", host.Get(f => TestEnv.Field<string>(f, "_sCurrentParentPath")));
             }
         }

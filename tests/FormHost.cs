@@ -8,14 +8,14 @@ namespace Dalvonia.Tests
 {
     /// <summary>
     /// Runs a form on its own UI thread so a test can drive it. Every other window it opens (message
-    /// boxes, dialogs) is handed to Answer, which by default records its text and presses its first
-    /// button; the texts are kept in Shown.
+    /// boxes, dialogs) is handed once to Answer, which by default presses its first button; their
+    /// texts are kept in Shown.
     /// </summary>
     public sealed class FormHost<T> : IDisposable where T : Form
     {
         public T Form;
         public readonly List<string> Shown = new List<string>();
-        public Func<Form, bool> Answer;
+        public Action<Form> Answer;
         readonly Thread _thread;
 
         public FormHost(Func<T> create)
@@ -35,8 +35,8 @@ namespace Dalvonia.Tests
                             continue;
                         lock (Shown)
                             Shown.Add(f.Text + ": " + string.Join(" ", AllControls(f).OfType<Label>().Select(l => l.Text)));
-                        if (Answer(f))
-                            handled.Add(f);
+                        handled.Add(f);
+                        Answer(f);
                     }
                 };
                 Form.Shown += (s, e) => { timer.Start(); ready.Set(); };
@@ -59,14 +59,13 @@ namespace Dalvonia.Tests
             }
         }
 
-        public static bool PressButton(Form f, int index)
+        public static void PressButton(Form f, int index)
         {
             var buttons = AllControls(f).OfType<Button>().Where(b => b.Visible).ToList();
             if (buttons.Count > index)
                 buttons[index].PerformClick();
             else
                 f.Close();
-            return true;
         }
 
         public void Do(Action<T> action)

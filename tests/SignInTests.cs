@@ -15,7 +15,7 @@ namespace Dalvonia.Tests
 
         static FormHost<RestoreForm> Open()
         {
-            return new FormHost<RestoreForm>(() => new RestoreForm());
+            return TestEnv.Wizard();
         }
 
         static RestoreForm.Pages Page(FormHost<RestoreForm> host)
@@ -115,7 +115,7 @@ namespace Dalvonia.Tests
                 host.Answer = dialog =>
                 {
                     FormHost<RestoreForm>.AllControls(dialog).OfType<TextBox>().First().Text = "ann@test.local";
-                    return FormHost<RestoreForm>.PressButton(dialog, 0);
+                    FormHost<RestoreForm>.PressButton(dialog, 0);
                 };
                 host.Do(f => TestEnv.Field<Button>(f, button).PerformClick());
                 Assert.True(host.WaitFor(f => Page(host) == RestoreForm.Pages.PageBrowse));

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using Xunit;
 
@@ -10,8 +8,8 @@ using Xunit;
 namespace Dalvonia.Tests
 {
     /// <summary>
-    /// One stand-in server for the whole run, on a free loopback port, over a data folder the tests
-    /// write; the programs' data folder is a fresh one under the temp folder.
+    /// One stand-in server for the whole run, at the features file's address, over a data folder the
+    /// tests write; the programs' data folder is a fresh one under the temp folder.
     /// </summary>
     public static class TestEnv
     {
@@ -48,17 +46,42 @@ namespace Dalvonia.Tests
                     WriteFile("m-ann-1/files/C/Docs/Big/f" + i.ToString("0000"), "x", DateTime.UtcNow);
                 Directory.CreateDirectory(Path.Combine(ServerData, "machines/m-ann-1/files/C/Empty"));
                 WriteFile("m-ann-2/files/D/Other.txt", "other", DateTime.UtcNow);
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-                probe.Stop();
-                _server = new OnlineApiServer.OnlineApiServer(ServerData, Url);
-                _server.Start();
+                WriteFile("m-ann-1/files/C/Restore/one.txt", "one", DateTime.UtcNow.AddDays(-2));
+                WriteFile("m-ann-1/files/C/Restore/Sub/two.txt", "two", DateTime.UtcNow.AddDays(-2));
+                WriteBytes("m-ann-1/files/C/Restore/big.bin", Bytes(11 * 1024 * 1024, 1));
+                WriteFile("m-ann-1/versions/C/Docs/a.txt/20200115000000", "a of 2020", DateTime.UtcNow);
+                byte[] old = Bytes(300000, 2), changed = Bytes(300000, 2);
+                Array.Copy(Bytes(5000, 3), 0, changed, 100000, 5000);
+                string block = Path.GetDirectoryName(WriteBytes("m-ann-1/blocklevel/C/Restore/block.dat/base", old));
+                File.WriteAllBytes(Path.Combine(root, "block.new"), changed);
+                System.Diagnostics.Process.Start("xdelta3", "-e -f -s \"" + Path.Combine(block, "base") + "\" \"" + Path.Combine(root, "block.new") + "\" \"" + Path.Combine(block, "delta") + "\"").WaitForExit();
+                File.WriteAllText(Path.Combine(block, "size"), changed.Length.ToString());
+                Root = root;
                 Settings settings = Settings.GetInstance();
                 settings.LoadFeaturesXML();
                 settings.UpdatePaths();
-                settings._FeaturesSetting["AppConfig:ServerPageName"] = Url;
+                // The programs find the service through the features file, as they do when run.
+                Url = (string)settings.GetValue("AppConfig:ServerPageName", Settings.SettingsType.FeaturesSetting);
+                _server = new OnlineApiServer.OnlineApiServer(ServerData, Url);
+                _server.Start();
             }
+        }
+
+        public static string Root;
+
+        public static byte[] Bytes(int count, int seed)
+        {
+            byte[] data = new byte[count];
+            new Random(seed).NextBytes(data);
+            return data;
+        }
+
+        public static string WriteBytes(string path, byte[] content)
+        {
+            string full = Path.Combine(ServerData, "machines", path);
+            Directory.CreateDirectory(Path.GetDirectoryName(full));
+            File.WriteAllBytes(full, content);
+            return full;
         }
 
         public static string WriteFile(string path, string content, DateTime modified)
@@ -68,6 +91,17 @@ namespace Dalvonia.Tests
             File.WriteAllText(full, content);
             File.SetLastWriteTimeUtc(full, modified);
             return full;
+        }
+
+        /// <summary>The wizard on its own UI thread, registered as QuavaNixMain's window as Main does.</summary>
+        public static FormHost<RestoreForm> Wizard()
+        {
+            return new FormHost<RestoreForm>(() =>
+            {
+                var form = new RestoreForm();
+                typeof(QuavaNix.QuavaNixMain).GetField("_form", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, form);
+                return form;
+            });
         }
 
         public static T Field<T>(object owner, string name)

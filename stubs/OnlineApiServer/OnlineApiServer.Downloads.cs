@@ -75,11 +75,16 @@ namespace OnlineApiServer
         private XElement BlockEntry(string guid, string path, string dir)
         {
             FileInfo baseFile = new FileInfo(Path.Combine(dir, "base")), delta = new FileInfo(Path.Combine(dir, "delta"));
-            string size = Path.Combine(dir, "size");
-            return new XElement("File", new XAttribute("Path", path), new XAttribute("Size", File.Exists(size) ? File.ReadAllText(size).Trim() : baseFile.Length.ToString()),
+            return new XElement("File", new XAttribute("Path", path), new XAttribute("Size", BlockSize(dir)),
                 new XAttribute("M_Date", delta.LastWriteTimeUtc.ToFileTimeUtc()), new XAttribute("B_Date", delta.LastWriteTimeUtc.ToFileTimeUtc()),
                 new XAttribute("BaseURL", Url(guid, baseFile.FullName)), new XAttribute("BaseSize", baseFile.Length),
                 new XAttribute("DeltaURL", Url(guid, delta.FullName)), new XAttribute("DeltaSize", delta.Length));
+        }
+
+        private static long BlockSize(string dir)
+        {
+            string size = Path.Combine(dir, "size");
+            return File.Exists(size) ? long.Parse(File.ReadAllText(size).Trim()) : new FileInfo(Path.Combine(dir, "base")).Length;
         }
 
         /// <summary>
@@ -104,7 +109,16 @@ namespace OnlineApiServer
                 using (FileStream stream = File.OpenRead(file))
                 {
                     context.Response.ContentLength64 = stream.Length;
-                    stream.CopyTo(context.Response.OutputStream);
+                    try
+                    {
+                        stream.CopyTo(context.Response.OutputStream);
+                    }
+                    catch (Exception)
+                    {
+                        // The client cut the transfer (restore aborted) or Stop closed the listener.
+                        context.Response.Abort();
+                        return;
+                    }
                 }
             }
             else

@@ -1,5 +1,5 @@
 // Stand-in for the online backup service's file listing (ListFiles): one folder of a machine's
-// backed-up files, from the machine's files/, deleted/ and coldstorage/ folders in the data folder.
+// backed-up files, from the machine's files/, blocklevel/, deleted/ and coldstorage/ folders in the data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,8 +25,8 @@ namespace OnlineApiServer
             // A cold-storage path starts with the "Cold Storage" folder that the root listing shows.
             if (cold)
                 path = path.IndexOf('/') < 0 ? "" : path.Substring(path.IndexOf('/') + 1);
-            string[] sources = cold ? new[] { "coldstorage" } : new[] { "files", "deleted" };
-            int[] flags = cold ? new[] { ColdStorageFlag } : new[] { 0, DeletedFlag };
+            string[] sources = cold ? new[] { "coldstorage" } : new[] { "files", "blocklevel", "deleted" };
+            int[] flags = cold ? new[] { ColdStorageFlag } : new[] { 0, 0, DeletedFlag };
             SortedDictionary<string, XElement> entries = new SortedDictionary<string, XElement>(StringComparer.Ordinal);
             for (int i = 0; i < sources.Length; i++)
             {
@@ -45,11 +45,13 @@ namespace OnlineApiServer
 
         private static XElement FileEntry(string machine, string path, FileSystemInfo info, string name, int flag)
         {
-            if (info is DirectoryInfo)
+            // A block-level file is a folder holding its base and delta.
+            if (info is DirectoryInfo && !File.Exists(Path.Combine(info.FullName, "base")))
                 return new XElement("File", new XAttribute("Path", name), new XAttribute("Size", 0), new XAttribute("M_Date", 0), new XAttribute("Flag", flag | FolderFlag));
             string versions = Path.Combine(machine, "versions", path, name);
-            return new XElement("File", new XAttribute("Path", name), new XAttribute("Size", ((FileInfo)info).Length),
-                new XAttribute("M_Date", info.LastWriteTimeUtc.ToFileTimeUtc()), new XAttribute("Flag", flag),
+            FileInfo file = info as FileInfo ?? new FileInfo(Path.Combine(info.FullName, "delta"));
+            return new XElement("File", new XAttribute("Path", name), new XAttribute("Size", info is FileInfo ? file.Length : BlockSize(info.FullName)),
+                new XAttribute("M_Date", file.LastWriteTimeUtc.ToFileTimeUtc()), new XAttribute("Flag", flag),
                 new XAttribute("Versions", 1 + (Directory.Exists(versions) ? Directory.GetFiles(versions).Length : 0)));
         }
     }

@@ -56,11 +56,18 @@ namespace Dalvonia
         {
             _clock.Restart();
             _nBytes = 0;
-            Parallel.ForEach(files, new ParallelOptions { MaxDegreeOfParallelism = MultiThreadedDownload ? DOWNLOAD_THREADS : 1 }, (file, state) =>
+            try
             {
-                if (_bAbort || !Download(file))
-                    state.Stop();
-            });
+                Parallel.ForEach(files, new ParallelOptions { MaxDegreeOfParallelism = MultiThreadedDownload ? DOWNLOAD_THREADS : 1 }, (file, state) =>
+                {
+                    if (_bAbort || !Download(file))
+                        state.Stop();
+                });
+            }
+            catch (TaskSchedulerException)
+            {
+                // Mono wraps the abort of this thread (the restore aborts a running batch); the abort goes on after this block.
+            }
         }
 
         /// <summary>
@@ -90,6 +97,8 @@ namespace Dalvonia
                         eventDownloadProgress?.Invoke(Path.GetFileName(file.sDownloadDestination), nDone, (long)file.size, _nActive, (long)dSpeed, file.fileID);
                         ReportSpeedEvent?.Invoke(dSpeed);
                     }
+                    if (nDone < response.ContentLength)
+                        throw new IOException("Connection lost after " + nDone + " of " + response.ContentLength + " bytes");
                 }
                 eventDownloadComplete?.Invoke(DalvoniaErrorCodes.ERR_GENERAL_SUCCESS, file.fileID, RestoreErrors.NO_ERROR, true);
                 return true;

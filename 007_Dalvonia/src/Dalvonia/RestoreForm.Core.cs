@@ -87,7 +87,11 @@ namespace Dalvonia
                 MachinesCBox.SelectedIndex = 0;
             }
             SetAuthIdleState();
-            GotoPage(Settings.GetInstance()._OnlineSettings.IsDBBackupEnabled() ? Pages.PageResType : Pages.PageBrowse);
+            // Without database backup the account restores files only; otherwise the restore-type page chooses.
+            bool bDBBackup = Settings.GetInstance()._OnlineSettings.IsDBBackupEnabled();
+            if (!bDBBackup)
+                FilesRestore = true;
+            GotoPage(bDBBackup ? Pages.PageResType : Pages.PageBrowse);
         }
 
         void SQLUpdateMachinesList(List<SQLBrowserManager.MachineItem> Machines)

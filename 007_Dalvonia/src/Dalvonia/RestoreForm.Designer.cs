@@ -185,7 +185,12 @@ namespace Dalvonia
             btnBrowse = Btn(panelRestoreOptionsLocation, 600, 72, 110, 26);
             lblReplaceOptions = Add<Label>(panelOptions, 20, 206, 600, 22);
             btnRestoreOptionExpand = Btn(panelOptions, 690, 204, 30, 26);
-            panel19 = Add<Panel>(panelOptions, 20, 236, 720, 110);
+            // The replace options, date range, multi-thread and hybrid rows stack, so expanding the first moves the others down.
+            FlowLayoutPanel optionRows = Add<FlowLayoutPanel>(panelOptions, 17, 227, 743, 340);
+            optionRows.FlowDirection = FlowDirection.TopDown;
+            optionRows.WrapContents = false;
+            optionRows.AutoScroll = true;
+            panel19 = Add<Panel>(optionRows, 20, 236, 720, 110);
             lblDateRangeTitle = Add<Label>(panel19, 0, 0, 700, 20);
             ckbEnableDateRange = Add<CheckBox>(panel19, 10, 24, 400, 22);
             ckbRangeFrom = Add<CheckBox>(panel19, 10, 50, 70, 22);
@@ -194,12 +199,13 @@ namespace Dalvonia
             dateTimePickTo = Add<DateTimePicker>(panel19, 362, 50, 200, 24);
             rdbUseLastBackupDate = Add<RadioButton>(panel19, 10, 80, 300, 22);
             rdbUseLastModDate = Add<RadioButton>(panel19, 320, 80, 300, 22);
-            panel3 = Add<Panel>(panelOptions, 20, 350, 720, 30);
+            panel3 = Add<Panel>(optionRows, 20, 350, 720, 30);
             ckbMultiThread = Add<CheckBox>(panel3, 10, 4, 500, 22);
-            ckbResOptHybrid = Add<CheckBox>(panelOptions, 20, 390, 200, 22);
-            txtResOptHybridPath = Add<TextBox>(panelOptions, 222, 390, 400, 24);
-            btnHybridChange = Btn(panelOptions, 630, 388, 110, 26);
-            panelResOptReplaceExpandable = Add<Panel>(panelOptions, 20, 230, 720, 110);
+            Panel hybridRow = Add<Panel>(optionRows, 0, 0, 720, 30);
+            ckbResOptHybrid = Add<CheckBox>(hybridRow, 0, 4, 200, 22);
+            txtResOptHybridPath = Add<TextBox>(hybridRow, 202, 4, 400, 24);
+            btnHybridChange = Btn(hybridRow, 610, 2, 110, 26);
+            panelResOptReplaceExpandable = Add<Panel>(optionRows, 20, 230, 720, 110);
             lblReplaceFileInfo = Add<Label>(panelResOptReplaceExpandable, 0, 0, 700, 34);
             rbNewOnly = Add<RadioButton>(panelResOptReplaceExpandable, 10, 36, 600, 22);
             rbDontReplace = Add<RadioButton>(panelResOptReplaceExpandable, 10, 60, 600, 22);

@@ -774,6 +774,8 @@ namespace Dalvonia.Forms
         private void SimpleErrorMessage_Shown(object sender, EventArgs e)
         {
             GMessageBox.Win32.SetForegroundWindow(this.Handle);
+            // Mono stacks the content panel over the buttons when a handle is recreated (ShowInTaskbar/ShowIcon set after ApplyTheme).
+            this.pnlRetryCancel.BringToFront();
             this.UpdateData();
 
             Settings set = Settings.GetInstance();
