@@ -25,9 +25,14 @@ namespace Dalvonia.Tests
         /// <summary>Signs in as ann, chooses the paths, sets the options and presses Next.</summary>
         internal static FormHost<RestoreForm> StartRestore(Action<RestoreForm> options, params string[] paths)
         {
-            FormHost<RestoreForm> host = BrowseTests.SignedIn();
+            return StartRestore("ann@test.local", "annpass1", options, paths);
+        }
+
+        internal static FormHost<RestoreForm> StartRestore(string email, string password, Action<RestoreForm> options, params string[] paths)
+        {
+            FormHost<RestoreForm> host = BrowseTests.SignedIn(email, password);
             Action<Form> answer = host.Answer;
-            host.Answer = f => { if (!(f is PopulateFiles)) answer(f); };
+            host.Answer = f => { if (!(f is PopulateFiles || f is Forms.SimpleErrorMessage)) answer(f); };
             host.Do(f =>
             {
                 MyListView chosen = TestEnv.Field<MyListView>(f, "myListView2");
@@ -74,6 +79,8 @@ namespace Dalvonia.Tests
                 WaitFinished(host);
                 Assert.Contains("4/4", Label(host, "lblRestoreFinishedRestored"));
                 Assert.Equal("100%", Label(host, "lblFinishProgressPercent"));
+                // Download and copy are weighted alike in the total and in what was processed.
+                Assert.InRange(host.Get(f => (double)TestEnv.Field<ulong>(f, "_totalSizeProcessed") / TestEnv.Field<ulong>(f, "_totalRestoreSize")), 0.99, 1.0);
             }
             foreach (string file in new[] { "C/Restore/one.txt", "C/Restore/Sub/two.txt", "C/Restore/big.bin" })
                 Assert.Equal(Stored("files/" + file), File.ReadAllBytes(Path.Combine(target, file)));
@@ -135,6 +142,65 @@ namespace Dalvonia.Tests
             }, "C/Restore/Sub"))
                 WaitFinished(host);
             Assert.Equal("two from the hybrid folder", File.ReadAllText(Path.Combine(target, "C/Restore/Sub/two.txt")));
+        }
+    
+        /// <summary>Restores the 400 MB file and waits until its download is under way.</summary>
+        static FormHost<RestoreForm> DownloadHuge(string target)
+        {
+            FormHost<RestoreForm> host = StartRestore("big@test.local", "bigpass1", ToFolder(target), "C/Large");
+            Assert.True(host.WaitFor(f => TestEnv.Field<ulong>(f, "_currentDownloadBytes") > 0, 60000), "the download did not start");
+            return host;
+        }
+
+        static void LoseTheServerAndPress(FormHost<RestoreForm> host, string button)
+        {
+            TestEnv.StopServer();
+            try
+            {
+                Assert.True(host.WaitFor(f => Application.OpenForms.OfType<Forms.SimpleErrorMessage>().Any(m => m.Visible)), "no Retry/Cancel message");
+                Assert.Equal(RestoreForm.Pages.PageProgress, host.Get(f => TestEnv.Field<RestoreForm.Pages>(f, "_CurrentPage")));
+            }
+            finally
+            {
+                TestEnv.StartServer();
+            }
+            host.Do(f => TestEnv.Field<Button>(Application.OpenForms.OfType<Forms.SimpleErrorMessage>().First(m => m.Visible), button).PerformClick());
+            WaitFinished(host);
+        }
+
+        [Fact]
+        public void ALostConnectionAsksToRetryAndRetryFinishesOnceTheServerIsBack()
+        {
+            string target = NewFolder();
+            using (var host = DownloadHuge(target))
+            {
+                LoseTheServerAndPress(host, "btnRetry");
+                Assert.Contains("1/1", Label(host, "lblRestoreFinishedRestored"));
+            }
+            Assert.Equal(TestEnv.HugeSize, new FileInfo(Path.Combine(target, "C/Large/huge.bin")).Length);
+            Directory.Delete(target, true);
+        }
+
+        [Fact]
+        public void CancelAfterALostConnectionEndsTheRestoreWithTheFailureCounted()
+        {
+            using (var host = DownloadHuge(NewFolder()))
+            {
+                LoseTheServerAndPress(host, "btnCancel");
+                Assert.Contains("1", Label(host, "lblRestoreFinishedFailed"));
+            }
+        }
+
+        [Fact]
+        public void AbortAsksThenStopsAndShowsTheFinishPage()
+        {
+            using (var host = DownloadHuge(NewFolder()))
+            {
+                host.Do(f => TestEnv.Field<Button>(f, "btnAbortRestore").PerformClick());
+                WaitFinished(host);
+                Assert.Equal(TestEnv.Text("RESTORE_STATUS_ABORTED"), Label(host, "lblRestoreFinishedState"));
+                Assert.Single(host.Shown);
+            }
         }
     }
 }

@@ -24,6 +24,9 @@ namespace Dalvonia.Tests
   <Account Email='sql@test.local' Password='sqlpass1' State='active' UserID='2' Quota='1000000' DBBackup='1'>
     <Machine GUID='m-sql-1' Name='SQL-PC' SQL='1' />
   </Account>
+  <Account Email='big@test.local' Password='bigpass1' State='active' UserID='5' Quota='1000000000' DBBackup='0'>
+    <Machine GUID='m-big-1' Name='BIG-PC' />
+  </Account>
   <Account Email='blocked@test.local' Password='blocked1' State='blocked' UserID='3' Quota='1000000' />
   <Account Email='expired@test.local' Password='expired1' State='trial-expired' UserID='4' Quota='0' />
 </Accounts>";
@@ -56,6 +59,8 @@ namespace Dalvonia.Tests
                 File.WriteAllBytes(Path.Combine(root, "block.new"), changed);
                 System.Diagnostics.Process.Start("xdelta3", "-e -f -s \"" + Path.Combine(block, "base") + "\" \"" + Path.Combine(root, "block.new") + "\" \"" + Path.Combine(block, "delta") + "\"").WaitForExit();
                 File.WriteAllText(Path.Combine(block, "size"), changed.Length.ToString());
+                using (FileStream huge = File.Create(Path.Combine(Directory.CreateDirectory(Path.Combine(ServerData, "machines/m-big-1/files/C/Large")).FullName, "huge.bin")))
+                    huge.SetLength(HugeSize);
                 Root = root;
                 Settings settings = Settings.GetInstance();
                 settings.LoadFeaturesXML();
@@ -68,6 +73,18 @@ namespace Dalvonia.Tests
         }
 
         public static string Root;
+        public const long HugeSize = 400L * 1024 * 1024;
+
+        public static void StopServer()
+        {
+            _server.Stop();
+        }
+
+        public static void StartServer()
+        {
+            _server = new OnlineApiServer.OnlineApiServer(ServerData, Url);
+            _server.Start();
+        }
 
         public static byte[] Bytes(int count, int seed)
         {
