@@ -129,6 +129,21 @@ namespace Dalvonia.Tests
         }
 
         [Fact]
+        public void AChosenVersionOfAFileIsRestored()
+        {
+            string target = NewFolder();
+            using (var host = StartRestore(f =>
+            {
+                ToFolder(target)(f);
+                typeof(RestoreForm).GetField("_fileVersion", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .SetValue(f, new FileVersion { SelectedFile = "C/Docs/a.txt", VersionNumber = 0 });
+                typeof(RestoreForm).GetField("IsVersionRestore", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(f, true);
+            }, "C/Docs/a.txt"))
+                WaitFinished(host);
+            Assert.Equal("a of 2020", File.ReadAllText(Path.Combine(target, "C/Docs/a.txt")));
+        }
+
+        [Fact]
         public void AHybridRestoreTakesTheFilesFromTheHybridFolder()
         {
             string target = NewFolder(), hybrid = NewFolder();
