@@ -159,6 +159,20 @@ namespace Dalvonia.Tests
             Assert.Equal("two from the hybrid folder", File.ReadAllText(Path.Combine(target, "C/Restore/Sub/two.txt")));
         }
     
+        [Fact]
+        public void AColdStorageFolderIsRestoredThroughAColdStorageJob()
+        {
+            string target = NewFolder();
+            using (var host = StartRestore("big@test.local", "bigpass1", ToFolder(target), "Cold Storage/C/Cold"))
+            {
+                WaitFinished(host);
+                Assert.Contains("2/2", Label(host, "lblRestoreFinishedRestored"));
+                Assert.NotEmpty(host.Get(f => TestEnv.Field<RestoreWorkers>(f, "_restoreWorker").sColdStorageJobIDs));
+            }
+            foreach (string file in new[] { "C/Cold/a.bin", "C/Cold/Sub/b.bin" })
+                Assert.Equal(File.ReadAllBytes(Path.Combine(TestEnv.ServerData, "machines/m-big-1/coldstorage", file)), File.ReadAllBytes(Path.Combine(target, file)));
+        }
+
         /// <summary>Restores the 400 MB file and waits until its download is under way.</summary>
         static FormHost<RestoreForm> DownloadHuge(string target)
         {

@@ -61,6 +61,8 @@ namespace Dalvonia.Tests
                 File.WriteAllText(Path.Combine(block, "size"), changed.Length.ToString());
                 using (FileStream huge = File.Create(Path.Combine(Directory.CreateDirectory(Path.Combine(ServerData, "machines/m-big-1/files/C/Large")).FullName, "huge.bin")))
                     huge.SetLength(HugeSize);
+                WriteBytes("m-big-1/coldstorage/C/Cold/a.bin", Bytes(70000, 4));
+                WriteBytes("m-big-1/coldstorage/C/Cold/Sub/b.bin", Bytes(3000, 5));
                 Root = root;
                 Settings settings = Settings.GetInstance();
                 settings.LoadFeaturesXML();

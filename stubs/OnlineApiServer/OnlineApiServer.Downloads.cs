@@ -27,7 +27,7 @@ namespace OnlineApiServer
                 return Reply(Success, new XElement("Versions", versions));
             int version = int.Parse(field("Version"));
             if (version >= 0)
-                return version < versions.Count ? Reply(Success, new XElement("Files", new XElement(versions[version]) { Name = "File" })) : Reply(28, "No version " + version);
+                return version < versions.Count ? ListWithJob(guid, field, false, new XElement("Files", new XElement(versions[version]) { Name = "File" })) : Reply(28, "No version " + version);
             // The first source holding a path wins; deleted files only when asked for.
             string[] sources = path == ColdStorageFolder || path.StartsWith(ColdStorageFolder + "/") ? new[] { "coldstorage" }
                 : field("Deleted") == "True" ? new[] { "files", "blocklevel", "deleted" } : new[] { "files", "blocklevel" };
@@ -47,7 +47,7 @@ namespace OnlineApiServer
                         files[name] = source == "blocklevel" ? BlockEntry(guid, name, Path.GetDirectoryName(file)) : Entry(guid, "File", name, new FileInfo(file), File.GetLastWriteTimeUtc(file));
                 }
             }
-            return Reply(Success, new XElement("Files", files.Values));
+            return ListWithJob(guid, field, sources[0] == "coldstorage", new XElement("Files", files.Values));
         }
 
         /// <summary>

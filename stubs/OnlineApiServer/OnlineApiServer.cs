@@ -120,6 +120,9 @@ namespace OnlineApiServer
                 case "ListFiles":
                 case "ListFilesForDownload":
                 case "ListVersionsForDownload":
+                case "ListColdStorageJob":
+                case "AbortColdStorageJob":
+                case "AbortColdStorageFiles":
                     string password = field("AccountPassWord");
                     if (account == null || (password != (string)account.Attribute("Password") && !(social(account) && password == email)))
                         return Reply(InvalidCredentials, "");
@@ -128,6 +131,8 @@ namespace OnlineApiServer
                         return Reply(InvalidCredentials, new XElement("BlockedUser", "true"));
                     if (StateCodes.ContainsKey(state))
                         return Reply(StateCodes[state], state);
+                    if (field("Action").Contains("ColdStorage"))
+                        return ColdStorageJob(account, field);
                     if (field("Action").EndsWith("ForDownload"))
                         return Downloads(account, field);
                     return field("Action") == "ListFiles" ? ListFiles(account, field) : field("Action") == "ListMachines" ? Machines(account) : AccountSettings(account, state);

@@ -40,6 +40,7 @@ namespace Dalvonia
 
         /// <summary>
         /// Reply: Items/Item (ID, FileID, Ready 1 or 0) with the attributes UnknownFailed and IsThereMore.
+        /// A block-level file's delta item goes with its FileID.
         /// </summary>
         public void vSendOnlineHandlerRequest(MachineInfo info, string sJobID)
         {
@@ -55,7 +56,11 @@ namespace Dalvonia
             foreach (XmlElement xItem in xItems.SelectNodes("Item"))
             {
                 _receivedIDs[sJobID].Add(int.Parse(xItem.GetAttribute("ID")));
-                (xItem.GetAttribute("Ready") == "1" ? _successKeys : _failedKeys).Add(ulong.Parse(xItem.GetAttribute("FileID")));
+                ulong fileID = ulong.Parse(xItem.GetAttribute("FileID"));
+                List<ulong> keys = xItem.GetAttribute("Ready") == "1" ? _successKeys : _failedKeys;
+                keys.Add(fileID);
+                if (_worker.GetItemFromDeltaListByID(fileID) != null)
+                    keys.Add(Platform.ComputeHash(fileID + ""));
             }
             IsAnyDataReceived = _receivedIDs[sJobID].Count > 0;
             _nUnknownFailed = ulong.Parse(xItems.GetAttribute("UnknownFailed"));

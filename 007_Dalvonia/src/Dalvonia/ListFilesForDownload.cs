@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 using Dalvonia.CommonTypes;
 
@@ -39,9 +40,13 @@ namespace Dalvonia
                 foreach (RestoreWorkers.RestoreItemInfo chosen in machine.Value.Items)
                 {
                     XmlNode xMessage = Call(info, machine.Key, "ListFilesForDownload", "Path", chosen.Path.Replace(":", "").Replace('\\', '/'),
-                        "Version", chosen.Version.ToString(), "Deleted", worker.bRestoreDeletedFiles.ToString());
+                        "Version", chosen.Version.ToString(), "Deleted", worker.bRestoreDeletedFiles.ToString(), "IsForColdStorage", worker.bIsColdStorageRestore.ToString(),
+                        "JobID", worker.sColdStorageJobIDs.FirstOrDefault(j => j.Value == machine.Key).Key ?? "");
                     if (xMessage == null || _bAbort)
                         return;
+                    XmlAttribute xJobID = (XmlAttribute)xMessage.SelectSingleNode("Files/@JobID");
+                    if (xJobID != null)
+                        worker.sColdStorageJobIDs[xJobID.Value] = machine.Key;
                     foreach (XmlNode xFile in xMessage.SelectNodes("Files/File"))
                     {
                         if (worker.EnableDateRange && !IsInDateRange(worker, xFile))
