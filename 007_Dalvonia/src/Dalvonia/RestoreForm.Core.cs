@@ -118,38 +118,14 @@ namespace Dalvonia
         }
 
         /// <summary>
-        /// The message for a sign-in error, with the texts the restore uses for the same codes.
+        /// The message for a sign-in error: the restore's text for the code, but for the two codes
+        /// only sign-in raises (a blocked user, a failed server lookup).
         /// </summary>
-        static string GetSignInErrorString(DalvoniaErrorCodes code)
+        string GetSignInErrorString(DalvoniaErrorCodes code)
         {
-            switch (code)
-            {
-                case DalvoniaErrorCodes.InvalidCredentials:
-                case DalvoniaErrorCodes.LookupFailed:
-                case DalvoniaErrorCodes.ERR_ONLINE_LOGIN_EMPTY:
-                    return GHelper.GetResourceString("ERR_ONLINE_AUTHENTICATION", true);
-                case DalvoniaErrorCodes.BlockedUser:
-                case DalvoniaErrorCodes.ERR_ONLINE_ACCOUNT_SUSPENDED:
-                    return GHelper.GetResourceString("IDS_ERR_USER_SUSPENDED", true);
-                case DalvoniaErrorCodes.ERR_OLN_TRIAL_EXPIRED:
-                    return GHelper.GetResourceString("IDS_ERR_ACCOUNT_EXPIRED_CONTACT", true);
-                case DalvoniaErrorCodes.ERR_OLN_OVERDUE:
-                case DalvoniaErrorCodes.ERR_OLN_QUOTA_EXCEEDED:
-                    return GHelper.GetResourceString("IDS_ERR_ACCOUNT_SUSPENDED", true);
-                case DalvoniaErrorCodes.ERR_ONLINE_ACCOUNT_ARCHIVED_CONFIRM:
-                    return GHelper.GetResourceString("ERR_ONLINE_ACCOUNT_ARCHIVED", true);
-                case DalvoniaErrorCodes.ERR_ONLINE_ACCOUNT_DELETED:
-                case DalvoniaErrorCodes.ERR_ONLINE_ACCOUNT_LOGIN_NOT_EXIST:
-                    return GHelper.GetResourceString("ERR_ONLINE_ACCOUNT_DELETED", true);
-                case DalvoniaErrorCodes.ERR_ONLINE_ACCOUNT_NOT_CONFIRMED:
-                    return GHelper.GetResourceString("IDS_CONFIRM_EMAIL_STATUS", true);
-                case DalvoniaErrorCodes.ERR_ONLINE_ACCOUNT_LOGIN_SEARCH_ONLY:
-                    return GHelper.GetResourceString("IDS_SEARCH_ONLY_USER_ERROR", true);
-                case DalvoniaErrorCodes.ERR_ONLINE_CONNECTION:
-                    return GHelper.GetResourceString("RESTORE_ERR_FAILED_CONNECTION", true);
-                default:
-                    return GHelper.GetResourceString("IDS_ERR_GENERAL", true);
-            }
+            if (code == DalvoniaErrorCodes.BlockedUser)
+                return GHelper.GetResourceString("IDS_ERR_USER_SUSPENDED", true);
+            return GetRestoreErrorString(code == DalvoniaErrorCodes.LookupFailed ? DalvoniaErrorCodes.ERR_ONLINE_AUTHENTICATION : code);
         }
     }
 }
