@@ -1,7 +1,6 @@
 using System;
 using DalvoniaSharedLib;
 using System.Xml;
-using Dalvonia.TransferObjectLayer; 
 using ZetaLongPaths;
 using Dalvonia.CommonTypes;
 namespace Dalvonia 

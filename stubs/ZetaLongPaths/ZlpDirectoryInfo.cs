@@ -3,7 +3,7 @@ using System.IO;
 
 namespace ZetaLongPaths
 {
-    public class ZlpDirectoryInfo
+    public class ZlpDirectoryInfo : IZlpFileSystemInfo
     {
         private readonly DirectoryInfo _info;
 
@@ -15,6 +15,15 @@ namespace ZetaLongPaths
         public string FullName => _info.FullName;
 
         public string Name => _info.Name;
+
+        public string Extension => _info.Extension;
+
+        /// <summary>
+        /// The attributes of what the path names (a file or a folder); a missing path throws.
+        /// </summary>
+        public Native.FileAttributes Attributes => ZlpIOHelper.GetFileAttributes(FullName);
+
+        public ZlpFileInfo[] GetFiles() => ZlpIOHelper.GetFiles(FullName, "*");
 
         public ZlpDirectoryInfo[] GetDirectories() => ZlpIOHelper.GetDirectories(FullName, "*");
 

@@ -3,7 +3,7 @@ using System.IO;
 
 namespace ZetaLongPaths
 {
-    public class ZlpFileInfo
+    public class ZlpFileInfo : IZlpFileSystemInfo
     {
         private readonly FileInfo _info;
 
@@ -19,5 +19,11 @@ namespace ZetaLongPaths
         public string FullName => _info.FullName;
 
         public long Length => _info.Length;
+
+        public string Extension => _info.Extension;
+
+        public bool Exists => File.Exists(FullName);
+
+        public System.DateTime LastWriteTimeUtc => _info.LastWriteTimeUtc;
     }
 }

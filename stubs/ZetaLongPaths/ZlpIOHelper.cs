@@ -17,6 +17,15 @@ namespace ZetaLongPaths
         public static ZlpDirectoryInfo[] GetDirectories(string path, string pattern) =>
             Directory.GetDirectories(path, pattern).Select(d => new ZlpDirectoryInfo(d)).ToArray();
 
+        public static void DeleteFile(string path) => File.Delete(path);
+
+        public static Native.FileAttributes GetFileAttributes(string path) => (Native.FileAttributes)File.GetAttributes(path);
+
+        /// <summary>
+        /// Drops a leading \\?\ (the Win32 long-path prefix); other paths are returned as they are.
+        /// </summary>
+        public static string ForceRemoveLongPathPrefix(string path) => path.StartsWith(@"\\?\") ? path.Substring(4) : path;
+
         public static ZlpFileInfo[] GetFiles(string path, string pattern) =>
             Directory.GetFiles(path, pattern).Select(f => new ZlpFileInfo(f)).ToArray();
     }

@@ -1,31 +1,17 @@
 using JalteTra;
 using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
 using System.Diagnostics;
 using System.Threading;
-using SharedLib;
 using Dalvonia.DeltaManagers;
 using Dalvonia.xDeltaManager;
 using System.ComponentModel;
 using DalvoniaSharedLib;
 using ZetaLongPaths;
 using System.Data.Common;
-using static DalvoniaSharedLib.ProcessHelper;
 using Dalvonia.HybridBackup;
-using static DalvoniaSharedLib.DalvoniaErrorDisplayHandler;
 using Dalvonia.CommonTypes;
-using static DalvoniaSharedLib.DalvoniaLabelDisplayHandler;
-using Dalvonia.Hasher;
-using Dalvonia.Compressor;
-using Dalvonia.Core.Helper;
-using Xceed.Compression;
-using Xceed.Compression.Formats;
-using Xceed.FileSystem;
 using System.Globalization;
-using void_z.Back_End_Components.StandAlone_Components;
-using VSSManager;
-using static VSSManager.VSSManager;
 
 namespace Dalvonia.BackupManager
 {

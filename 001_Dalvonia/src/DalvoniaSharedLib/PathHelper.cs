@@ -34,6 +34,15 @@ namespace DalvoniaSharedLib
             return sPath;
         }
 
+        /// <summary>
+        /// The physical path behind a SUBST or mapped drive path, which Windows resolves; other
+        /// systems have no such drives, so the path is its own physical path.
+        /// </summary>
+        public static string GetWindowsPhysicalPath(string sPath, object oDrives)
+        {
+            return sPath;
+        }
+
         public static string TrimLongPathSymbol(string sPath)
         {
             if (!string.IsNullOrEmpty(sPath) && sPath.StartsWith(LongPathSymbol))

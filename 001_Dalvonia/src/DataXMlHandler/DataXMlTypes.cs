@@ -1,5 +1,4 @@
 using Backrack;
-using Settings;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,6 +7,7 @@ using Dalvonia.CommonTypes;
 using DalvoniaSharedLib;
 using ZetaLongPaths;
 using JalteTra;
+using FileAttributes = ZetaLongPaths.Native.FileAttributes;
 
 namespace Dalvonia.DataXMlHandler
 {
@@ -234,7 +234,7 @@ namespace Dalvonia.DataXMlHandler
             bRetValue = oScanOption.IsPathExcluded(sFullItemPath, bFolder ? Scanner.ExcludeRule.Folder : Scanner.ExcludeRule.File, true);
             try
             {
-                Settings.Settings _SettingsInst = Settings.Settings.GetInstance();
+                Settings _SettingsInst = Settings.GetInstance();
                 // The hidden check is skipped for paths above 32000 characters, so such items are
                 // filtered only by the path rules.
                 if (sFullItemPath.Length <= 32000 && ((int)ZlpIOHelper.GetFileAttributes(sFullItemPath) & (int)FileAttributes.Hidden) == (int)FileAttributes.Hidden)
@@ -327,7 +327,7 @@ namespace Dalvonia.DataXMlHandler
                         // Both paths get a trailing backslash, but the length is taken from the
                         // raw JobFolder; without a trailing slash, C:\Jobs also matches
                         // C:\JobsOld\ as a prefix.
-                        if (string.Compare(PathHelper.AddBS(Settings.Settings.GetInstance()._DalvoniaPaths.JobFolder), 0, PathHelper.AddBS(currentDir), 0, Settings.Settings.GetInstance()._DalvoniaPaths.JobFolder.Length, true) == 0)
+                        if (string.Compare(PathHelper.AddBS(Settings.GetInstance()._DalvoniaPaths.JobFolder), 0, PathHelper.AddBS(currentDir), 0, Settings.GetInstance()._DalvoniaPaths.JobFolder.Length, true) == 0)
                         {
                             CoreStaticMembers.ologger.LogToFile("Skip populating job directory");
                             continue;
@@ -389,12 +389,12 @@ namespace Dalvonia.DataXMlHandler
                         ZlpDirectoryInfo thisDir = new ZlpDirectoryInfo(currentDir);
                         // With DontFollowJunctions set, a reparse-point folder is skipped
                         // completely, both its files and its subfolders.
-                        if (Settings.Settings.GetInstance()._Configurations.DontFollowJunctions && (thisDir.Attributes & FileAttributes.ReparsePoint) == FileAttributes.ReparsePoint)
+                        if (Settings.GetInstance()._Configurations.DontFollowJunctions && (thisDir.Attributes & FileAttributes.ReparsePoint) == FileAttributes.ReparsePoint)
                         {
                             CoreStaticMembers.ologger.LogToFile("Skipping junction point due to user configuration: " + thisDir.FullName);
                             continue;
                         }
-                        else if (!Settings.Settings.GetInstance()._Configurations.DontFollowJunctions && (thisDir.Attributes & FileAttributes.ReparsePoint) == FileAttributes.ReparsePoint)
+                        else if (!Settings.GetInstance()._Configurations.DontFollowJunctions && (thisDir.Attributes & FileAttributes.ReparsePoint) == FileAttributes.ReparsePoint)
                         {
 
                             try
@@ -440,7 +440,7 @@ namespace Dalvonia.DataXMlHandler
 
                         // Repeated here because currentDir may now be a junction target that lands
                         // inside the job folder.
-                        if (string.Compare(Settings.Settings.GetInstance()._DalvoniaPaths.JobFolder, 0, currentDir, 0, Settings.Settings.GetInstance()._DalvoniaPaths.JobFolder.Length, ignoreCase: true) == 0)
+                        if (string.Compare(Settings.GetInstance()._DalvoniaPaths.JobFolder, 0, currentDir, 0, Settings.GetInstance()._DalvoniaPaths.JobFolder.Length, ignoreCase: true) == 0)
                         {
                             CoreStaticMembers.ologger.LogToFile("Skip populating job directory");
                             continue;
@@ -505,7 +505,7 @@ namespace Dalvonia.DataXMlHandler
                                 string sJunctionTarget = bPartOfJunction ? JunctionPoint.GetTarget(ZlpIOHelper.ForceRemoveLongPathPrefix(fi.FullName), false) : "";
                                 ZlpFileInfo fiWhileCheckExcludes = new ZlpFileInfo(PathHelper.GetWindowsPhysicalPath(fi.FullName, null));
 
-                                if (!Settings.Settings.GetInstance()._Configurations.DontFollowJunctions)
+                                if (!Settings.GetInstance()._Configurations.DontFollowJunctions)
                                 {
                                     if (sJunctionTarget != String.Empty)
                                     {
@@ -569,7 +569,7 @@ namespace Dalvonia.DataXMlHandler
 
                         // Only in Intelli mode with empty folders kept: a folder with no files and
                         // no subfolders is added as an entry of its own, so it can be restored.
-                        if (Settings.Settings.GetInstance().IsIntelli() && !Settings.Settings.GetInstance()._Configurations.ExcludeEmptyFolders)
+                        if (Settings.GetInstance().IsIntelli() && !Settings.GetInstance()._Configurations.ExcludeEmptyFolders)
                         {
                             if (subDirs.Length == 0 && files.Length == 0)
                             {
@@ -689,7 +689,7 @@ namespace Dalvonia.DataXMlHandler
             // compression" rule, and only when compression is disabled.
             if (string.IsNullOrEmpty(sExtension.Trim().TrimStart(new char[] { '.' })))
             {
-                if (Settings.Settings.GetInstance().DisableCompression()) // do not use compression
+                if (Settings.GetInstance().DisableCompression()) // do not use compression
                 {
                     return new FilesExtensions()
                     {
@@ -718,7 +718,7 @@ namespace Dalvonia.DataXMlHandler
             }
             // An extension that matches no rule gets the same no-compression fallback when
             // compression is disabled; otherwise null, so the caller decides the default.
-            if (Settings.Settings.GetInstance().DisableCompression()) // do not use compression
+            if (Settings.GetInstance().DisableCompression()) // do not use compression
             {
                 return new FilesExtensions()
                 {
@@ -740,7 +740,7 @@ namespace Dalvonia.DataXMlHandler
             {
 
                 // Intelli mode never makes thumbnails, whatever the extension list says.
-                if (Settings.Settings.GetInstance().IsIntelli())
+                if (Settings.GetInstance().IsIntelli())
                 {
                     return false; // no thumbs
                 }

@@ -27,6 +27,15 @@ namespace Dalvonia.HybridBackup
         }
 
         /// <summary>
+        /// Connects the configured hybrid location with its stored user name and password.
+        /// </summary>
+        public NetworkLocationsAccessErrorCodes ConnectToRemoteNetworkLocation()
+        {
+            Configurations config = Settings.GetInstance()._Configurations;
+            return ConnectToRemoteNetworkLocation(config.HybridBackupFolder, config.HybridPasswordProtectionPassword, config.HybridPasswordProtectionUserName, false);
+        }
+
+        /// <summary>
         /// Connects, and on failure tells the user through prompt(resource key, OK/Cancel).
         /// </summary>
         public bool ValidateConnectionToRemoteNetworkLocation(string sPath, string sPassword, string sUserName, Func<string, bool, bool> prompt)

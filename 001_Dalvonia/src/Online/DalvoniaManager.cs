@@ -10,7 +10,7 @@ namespace Dalvonia
     /// Runs the actions a handler prepares: each action document is POSTed to the service URL
     /// named by the settings document, and the reply is raised on the caller's thread.
     /// </summary>
-    public class DalvoniaManager
+    public partial class DalvoniaManager
     {
         public event SharedEvents.ErrorDelegate ErrorOccurred;
         public event SharedEvents.MetaFunctionsCompleteDelegate MetaFunctionCompleteEvent;
@@ -34,6 +34,11 @@ namespace Dalvonia
                 _sServiceURL = xDocs[0].SelectSingleNode("OnlineApi/Settings/ServiceURL").InnerText;
             for (int i = 1; i < xDocs.Length; i++)
             {
+                if (((XmlElement)xDocs[i].SelectSingleNode("OnlineApi/Action")).GetAttribute("Name") == "CheckDeDuplication")
+                {
+                    vCheckDeDuplication(xDocs[i]);
+                    continue;
+                }
                 string sResponse;
                 try
                 {

@@ -9,7 +9,7 @@ namespace Dalvonia
     /// Base of the online handlers: each builds an action document, hands it with a settings
     /// document to its own manager, and relays the manager's answer through its events.
     /// </summary>
-    public abstract class OnlineHandlerBase
+    public abstract partial class OnlineHandlerBase
     {
         public delegate void OnlineHandlerActionProgress(object info);
         public delegate void OnlineHandlerActionComplete(string sXmlResponse);
@@ -52,7 +52,7 @@ namespace Dalvonia
         /// The per-call connection document: &lt;OnlineApi&gt;&lt;Settings&gt;&lt;ServiceURL/&gt;. A null
         /// settings object means the shared instance.
         /// </summary>
-        protected XmlDocument xDocCreateSettingsXMLforOMCall(Settings oSettings)
+        protected XmlDocument xDocCreateSettingsXMLforOMCall(Settings oSettings, bool b1 = false, bool b2 = false)
         {
             if (oSettings == null)
                 oSettings = Settings.GetInstance();

@@ -3,7 +3,7 @@ namespace DalvoniaSharedLib
     /// <summary>
     /// Delegates of the online manager's events.
     /// </summary>
-    public static class SharedEvents
+    public static partial class SharedEvents
     {
         public delegate void ErrorDelegate(DalvoniaErrorCodes errorCode, string errorMessage);
 

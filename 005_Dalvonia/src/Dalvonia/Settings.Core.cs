@@ -116,6 +116,10 @@ namespace Dalvonia
             _DalvoniaPaths.BrandFolder = Path.Combine(DataFolder, "Brand");
             _DalvoniaPaths.BackupCacheDirectory = string.IsNullOrEmpty(_Configurations.CacheFolder) ? Path.Combine(DataFolder, "Cache") : _Configurations.CacheFolder;
             _DalvoniaPaths.CSRestoreJobPath = Path.Combine(_DalvoniaPaths.BackupCacheDirectory, "CSRestoreJob");
+            _DalvoniaPaths.DataXMLPath = Path.Combine(DataFolder, "DataXML.xml");
+            _DalvoniaPaths.MachineInfoPath = Path.Combine(DataFolder, "MachineInfo.xml");
+            _DalvoniaPaths.JobFolder = Path.Combine(DataFolder, "Jobs");
+            _DalvoniaPaths.DeDupTempFolderPath = Path.Combine(_DalvoniaPaths.JobFolder, "DeDup");
             Directory.CreateDirectory(DataFolder);
         }
 

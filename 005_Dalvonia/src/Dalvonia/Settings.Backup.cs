@@ -1,0 +1,42 @@
+using System;
+using Dalvonia.CommonTypes;
+
+namespace Dalvonia
+{
+    /// <summary>
+    /// What the backup pass reads from the settings.
+    /// </summary>
+    public sealed partial class Settings
+    {
+        public string DeDupTempFolderPath
+        {
+            get { return _DalvoniaPaths.DeDupTempFolderPath; }
+        }
+
+        /// <summary>
+        /// Throttling follows the configuration: throttled is the smart mode, otherwise turbo.
+        /// </summary>
+        public eunmCPUMode CPUMode
+        {
+            get { return _Configurations.ThrottleEnabled ? eunmCPUMode.SmartMode : eunmCPUMode.TurboMode; }
+        }
+
+        public int NumberofCPUCores
+        {
+            get { return Environment.ProcessorCount; }
+        }
+
+        public bool DisableCompression()
+        {
+            return !_Configurations.Compression;
+        }
+
+        /// <summary>
+        /// True when the storage type places the item in cold storage.
+        /// </summary>
+        public static bool ValidateColdStorageitem(StorageType storageType)
+        {
+            return (storageType & StorageType.ColdStorage) == StorageType.ColdStorage;
+        }
+    }
+}
