@@ -97,6 +97,8 @@ namespace OnlineApiServer
 
         private string Answer(XElement action)
         {
+            if ((string)action.Attribute("Name") == "CheckDeDuplication" || (string)action.Attribute("Name") == "UploadFile")
+                return BackupAction(action);
             if ((string)action.Attribute("Name") != "MetaFunction")
                 return Reply(ClientException, "Unknown action " + (string)action.Attribute("Name"));
             XElement fields = action.Element("ClientXml").Element("Root").Element("Settings");
@@ -123,6 +125,7 @@ namespace OnlineApiServer
                 case "ListColdStorageJob":
                 case "AbortColdStorageJob":
                 case "AbortColdStorageFiles":
+                case "UpdateBackupDate":
                     string password = field("AccountPassWord");
                     if (account == null || (password != (string)account.Attribute("Password") && !(social(account) && password == email)))
                         return Reply(InvalidCredentials, "");
@@ -131,6 +134,8 @@ namespace OnlineApiServer
                         return Reply(InvalidCredentials, new XElement("BlockedUser", "true"));
                     if (StateCodes.ContainsKey(state))
                         return Reply(StateCodes[state], state);
+                    if (field("Action") == "UpdateBackupDate")
+                        return UpdateBackupDate(account, field);
                     if (field("Action").Contains("ColdStorage"))
                         return ColdStorageJob(account, field);
                     if (field("Action").EndsWith("ForDownload"))
