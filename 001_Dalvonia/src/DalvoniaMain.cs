@@ -34,18 +34,22 @@ namespace Dalvonia
             settings.LoadState();
             if (args.Contains("-ShutdownSrv"))
                 return ShutdownRunningAgent();
-            if (args.Contains("-DelayServer"))
-                Thread.Sleep(TimeSpan.FromMinutes(settings._Configurations.DelayStartMinutes));
             File.Delete(StopFilePath);
             File.WriteAllText(PidFilePath, Process.GetCurrentProcess().Id.ToString());
             CoreStaticMembers.ologger.LogToFile("Dalvonia started: " + string.Join(" ", args));
-            BackupManager.BackupManager manager = new BackupManager.BackupManager();
-            manager.Start();
-            while (!manager.bBackupManagerCompleted)
-            {
-                if (File.Exists(StopFilePath))
-                    manager.Abort();
+            DateTime startAt = DateTime.Now.AddMinutes(args.Contains("-DelayServer") ? settings._Configurations.DelayStartMinutes : 0);
+            while (DateTime.Now < startAt && !File.Exists(StopFilePath))
                 Thread.Sleep(500);
+            if (!File.Exists(StopFilePath))
+            {
+                BackupManager.BackupManager manager = new BackupManager.BackupManager();
+                manager.Start();
+                while (!manager.bBackupManagerCompleted)
+                {
+                    if (File.Exists(StopFilePath))
+                        manager.Abort();
+                    Thread.Sleep(500);
+                }
             }
             File.Delete(PidFilePath);
             File.Delete(StopFilePath);
