@@ -123,6 +123,9 @@ namespace OnlineApiServer
                 case "ListColdStorageJob":
                 case "AbortColdStorageJob":
                 case "AbortColdStorageFiles":
+                case "ListDatabases":
+                case "ListBackupTypes":
+                case "ListDBForDownload":
                     string password = field("AccountPassWord");
                     if (account == null || (password != (string)account.Attribute("Password") && !(social(account) && password == email)))
                         return Reply(InvalidCredentials, "");
@@ -131,6 +134,8 @@ namespace OnlineApiServer
                         return Reply(InvalidCredentials, new XElement("BlockedUser", "true"));
                     if (StateCodes.ContainsKey(state))
                         return Reply(StateCodes[state], state);
+                    if (field("Action") == "ListDatabases" || field("Action") == "ListBackupTypes" || field("Action") == "ListDBForDownload")
+                        return Sql(account, field);
                     if (field("Action").Contains("ColdStorage"))
                         return ColdStorageJob(account, field);
                     if (field("Action").EndsWith("ForDownload"))

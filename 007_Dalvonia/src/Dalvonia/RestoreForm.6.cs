@@ -286,9 +286,7 @@ namespace Dalvonia
             bool found_checked = false;
             foreach (DataGridViewRow row in dgvDatabases.Rows)
             {
-                // Reads the current row's checkbox, which the cell-click handler below keeps as
-                // the only checked row.
-                if (Convert.ToBoolean(((DataGridViewCheckBoxCell)dgvDatabases.CurrentRow.Cells[0]).Value) == true)
+                if (Convert.ToBoolean(((DataGridViewCheckBoxCell)row.Cells[0]).Value) == true)
                 {
                     found_checked = true;
                     break;
@@ -312,6 +310,12 @@ namespace Dalvonia
                 return;
             }
 
+            // Each checked database in turn becomes the current row.
+            foreach (DataGridViewRow row in dgvDatabases.Rows)
+            {
+            if (!Convert.ToBoolean(((DataGridViewCheckBoxCell)row.Cells[0]).Value))
+                continue;
+            dgvDatabases.CurrentCell = row.Cells[(int)enumDGServerDBsIndex.DatabaseName];
             // ListOfDatabasesAndTheirBackups is keyed by grid row index, so it must stay aligned
             // with dgvDatabases' row order. A cached timeline is used directly; otherwise the
             // default backups are fetched on a worker thread.
@@ -322,9 +326,7 @@ namespace Dalvonia
             else
             {
                 // RetrieveDefaultBackups adds the entry to DicRestoreCriteria when the fetch
-                // completes, not before this method returns.
-                sqlbrowserManager.eventListBackuptTypesComplete += new SQLBrowserManager.BackupTypesListCompleteDelegate(RetrieveDefaultBackups);
-                sqlbrowserManager.eventListBackupTypesError += new SQLBrowserManager.BackupTypesListErrorDelegeate(BackupTypesError);
+                // completes, before the next checked row is taken.
                 // Only one fetch thread runs at a time; a click while one is still alive starts no
                 // new fetch.
                 if (_FetchBackupTypesThread == null || !_FetchBackupTypesThread.IsAlive)
@@ -332,7 +334,9 @@ namespace Dalvonia
                     _FetchBackupTypesThread = new Thread(() => sqlbrowserManager.GetBackupTypesToView(_UserInfo, false, Convert.ToDateTime(dgvDatabases.SelectedRows[0].Cells["SelectedTime"].Value), Convert.ToString(dgvDatabases.SelectedRows[0].Cells["JobID"].Value), Convert.ToString(dgvDatabases.SelectedRows[0].Cells["DatabaseName"].Value)));
                     _FetchBackupTypesThread.Name = "DefaultBackups";
                     _FetchBackupTypesThread.Start();
+                    _FetchBackupTypesThread.Join();
                 }
+            }
             }
             // Column 1 holds the database name string. A name containing this computer's name
             // marks the database as local, which decides whether local drive choices are offered.
@@ -429,9 +433,8 @@ namespace Dalvonia
         }
 
         /// <summary>
-        /// Makes the grid act as a single choice. Every row is unchecked and its point-in-time link
-        /// reset to the default blue, then only the clicked row is checked and its link drawn
-        /// white.
+        /// A click on a row's check box checks or unchecks it. Every row's point-in-time link is
+        /// reset to the default blue, then the clicked row's link is drawn white.
         /// </summary>
         private void dgvDatabases_CellClick(object sender, DataGridViewCellEventArgs e)
         {
@@ -441,11 +444,11 @@ namespace Dalvonia
             }
             foreach (DataGridViewRow row in dgvDatabases.Rows)
             {
-                ((DataGridViewCheckBoxCell)row.Cells[(int)enumDGServerDBsIndex.Checked]).Value = false;
                 ((DataGridViewLinkCell)row.Cells[(int)enumDGServerDBsIndex.PointInTime]).LinkColor = Color.FromArgb(0, 114, 198);
                 ((DataGridViewLinkCell)row.Cells[(int)enumDGServerDBsIndex.PointInTime]).VisitedLinkColor = Color.FromArgb(0, 114, 198);
             }
-            ((DataGridViewCheckBoxCell)dgvDatabases.CurrentRow.Cells[(int)enumDGServerDBsIndex.Checked]).Value = true;
+            if (e.ColumnIndex == (int)enumDGServerDBsIndex.Checked)
+                ((DataGridViewCheckBoxCell)dgvDatabases.CurrentRow.Cells[(int)enumDGServerDBsIndex.Checked]).Value = !Convert.ToBoolean(dgvDatabases.CurrentRow.Cells[(int)enumDGServerDBsIndex.Checked].Value);
             ((DataGridViewLinkCell)dgvDatabases.CurrentRow.Cells[(int)enumDGServerDBsIndex.PointInTime]).LinkColor = Color.FromArgb(255, 255, 255);
             ((DataGridViewLinkCell)dgvDatabases.CurrentRow.Cells[(int)enumDGServerDBsIndex.PointInTime]).VisitedLinkColor = Color.FromArgb(255, 255, 255);
         }

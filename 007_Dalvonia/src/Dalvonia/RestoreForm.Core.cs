@@ -35,6 +35,7 @@ namespace Dalvonia
             InitializeBrowsePanel();
             LoadProgressColors();
             LoadFinishColors();
+            InitializeSQLPanels();
             // No page comes before the first sign-in, so Back closes the window.
             btnAuthBack.Tag = 1;
             GotoPage(Pages.PageAuth);

@@ -109,7 +109,7 @@ namespace Dalvonia
         /// <summary>
         /// The files twin of StartSQLPopulation: a new restore starts from clean counters.
         /// </summary>
-        void StartPopulation(Dictionary<string, RestoreWorkers.RestoreMachineItemInfo> filesToPopulate)
+        void StartPopulation(Dictionary<string, RestoreWorkers.RestoreMachineItemInfo> filesToPopulate, Dictionary<string, RestoreWorkers.RestoreMachineSQLItemInfo> SQLfilesToPopulate = null)
         {
             _abortEvent.Reset();
             _retryEvent.Reset();
@@ -120,7 +120,7 @@ namespace Dalvonia
             _restoreStatusCount.Clear();
             _restoreStartTime = DateTime.Now;
             _RestoreLogger = new Logger("Restore", new LogSettings(true, LogActionType.WriteToFile, RestoreLogPath, false, true, true));
-            StartSQLPopulation(null, filesToPopulate);
+            StartSQLPopulation(SQLfilesToPopulate, filesToPopulate);
         }
 
         /// <summary>
@@ -277,6 +277,8 @@ namespace Dalvonia
             string format = GHelper.GetResourceString("IDS_FILES_COUNT", true);
             _RestoreLogger.LogToFile(string.Format("Restored {0} of {1} files, {2} failed", restored, _totalFilesCount, failed));
             lblRestoreFinishedState.Text = GHelper.GetResourceString(bAborted ? "RESTORE_STATUS_ABORTED" : "RESTORE_FINISHED", true);
+            if (!FilesRestore && _sSQLRestoreError != null)
+                lblRestoreFinishedState.Text = _sSQLRestoreError;
             lblRestoreFinishedRestored.Text = string.Format(format, restored + "/" + _totalFilesCount);
             lblRestoreFinishedSize.Text = GHelper.SizeFormat(restoredSize);
             lblRestoreFinishedSpeed.Text = _currentDownloadBytes > 0 && seconds > 0 ? GHelper.SpeedFormat((ulong)(_currentDownloadBytes / seconds)) : GHelper.GetResourceString("IDS_NOT_AVAILABLE", true);
@@ -373,36 +375,6 @@ namespace Dalvonia
             {
                 _csAbortFiles.RemoveAll(ids.Contains);
             }
-        }
-
-        /// <summary>
-        /// Restores the downloaded backups into SQL Server with the SQL options page's choices.
-        /// SQL Server does not run here: the restore goes as far as the statement it sends (logged).
-        /// </summary>
-        void RestoreSQLDB()
-        {
-            using (SqlCommand command = new SqlCommand())
-            {
-                List<string> disks = new List<string>(), with = new List<string>();
-                foreach (ulong key in ListDBForDownload._ListSQLBackupFiles.Keys)
-                {
-                    command.Parameters.AddWithValue("@file" + disks.Count, _restoreWorker.GetItemInRestoreListByID(key).RestoreLocation);
-                    disks.Add("DISK = @file" + disks.Count);
-                }
-                command.Parameters.AddWithValue("@db", dbName);
-                if (ckbSQLOverwrite.Checked)
-                    with.Add("REPLACE");
-                if (ckbSQLPreserve.Checked)
-                    with.Add("KEEP_REPLICATION");
-                if (ckbSQLRestrict.Checked)
-                    with.Add("RESTRICTED_USER");
-                with.Add(cmbRecoveryState.SelectedIndex == 1 ? "NORECOVERY" : cmbRecoveryState.SelectedIndex == 2 ? "STANDBY = @standby" : "RECOVERY");
-                command.Parameters.AddWithValue("@standby", txtBoxStandbyFile.Text);
-                command.CommandText = "RESTORE DATABASE @db FROM " + string.Join(", ", disks) + " WITH " + string.Join(", ", with);
-                CoreStaticMembers.ologger.LogToFile("SQL restore on " + _restoreWorker.SQLOptions.ServerName + ": " + command.CommandText + "; "
-                    + string.Join(", ", command.Parameters.Cast<SqlParameter>().Select(p => p.ParameterName + " = " + p.Value)));
-            }
-            _restoreFinishEvent.Signal();
         }
     }
 }

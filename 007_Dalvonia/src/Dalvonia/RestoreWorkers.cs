@@ -66,6 +66,7 @@ namespace Dalvonia
         public class SQLRestoreOptions
         {
             public string ServerName;
+            public string ConnectionString;
         }
 
         public class DownloadFileInfo

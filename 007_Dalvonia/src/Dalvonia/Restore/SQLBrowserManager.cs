@@ -21,6 +21,7 @@ namespace Dalvonia.Restore
         public delegate void SQLMachinesListErrorDelegate(DalvoniaErrorCodes code);
         public delegate void BackupTypesListCompleteDelegate(ArrayList backuptypes, bool bIsColdStorage);
         public delegate void BackupTypesListErrorDelegeate(DalvoniaErrorCodes code);
+        public delegate void DatabasesListCompleteDelegate(List<Databases> databases);
 
         public event SQLServerURLCompleteDelegate eventSQLServerURLComplete;
         public event SQLServerURLErrorDelegate eventSQLServerURLError;
@@ -28,6 +29,8 @@ namespace Dalvonia.Restore
         public event SQLMachinesListErrorDelegate eventSQLListMachinesError;
         public event BackupTypesListCompleteDelegate eventListBackuptTypesComplete;
         public event BackupTypesListErrorDelegeate eventListBackupTypesError;
+        public event DatabasesListCompleteDelegate eventListDatabasesComplete;
+        public event BackupTypesListErrorDelegeate eventListDatabasesError;
 
         public class MachineItem
         {
@@ -55,6 +58,24 @@ namespace Dalvonia.Restore
             browser.eventListMachinesComplete += (machines, planInfo) => eventSQLListMachinesComplete(
                 machines.Where(m => m.HasSQLBackups).Select(m => new MachineItem { Name = m.Name, GUID = m.GUID }).ToList());
             browser.GetMachines(userInfo);
+        }
+
+        /// <summary>
+        /// Asks the server for the backed-up databases of the machine userInfo.GUID, each with its
+        /// backup points.
+        /// </summary>
+        public void GetDatabases(UserInfo userInfo)
+        {
+            XmlNode xMessage;
+            DalvoniaErrorCodes code = MetaFunctionHandler.Call(userInfo.Server, out xMessage, "Action", "ListDatabases", "AccountEmail", userInfo.UserName,
+                "AccountPassWord", userInfo.Password, "GUID", userInfo.GUID);
+            if (code != DalvoniaErrorCodes.Success)
+            {
+                eventListDatabasesError(code);
+                return;
+            }
+            XmlSerializer serializer = new XmlSerializer(typeof(Databases));
+            eventListDatabasesComplete(xMessage.SelectNodes("Databases/Database").Cast<XmlNode>().Select(x => (Databases)serializer.Deserialize(new XmlNodeReader(x))).ToList());
         }
 
         /// <summary>
