@@ -126,6 +126,9 @@ namespace OnlineApiServer
                 case "AbortColdStorageJob":
                 case "AbortColdStorageFiles":
                 case "UpdateBackupDate":
+                case "ListDatabases":
+                case "ListBackupTypes":
+                case "ListDBForDownload":
                     string password = field("AccountPassWord");
                     if (account == null || (password != (string)account.Attribute("Password") && !(social(account) && password == email)))
                         return Reply(InvalidCredentials, "");
@@ -136,6 +139,8 @@ namespace OnlineApiServer
                         return Reply(StateCodes[state], state);
                     if (field("Action") == "UpdateBackupDate")
                         return UpdateBackupDate(account, field);
+                    if (field("Action") == "ListDatabases" || field("Action") == "ListBackupTypes" || field("Action") == "ListDBForDownload")
+                        return Sql(account, field);
                     if (field("Action").Contains("ColdStorage"))
                         return ColdStorageJob(account, field);
                     if (field("Action").EndsWith("ForDownload"))
