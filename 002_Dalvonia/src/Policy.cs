@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Dalvonia.Theme;
 using Microsoft.Win32;
 
@@ -38,5 +41,33 @@ namespace Dalvonia
                 return key?.GetValue(valueName)?.ToString();
             }
         }
+
+        /// <summary>
+        /// The names of the scheduled SQL backup tasks, one a line in the data folder's SQLBackupTasks.txt.
+        /// </summary>
+        public static List<string> GetSQLBackupTasks()
+        {
+            lock (_sqlTasksLock)
+                return File.Exists(SQLBackupTasksPath) ? File.ReadAllLines(SQLBackupTasksPath).Where(l => l.Length > 0).ToList() : new List<string>();
+        }
+
+        public static void AddSQLBackupTask(string taskName)
+        {
+            lock (_sqlTasksLock)
+            {
+                List<string> tasks = GetSQLBackupTasks();
+                if (!tasks.Contains(taskName))
+                    File.WriteAllLines(SQLBackupTasksPath, tasks.Concat(new[] { taskName }));
+            }
+        }
+
+        public static void RemoveSQLBackupTask(string taskName)
+        {
+            lock (_sqlTasksLock)
+                File.WriteAllLines(SQLBackupTasksPath, GetSQLBackupTasks().Where(t => t != taskName));
+        }
+
+        static readonly object _sqlTasksLock = new object();
+        static string SQLBackupTasksPath => Path.Combine(Settings.DataFolder, "SQLBackupTasks.txt");
     }
 }

@@ -50,7 +50,7 @@ namespace Dalvonia.SQLBackupManager
                 if (instance != null)
                     return instance;
 
-                instance = new SQLPendingBackups(Dalvonia.CommonTypes.Settings.GetInstance()._DalvoniaPaths.PendingSQLBackupDBPath);
+                instance = new SQLPendingBackups(Settings.GetInstance()._DalvoniaPaths.PendingSQLBackupDBPath);
                 return instance;
             }
         }
@@ -94,9 +94,9 @@ namespace Dalvonia.SQLBackupManager
                 {
                     int FlagFinished = 0;
 
-                    // Written in the current culture's format, so DateTime() in
-                    // RetrieveAllPendingJobs can only order rows whose text SQLite can parse.
-                    string dateTimeNow = DateTime.UtcNow.ToString();
+                    // Written in the form SQLite's DateTime() reads, so RetrieveAllPendingJobs
+                    // orders the rows by it.
+                    string dateTimeNow = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss");
 
                     SQLiteCommand insertCmd = new SQLiteCommand(string.Format("INSERT or REPLACE into  Jobs (HashKey, JobID, BackupType, InsertionDate, Finished) VALUES " +
                         "(@HashKey, @JobID, @BackupType, @InsertionDate, @Finished)", new object[0]), myConnection);

@@ -92,8 +92,8 @@ namespace Dalvonia.Scheduler
         }
 
         /// <summary>
-        /// Hours must be 0-11 for PM to add correctly: 2 PM with 30 minutes gives 720 + 120 + 30 =
-        /// 870; 12 PM would give 1440 + Minutes, which is past midnight.
+        /// Hours on the 12-hour clock (12 counts as 0): 2 PM with 30 minutes gives 720 + 120 + 30 =
+        /// 870; 12 PM gives 720 + Minutes, 12 AM just the minutes.
         /// </summary>
         public int MinutesAfterMidnight(int Hours, int Minutes, SharedClass.enumAMPM AMPMStart)
         {
@@ -101,7 +101,7 @@ namespace Dalvonia.Scheduler
 
             if (AMPMStart == SharedClass.enumAMPM.PM)
                 TotalMin = 12 * 60;
-            TotalMin += Hours * 60 + Minutes;
+            TotalMin += Hours % 12 * 60 + Minutes;
 
             return TotalMin;
         }
@@ -283,13 +283,12 @@ namespace Dalvonia.Scheduler
         }
 
         /// <summary>
-        /// The end time is three minutes after today's midnight, so after that each one-minute tick
-        /// raises the event.
+        /// The end time is three minutes from now; after that each one-minute tick raises the event.
         /// </summary>
         public void vStartEndTimeChecker()
         {
             int endtimeminutes = 3;
-            dtSQLBackupEndtime = DateTime.Today.AddMinutes(endtimeminutes);
+            dtSQLBackupEndtime = DateTime.Now.AddMinutes(endtimeminutes);
             this.oEndTimeChecker = new Timer();
             oEndTimeChecker.Interval = 60000;
             oEndTimeChecker.Elapsed += new System.Timers.ElapsedEventHandler(oEndTimeChecker_Elapsed);            

@@ -116,6 +116,10 @@ namespace Dalvonia
             _DalvoniaPaths.BrandFolder = Path.Combine(DataFolder, "Brand");
             _DalvoniaPaths.BackupCacheDirectory = string.IsNullOrEmpty(_Configurations.CacheFolder) ? Path.Combine(DataFolder, "Cache") : _Configurations.CacheFolder;
             _DalvoniaPaths.CSRestoreJobPath = Path.Combine(_DalvoniaPaths.BackupCacheDirectory, "CSRestoreJob");
+            _DalvoniaPaths.PendingSQLBackupDBPath = Path.Combine(DataFolder, "PendingSQLBackups.db");
+            _DalvoniaPaths.SQLJobSettingsPath = Path.Combine(DataFolder, "SQLJobs.xml");
+            _DalvoniaPaths.SQLBackupCacheDirectory = Path.Combine(_DalvoniaPaths.BackupCacheDirectory, "SQL");
+            _DalvoniaPaths.DalvoniaLauncherPath = Path.Combine(_DalvoniaPaths.RootDirectory, "Dalvonia.exe");
             Directory.CreateDirectory(DataFolder);
         }
 
@@ -157,6 +161,11 @@ namespace Dalvonia
         public bool IsSystemBackup()
         {
             return IsFeatureOn("AppConfig:SystemBackup");
+        }
+
+        public bool IsServerMode()
+        {
+            return IsFeatureOn("AppConfig:ServerMode");
         }
 
         public bool IsPolar()
