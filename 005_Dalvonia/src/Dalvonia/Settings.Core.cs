@@ -120,6 +120,10 @@ namespace Dalvonia
             _DalvoniaPaths.MachineInfoPath = Path.Combine(DataFolder, "MachineInfo.xml");
             _DalvoniaPaths.JobFolder = Path.Combine(DataFolder, "Jobs");
             _DalvoniaPaths.DeDupTempFolderPath = Path.Combine(_DalvoniaPaths.JobFolder, "DeDup");
+            _DalvoniaPaths.PendingSQLBackupDBPath = Path.Combine(DataFolder, "PendingSQLBackups.db");
+            _DalvoniaPaths.SQLJobSettingsPath = Path.Combine(DataFolder, "SQLJobs.xml");
+            _DalvoniaPaths.SQLBackupCacheDirectory = Path.Combine(_DalvoniaPaths.BackupCacheDirectory, "SQL");
+            _DalvoniaPaths.DalvoniaLauncherPath = Path.Combine(_DalvoniaPaths.RootDirectory, "Dalvonia.exe");
             Directory.CreateDirectory(DataFolder);
         }
 
@@ -161,6 +165,11 @@ namespace Dalvonia
         public bool IsSystemBackup()
         {
             return IsFeatureOn("AppConfig:SystemBackup");
+        }
+
+        public bool IsServerMode()
+        {
+            return IsFeatureOn("AppConfig:ServerMode");
         }
 
         public bool IsPolar()
