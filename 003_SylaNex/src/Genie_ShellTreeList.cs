@@ -92,7 +92,7 @@ namespace SylaNex
             if (ItemCheckChanged != null)
             {
                 ShellItem shItem = args.Item;
-                StateAction action = args.Action;
+                StateAction action = (StateAction)args.Action;
 
                 ItemCheckChangedEventArgs a = new ItemCheckChangedEventArgs(shItem, action);
                 ItemCheckChanged(this, a);
@@ -604,7 +604,8 @@ namespace SylaNex
             }
         }
         private void OnTreeViewCheckChanged(object sender, ShellTreeView.ItemCheckChangedEventArgs args)
-        {          
+        {
+            RefreshListViewForTreeChange(args);
         }
 
         private void RefreshListViewForTreeChange(ShellTreeView.ItemCheckChangedEventArgs args)

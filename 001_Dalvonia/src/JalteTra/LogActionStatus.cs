@@ -10,6 +10,7 @@ namespace JalteTra
         InfoFail,
         ERROR,
         FAILURE,
+        OPERATION_FAILED = FAILURE,
         STATUS_FAILED = FAILURE,
         Failed = FAILURE
     }

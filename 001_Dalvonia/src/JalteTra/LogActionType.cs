@@ -18,6 +18,8 @@ namespace JalteTra
         StateChanged,
         UserActions,
         Internal,
+        ENABLED,
+        DISPLAY_ONLY,
         WriteToFile
     }
 }
