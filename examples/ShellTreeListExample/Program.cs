@@ -1,6 +1,6 @@
 // Example: the shell tree list control (SylaNex.Genie_ShellTreeList) in a form, with the theme's colours, the
-// string resources and the programs' log folder. A button shows the checked paths. Given a file, it loads the
-// selection from it at start (when it exists) and saves the selection to it on close.
+// string resources and the programs' log folder. A button shows the checked paths; a box shows hidden files.
+// Given a file, it loads the selection from it at start (when it exists) and saves the selection to it on close.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,10 +31,13 @@ namespace ShellTreeListExample
             var paths = new TextBox { Name = "paths", Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, Height = 90, Dock = DockStyle.Bottom };
             var show = new Button { Name = "show", Text = "Show selected paths", Height = 30, Dock = DockStyle.Bottom };
             show.Click += (s, e) => tree.QuerySelectedPaths();
+            var hidden = new CheckBox { Text = "Show hidden files", Dock = DockStyle.Bottom };
+            hidden.CheckedChanged += (s, e) => tree.ForceShowHidden = hidden.Checked;
             tree.SelectionEnumFinished += (s, e) => paths.Text = string.Join(Environment.NewLine, e.Selection);
             form.Controls.Add(tree);
             form.Controls.Add(show);
             form.Controls.Add(paths);
+            form.Controls.Add(hidden);
             if (args.Length > 0)
             {
                 form.Shown += (s, e) => { if (File.Exists(args[0])) tree.LoadSelection(args[0]); };
