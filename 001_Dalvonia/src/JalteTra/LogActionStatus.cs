@@ -10,8 +10,8 @@ namespace JalteTra
         InfoFail,
         ERROR,
         FAILURE,
-        OPERATION_FAILED = FAILURE,
         STATUS_FAILED = FAILURE,
+        OPERATION_FAILED = FAILURE,
         Failed = FAILURE
     }
 }
