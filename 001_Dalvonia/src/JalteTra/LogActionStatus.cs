@@ -11,6 +11,7 @@ namespace JalteTra
         ERROR,
         FAILURE,
         STATUS_FAILED = FAILURE,
+        OPERATION_FAILED = FAILURE,
         Failed = FAILURE
     }
 }
