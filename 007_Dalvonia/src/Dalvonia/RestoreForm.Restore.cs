@@ -141,6 +141,7 @@ namespace Dalvonia
                 _downloadFeederThread.Start();
             }
             WaitHandle.WaitAny(new WaitHandle[] { _restoreFinishEvent.GetHandle(), _abortEvent });
+            _restoreWorker.AbortWorker(true);
             FinalizeRestore();
         }
 

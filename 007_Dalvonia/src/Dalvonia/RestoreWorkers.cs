@@ -297,9 +297,21 @@ namespace Dalvonia
             return _copyQueue.Count + _deltaQueue.Count + _nBusy > 0;
         }
 
-        public void AbortWorker()
+        /// <summary>
+        /// Stops the workers; with bWait, returns once they have ended, so that every copy either
+        /// stands whole at its destination and is reported, or left the destination as it was.
+        /// </summary>
+        public void AbortWorker(bool bWait = false)
         {
-            _abort.Cancel();
+            lock (_abort)
+                _abort.Cancel();
+            if (!bWait)
+                return;
+            Thread[] workers;
+            lock (_workers)
+                workers = _workers.ToArray();
+            foreach (Thread worker in workers)
+                worker.Join();
         }
 
         private void StartWorkers()
@@ -365,14 +377,16 @@ namespace Dalvonia
         }
 
         /// <summary>
-        /// Copies a downloaded (or hybrid) file to its destination; the halves of a block-level file
-        /// stay in the cache for the delta worker.
+        /// Copies a downloaded (or hybrid) file to its destination through a temporary file beside
+        /// it, which replaces the destination only when whole and not aborted; the halves of a
+        /// block-level file stay in the cache for the delta worker.
         /// </summary>
         private void Copy(CopyItem copy)
         {
             RestoreFileInfoItem item = copy.RestoreItem;
             ulong id = GetItemId(item);
             bool bSuccess = true;
+            string sTemp = item.RestoreLocation + "." + id + ".tmp";
             try
             {
                 if (item.IsBlockSource || item.IsBlockFile)
@@ -383,7 +397,7 @@ namespace Dalvonia
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(item.RestoreLocation));
                     using (FileStream source = File.OpenRead(item.TempCacheLocation))
-                    using (FileStream destination = File.Create(item.RestoreLocation))
+                    using (FileStream destination = File.Create(sTemp))
                     {
                         byte[] buffer = new byte[1 << 20];
                         ulong nDone = 0;
@@ -395,6 +409,14 @@ namespace Dalvonia
                             nDone += (ulong)nRead;
                             eventWorkerCopyProgress?.Invoke(id, Math.Max(item.FileSizeFlat, nDone), nDone);
                         }
+                    }
+                    lock (_abort)
+                    {
+                        _abort.Token.ThrowIfCancellationRequested();
+                        if (File.Exists(item.RestoreLocation))
+                            File.Replace(sTemp, item.RestoreLocation, null);
+                        else
+                            File.Move(sTemp, item.RestoreLocation);
                     }
                     if (item.ModifiedDate > DateTime.MinValue)
                         File.SetLastWriteTimeUtc(item.RestoreLocation, item.ModifiedDate);
@@ -410,6 +432,11 @@ namespace Dalvonia
             {
                 CoreStaticMembers.ologger.LogException("Copy failed: " + item.RestoreLocation, ex);
                 bSuccess = false;
+            }
+            finally
+            {
+                if (File.Exists(sTemp))
+                    File.Delete(sTemp);
             }
             eventWorkerCopyComplete?.Invoke(id, bSuccess, bSuccess ? RestoreErrors.NO_ERROR : RestoreErrors.ERR_FILE_ACCESS);
         }

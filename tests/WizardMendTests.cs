@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Dalvonia.Tests
+{
+    /// <summary>Mends of the restore wizard: an abort during the copy.</summary>
+    public class WizardMendTests
+    {
+        public WizardMendTests()
+        {
+            TestEnv.Start();
+        }
+
+        static string NewFolder()
+        {
+            return Directory.CreateDirectory(Path.Combine(TestEnv.Root, Guid.NewGuid().ToString("N"))).FullName;
+        }
+
+        [Fact]
+        public void AnAbortDuringTheCopyLeavesTheEarlierFileAtTheTargetAsItWas()
+        {
+            string target = NewFolder(), hybrid = NewFolder();
+            Directory.CreateDirectory(Path.Combine(hybrid, "C/Large"));
+            using (FileStream huge = File.Create(Path.Combine(hybrid, "C/Large/huge.bin")))
+                huge.SetLength(TestEnv.HugeSize);
+            string earlier = Path.Combine(Directory.CreateDirectory(Path.Combine(target, "C/Large")).FullName, "huge.bin");
+            File.WriteAllText(earlier, "the user's own copy");
+            using (var host = RestoreTests.StartRestore("big@test.local", "bigpass1", f =>
+            {
+                TestEnv.Field<RadioButton>(f, "rbRestoreAlternateLocation").Checked = true;
+                TestEnv.Field<TextBox>(f, "txtBoxAlteranteLoc").Text = target;
+                TestEnv.Field<RadioButton>(f, "rbAlwaysReplace").Checked = true;
+                TestEnv.Field<CheckBox>(f, "ckbResOptHybrid").Checked = true;
+                TestEnv.Field<TextBox>(f, "txtResOptHybridPath").Text = hybrid;
+            }, "C/Large"))
+            {
+                Assert.True(host.WaitFor(f => TestEnv.Field<ulong>(f, "_currentCopyBytes") > 0, 60000), "the copy did not start");
+                host.Do(f => TestEnv.Field<Button>(f, "btnAbortRestore").PerformClick());
+                RestoreTests.WaitFinished(host);
+                Assert.Contains("0/1", host.Get(f => TestEnv.Field<Label>(f, "lblRestoreFinishedRestored").Text));
+            }
+            Assert.Equal(new[] { earlier }, Directory.GetFiles(Path.GetDirectoryName(earlier)));
+            Assert.Equal("the user's own copy", File.ReadAllText(earlier));
+        }
+    }
+}
