@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using DalvoniaSharedLib;
-using DalvoniaSharedLib.Encryption;
 using System.Xml;
-using System.IO;
-using Dalvonia.TransferObjectLayer;
 using Dalvonia.CommonTypes;
 
 using ZetaLongPaths;
-using Dalvonia.Archiving;
 
 namespace Dalvonia
 {
@@ -17,7 +13,7 @@ namespace Dalvonia
     /// Handler that queues a purge of deleted files: it writes their hashes into request files in
     /// the purge folder, then asks the manager to run a "Purge" action over that folder.
     /// </summary>
-    class Delete : OnlineHandlerBase
+    public class Delete : OnlineHandlerBase
     {
         /// <summary>
         /// Guards against subscribing twice; without it a second request on the same instance would
@@ -57,7 +53,7 @@ namespace Dalvonia
             }
             vGeneratePurgeGSXMLz();
             List<XmlDocument> lstXmlDocz = new List<XmlDocument>();
-            lstXmlDocz.Add(xDocCreateSettingsXMLforOMCall(null, false, false));
+            lstXmlDocz.Add(xDocCreateSettingsXMLforOMCall(null, false, false, oMachineInfo));
             lstXmlDocz.Add(xDocCreateDeleteActionXML());
             oDalvoniaManager.vPrepareActions(lstXmlDocz.ToArray(), true);
         }

@@ -1,8 +1,6 @@
 using System;
 using DalvoniaSharedLib;
-using DalvoniaSharedLib.Encryption;
 using System.Xml;
-using Dalvonia.TransferObjectLayer; 
 using System.Text;
 using Dalvonia.CommonTypes;
 namespace Dalvonia 

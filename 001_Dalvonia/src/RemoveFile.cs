@@ -1,15 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Xml;
 using Dalvonia.CommonTypes;
 using DalvoniaSharedLib;
-using Dalvonia.BackupManager;
 using ZetaLongPaths;
 
 namespace Dalvonia
 {
-    class RemoveFile : OnlineHandlerBase
+    public class RemoveFile : OnlineHandlerBase
     {
         public override event OnlineHandlerBase.OnlineHandlerActionProgress OnlineHandlerActionProgressEvent;
         public override event OnlineHandlerBase.OnlineHandlerActionComplete OnlineHandlerActionCompleteEvent;
@@ -26,7 +24,7 @@ namespace Dalvonia
             // the same instance raises completion twice.
             oDalvoniaManager.MetaFunctionCompleteEvent += new SharedEvents.MetaFunctionsCompleteDelegate(oDalvoniaManager_MetaFunctionCompleteEvent);
             oDalvoniaManager.ErrorOccurred += new SharedEvents.ErrorDelegate(oDalvoniaManager_ErrorOccurred);
-            oDalvoniaManager.vPrepareActions(new[] { xDocCreateSettingsXMLforOMCall(null), xDocCreateSkipFileXML(oMachineInfo) }, true);
+            oDalvoniaManager.vPrepareActions(new[] { xDocCreateSettingsXMLforOMCall(null, false, false, oMachineInfo), xDocCreateSkipFileXML(oMachineInfo) }, true);
         }
 
         public override bool bComparePolicy(XmlNode xNodeData)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Xml;
 using Dalvonia.CommonTypes;
 using DalvoniaSharedLib;
@@ -8,7 +7,7 @@ using Dalvonia.BackupManager;
 
 namespace Dalvonia
 {
-    class Rename : OnlineHandlerBase
+    public class Rename : OnlineHandlerBase
     {
         private bool bEventsSubscribed;
         public override event OnlineHandlerActionProgress OnlineHandlerActionProgressEvent;
@@ -32,11 +31,12 @@ namespace Dalvonia
                 oDalvoniaManager.ErrorOccurred += new SharedEvents.ErrorDelegate(oDalvoniaManager_ErrorOccurred);
                 bEventsSubscribed = true;
             }
-            oDalvoniaManager.vPrepareActions(new[] { xDocCreateSettingsXMLforOMCall(null), xdocGenerateRenameGSXML() }, true);
+            oDalvoniaManager.vPrepareActions(new[] { xDocCreateSettingsXMLforOMCall(null, false, false, oMachineInfo), xdocGenerateRenameGSXML() }, true);
         }
 
         private void oDalvoniaManager_RenameFilesComplete(Dictionary<string, bool> filesStates)
         {
+            OnlineHandleRenameFilesCompleteEvent(filesStates);
         }
 
         private void oDalvoniaManager_ErrorOccurred(DalvoniaErrorCodes errorCode, string errorMessage)

@@ -1,8 +1,6 @@
 using System;
 using DalvoniaSharedLib;
-using DalvoniaSharedLib.Encryption;
 using System.Xml;
-using Dalvonia.TransferObjectLayer; 
 using System.Text;
 using Dalvonia.CommonTypes;
 namespace Dalvonia
@@ -12,7 +10,7 @@ namespace Dalvonia
     /// Handler that sends machine statistics to the service as a MetaFunction action and passes the
     /// result string back to the caller.
     /// </summary>
-    class SendMachineStatistics : OnlineHandlerBase
+    public class SendMachineStatistics : OnlineHandlerBase
     {
         public override event OnlineHandlerActionProgress OnlineHandlerActionProgressEvent;
         public override event OnlineHandlerActionComplete OnlineHandlerActionCompleteEvent;

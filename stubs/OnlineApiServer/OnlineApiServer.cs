@@ -97,15 +97,18 @@ namespace OnlineApiServer
 
         private string Answer(XElement action)
         {
-            if ((string)action.Attribute("Name") != "MetaFunction")
-                return Reply(ClientException, "Unknown action " + (string)action.Attribute("Name"));
-            XElement fields = action.Element("ClientXml").Element("Root").Element("Settings");
+            string name = (string)action.Attribute("Name");
+            // The actions other than MetaFunction carry the call's account in OnlineApi/Settings.
+            XElement fields = name == "MetaFunction" ? action.Element("ClientXml").Element("Root").Element("Settings") : action.Parent.Element("Settings");
+            if (fields == null)
+                return Reply(ClientException, "Unknown action " + name);
             Func<string, string> field = name => (string)fields.Element(name) ?? "";
             XElement[] accounts = XDocument.Load(Path.Combine(_dataFolder, "accounts.xml")).Root.Elements("Account").ToArray();
-            string email = field("AccountEmail");
+            string email = field(fields.Element("Username") != null ? "Username" : "AccountEmail");
             Func<XElement, bool> social = a => email != "" && (email == (string)a.Attribute("FacebookID") || email == (string)a.Attribute("GoogleID"));
             XElement account = accounts.FirstOrDefault(a => social(a) || string.Equals((string)a.Attribute("Email"), email, StringComparison.OrdinalIgnoreCase));
-            switch (field("Action"))
+            string actionName = name == "MetaFunction" ? field("Action") : name;
+            switch (actionName)
             {
                 case "GetServerURL":
                     if (account == null)
@@ -123,7 +126,13 @@ namespace OnlineApiServer
                 case "ListColdStorageJob":
                 case "AbortColdStorageJob":
                 case "AbortColdStorageFiles":
-                    string password = field("AccountPassWord");
+                case "GetMachinePolicy":
+                case "GetUserInfo":
+                case "SendMachineStatistics":
+                case "Purge":
+                case "RemoveFiles":
+                case "Rename":
+                    string password = field(fields.Element("Password") != null ? "Password" : "AccountPassWord");
                     if (account == null || (password != (string)account.Attribute("Password") && !(social(account) && password == email)))
                         return Reply(InvalidCredentials, "");
                     string state = (string)account.Attribute("State") ?? "active";
@@ -131,13 +140,15 @@ namespace OnlineApiServer
                         return Reply(InvalidCredentials, new XElement("BlockedUser", "true"));
                     if (StateCodes.ContainsKey(state))
                         return Reply(StateCodes[state], state);
+                    if (AgentActions.Contains(actionName))
+                        return AgentAction(account, actionName, action, fields);
                     if (field("Action").Contains("ColdStorage"))
                         return ColdStorageJob(account, field);
                     if (field("Action").EndsWith("ForDownload"))
                         return Downloads(account, field);
                     return field("Action") == "ListFiles" ? ListFiles(account, field) : field("Action") == "ListMachines" ? Machines(account) : AccountSettings(account, state);
             }
-            return Reply(ClientException, "Unknown MetaFunction " + field("Action"));
+            return Reply(ClientException, "Unknown MetaFunction " + actionName);
         }
 
         private string Machines(XElement account)
@@ -149,8 +160,7 @@ namespace OnlineApiServer
 
         private string AccountSettings(XElement account, string state)
         {
-            long used = account.Elements("Machine").Select(m => Path.Combine(_dataFolder, "machines", (string)m.Attribute("GUID"), "files"))
-                .Where(Directory.Exists).SelectMany(d => Directory.GetFiles(d, "*", SearchOption.AllDirectories)).Sum(f => new FileInfo(f).Length);
+            long used = UsedSpace(account);
             XElement settings = new XElement(account.Element("Settings") ?? new XElement("Settings"));
             settings.Add(new XElement("IsAdmin", (string)account.Attribute("IsAdmin") ?? "0"),
                 new XElement("IsTrial", state == "trial" ? "1" : "0"),
@@ -159,6 +169,15 @@ namespace OnlineApiServer
                 new XElement("TotalSpaceAccount", (string)account.Attribute("Quota") ?? "0"),
                 new XElement("UsedSpaceAccount", used));
             return Reply(Success, settings);
+        }
+
+        /// <summary>
+        /// Bytes under the account's machines/*/files.
+        /// </summary>
+        private long UsedSpace(XElement account)
+        {
+            return account.Elements("Machine").Select(m => Path.Combine(_dataFolder, "machines", (string)m.Attribute("GUID"), "files"))
+                .Where(Directory.Exists).SelectMany(d => Directory.GetFiles(d, "*", SearchOption.AllDirectories)).Sum(f => new FileInfo(f).Length);
         }
 
         private static string Reply(int code, params object[] message)

@@ -18,6 +18,8 @@ namespace ZetaLongPaths
 
         public ZlpDirectoryInfo[] GetDirectories() => ZlpIOHelper.GetDirectories(FullName, "*");
 
+        public ZlpFileInfo[] GetFiles(string pattern) => ZlpIOHelper.GetFiles(FullName, pattern);
+
         public FileSystemInfo[] GetFileSystemInfos(string pattern) => _info.GetFileSystemInfos(pattern);
     }
 }

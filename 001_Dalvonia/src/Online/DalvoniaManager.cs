@@ -10,7 +10,7 @@ namespace Dalvonia
     /// Runs the actions a handler prepares: each action document is POSTed to the service URL
     /// named by the settings document, and the reply is raised on the caller's thread.
     /// </summary>
-    public class DalvoniaManager
+    public partial class DalvoniaManager
     {
         public event SharedEvents.ErrorDelegate ErrorOccurred;
         public event SharedEvents.MetaFunctionsCompleteDelegate MetaFunctionCompleteEvent;
@@ -34,22 +34,32 @@ namespace Dalvonia
                 _sServiceURL = xDocs[0].SelectSingleNode("OnlineApi/Settings/ServiceURL").InnerText;
             for (int i = 1; i < xDocs.Length; i++)
             {
-                string sResponse;
-                try
-                {
-                    using (WebClient client = new WebClient())
-                    {
-                        client.Encoding = Encoding.UTF8;
-                        client.Headers[HttpRequestHeader.ContentType] = "text/xml; charset=utf-8";
-                        sResponse = client.UploadString(_sServiceURL, xDocs[i].OuterXml);
-                    }
-                }
-                catch (Exception ex)
-                {
-                    ErrorOccurred?.Invoke(DalvoniaErrorCodes.ERR_ONLINE_CONNECTION, ex.Message);
+                if (bRunFilesAction(xDocs[0], xDocs[i]))
                     continue;
+                string sResponse = sPost(xDocs[i]);
+                if (sResponse != null)
+                    MetaFunctionCompleteEvent?.Invoke(sResponse);
+            }
+        }
+
+        /// <summary>
+        /// POSTs one action document; a failed call raises ErrorOccurred and returns null.
+        /// </summary>
+        private string sPost(XmlDocument xDoc)
+        {
+            try
+            {
+                using (WebClient client = new WebClient())
+                {
+                    client.Encoding = Encoding.UTF8;
+                    client.Headers[HttpRequestHeader.ContentType] = "text/xml; charset=utf-8";
+                    return client.UploadString(_sServiceURL, xDoc.OuterXml);
                 }
-                MetaFunctionCompleteEvent?.Invoke(sResponse);
+            }
+            catch (Exception ex)
+            {
+                ErrorOccurred?.Invoke(DalvoniaErrorCodes.ERR_ONLINE_CONNECTION, ex.Message);
+                return null;
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Xml;
 using Dalvonia.CommonTypes;
 using DalvoniaSharedLib;
@@ -14,10 +15,14 @@ namespace Dalvonia
         public delegate void OnlineHandlerActionProgress(object info);
         public delegate void OnlineHandlerActionComplete(string sXmlResponse);
         public delegate void OnlineHandlerError(DalvoniaErrorCodes errorCode, string errorMessage);
+        public delegate void OnlineHandleDeleteFilesCompleteDelegate(Dictionary<string, bool> filesStates);
+        public delegate void OnlineHandleRenameFilesCompleteDelegate(Dictionary<string, bool> filesStates);
 
         public abstract event OnlineHandlerActionProgress OnlineHandlerActionProgressEvent;
         public abstract event OnlineHandlerActionComplete OnlineHandlerActionCompleteEvent;
         public abstract event OnlineHandlerError OnlineHandlerErrorEvent;
+        public virtual event OnlineHandleDeleteFilesCompleteDelegate OnlineHandleDeleteFilesCompleteEvent;
+        public virtual event OnlineHandleRenameFilesCompleteDelegate OnlineHandleRenameFilesCompleteEvent;
 
         /// <summary>
         /// The account's server (from the server lookup); empty means the settings' service URL.
@@ -32,6 +37,11 @@ namespace Dalvonia
 
         public virtual void vDownloadAbort(bool bAbort)
         {
+        }
+
+        public virtual bool bCheckStatus(string sLockFilePath)
+        {
+            return true;
         }
 
         /// <summary>
@@ -50,9 +60,10 @@ namespace Dalvonia
 
         /// <summary>
         /// The per-call connection document: &lt;OnlineApi&gt;&lt;Settings&gt;&lt;ServiceURL/&gt;. A null
-        /// settings object means the shared instance.
+        /// settings object means the shared instance. The actions that carry no account of their own
+        /// (Purge, RemoveFiles, Rename) get the machine's AccountEmail, AccountPassWord and GUID here.
         /// </summary>
-        protected XmlDocument xDocCreateSettingsXMLforOMCall(Settings oSettings)
+        protected XmlDocument xDocCreateSettingsXMLforOMCall(Settings oSettings, bool b1 = false, bool b2 = false, MachineInfo oMachineInfo = null)
         {
             if (oSettings == null)
                 oSettings = Settings.GetInstance();
@@ -62,7 +73,14 @@ namespace Dalvonia
             if (string.IsNullOrEmpty(sURL))
                 sURL = Convert.ToString(oSettings.GetValue("AppConfig:ServerPageName", Settings.SettingsType.FeaturesSetting));
             XmlDocument xdoc = new XmlDocument();
-            xdoc.AppendChild(xdoc.CreateElement("OnlineApi")).AppendChild(xdoc.CreateElement("Settings")).AppendChild(xdoc.CreateElement("ServiceURL")).InnerText = sURL;
+            XmlNode xSettings = xdoc.AppendChild(xdoc.CreateElement("OnlineApi")).AppendChild(xdoc.CreateElement("Settings"));
+            xSettings.AppendChild(xdoc.CreateElement("ServiceURL")).InnerText = sURL;
+            if (oMachineInfo != null)
+            {
+                xSettings.AppendChild(xdoc.CreateElement("AccountEmail")).InnerText = oMachineInfo.AccountEmail;
+                xSettings.AppendChild(xdoc.CreateElement("AccountPassWord")).InnerText = oMachineInfo.AccountPassWord;
+                xSettings.AppendChild(xdoc.CreateElement("GUID")).InnerText = oMachineInfo.MachineGUID;
+            }
             return xdoc;
         }
     }

@@ -8,5 +8,9 @@ namespace DalvoniaSharedLib
         public delegate void ErrorDelegate(DalvoniaErrorCodes errorCode, string errorMessage);
 
         public delegate void MetaFunctionsCompleteDelegate(string sMetaActionResult);
+
+        public delegate void DeleteFilesCompleteDelegate(System.Collections.Generic.Dictionary<string, bool> filesStates);
+
+        public delegate void RenameFilesCompleteDelegate(System.Collections.Generic.Dictionary<string, bool> filesStates);
     }
 }

@@ -111,6 +111,9 @@ namespace Dalvonia
             _DalvoniaPaths.DataFolderPath = DataFolder;
             _DalvoniaPaths.ConfigPath = Path.Combine(DataFolder, "config.xml");
             _DalvoniaPaths.UserInfoPath = Path.Combine(DataFolder, "UserInfo.dat");
+            // Ends with a separator: Delete names its request files by appending to it.
+            _DalvoniaPaths.OnlinePurgeTemp = Path.Combine(DataFolder, "OnlinePurge") + OSSepChar;
+            Directory.CreateDirectory(_DalvoniaPaths.OnlinePurgeTemp);
             _DalvoniaPaths.HybridPasswordProtectionFilePath = Path.Combine(DataFolder, "HybridPP.dat");
             _DalvoniaPaths.LogsFolder = Path.Combine(DataFolder, "Logs");
             _DalvoniaPaths.BrandFolder = Path.Combine(DataFolder, "Brand");
