@@ -39,22 +39,32 @@ namespace Dalvonia
                     vCheckDeDuplication(xDocs[i]);
                     continue;
                 }
-                string sResponse;
-                try
-                {
-                    using (WebClient client = new WebClient())
-                    {
-                        client.Encoding = Encoding.UTF8;
-                        client.Headers[HttpRequestHeader.ContentType] = "text/xml; charset=utf-8";
-                        sResponse = client.UploadString(_sServiceURL, xDocs[i].OuterXml);
-                    }
-                }
-                catch (Exception ex)
-                {
-                    ErrorOccurred?.Invoke(DalvoniaErrorCodes.ERR_ONLINE_CONNECTION, ex.Message);
+                if (bRunFilesAction(xDocs[0], xDocs[i]))
                     continue;
+                string sResponse = sPost(xDocs[i]);
+                if (sResponse != null)
+                    MetaFunctionCompleteEvent?.Invoke(sResponse);
+            }
+        }
+
+        /// <summary>
+        /// POSTs one action document; a failed call raises ErrorOccurred and returns null.
+        /// </summary>
+        private string sPost(XmlDocument xDoc)
+        {
+            try
+            {
+                using (WebClient client = new WebClient())
+                {
+                    client.Encoding = Encoding.UTF8;
+                    client.Headers[HttpRequestHeader.ContentType] = "text/xml; charset=utf-8";
+                    return client.UploadString(_sServiceURL, xDoc.OuterXml);
                 }
-                MetaFunctionCompleteEvent?.Invoke(sResponse);
+            }
+            catch (Exception ex)
+            {
+                ErrorOccurred?.Invoke(DalvoniaErrorCodes.ERR_ONLINE_CONNECTION, ex.Message);
+                return null;
             }
         }
     }
