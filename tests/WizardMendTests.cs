@@ -1,11 +1,12 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
 namespace Dalvonia.Tests
 {
-    /// <summary>Mends of the restore wizard: an abort during the copy.</summary>
+    /// <summary>Mends of the restore wizard: an abort during the copy, a chosen version with hybrid on.</summary>
     public class WizardMendTests
     {
         public WizardMendTests()
@@ -43,6 +44,25 @@ namespace Dalvonia.Tests
             }
             Assert.Equal(new[] { earlier }, Directory.GetFiles(Path.GetDirectoryName(earlier)));
             Assert.Equal("the user's own copy", File.ReadAllText(earlier));
+        }
+
+        [Fact]
+        public void AChosenOlderVersionComesFromTheServerWhileHybridIsOn()
+        {
+            string target = NewFolder(), hybrid = NewFolder();
+            Directory.CreateDirectory(Path.Combine(hybrid, "C/Docs"));
+            File.WriteAllText(Path.Combine(hybrid, "C/Docs/a.txt"), "the current copy in the hybrid folder");
+            using (var host = RestoreTests.StartRestore(f =>
+            {
+                TestEnv.Field<RadioButton>(f, "rbRestoreAlternateLocation").Checked = true;
+                TestEnv.Field<TextBox>(f, "txtBoxAlteranteLoc").Text = target;
+                TestEnv.Field<CheckBox>(f, "ckbResOptHybrid").Checked = true;
+                TestEnv.Field<TextBox>(f, "txtResOptHybridPath").Text = hybrid;
+                typeof(RestoreForm).GetField("_fileVersion", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(f, new FileVersion { SelectedFile = "C/Docs/a.txt", VersionNumber = 0 });
+                typeof(RestoreForm).GetField("IsVersionRestore", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(f, true);
+            }, "C/Docs/a.txt"))
+                RestoreTests.WaitFinished(host);
+            Assert.Equal("a of 2020", File.ReadAllText(Path.Combine(target, "C/Docs/a.txt")));
         }
     }
 }

@@ -83,6 +83,7 @@ namespace Dalvonia
             item.ModifiedDate = DateTime.FromFileTimeUtc(Convert.ToInt64(attr("M_Date")));
             item.BackupDate = DateTime.FromFileTimeUtc(Convert.ToInt64(attr("B_Date")));
             item.DownloadURL = attr("URL");
+            item.IsOlderVersion = xFile.Name == "Version" || worker.IsVersionRestore;
             VerifyRestoreRequirements.BuildRestoreDestiantion(ref item, worker.Options);
             ulong id = Platform.ComputeHash(item.FilePath);
             worker.nTotalCopySize += item.FileSizeFlat;

@@ -19,6 +19,7 @@ namespace Dalvonia
         public bool IsBlockFile;
         public bool IsRangedFile;
         public bool FakeComplete;
+        public bool IsOlderVersion;
         public ulong FillSize;
         public ulong FileSizeCompressed;
         public ulong FileSizeFlat;

@@ -194,9 +194,9 @@ namespace Dalvonia
             lblDateRangeTitle = Add<Label>(panel19, 0, 0, 700, 20);
             ckbEnableDateRange = Add<CheckBox>(panel19, 10, 24, 400, 22);
             ckbRangeFrom = Add<CheckBox>(panel19, 10, 50, 70, 22);
-            dateTimePickFrom = Add<DateTimePicker>(panel19, 82, 50, 200, 24);
-            ckbRangeTo = Add<CheckBox>(panel19, 300, 50, 60, 22);
-            dateTimePickTo = Add<DateTimePicker>(panel19, 362, 50, 200, 24);
+            dateTimePickFrom = Add<DateTimePicker>(panel19, 82, 50, 270, 24);
+            ckbRangeTo = Add<CheckBox>(panel19, 362, 50, 60, 22);
+            dateTimePickTo = Add<DateTimePicker>(panel19, 424, 50, 270, 24);
             rdbUseLastBackupDate = Add<RadioButton>(panel19, 10, 80, 300, 22);
             rdbUseLastModDate = Add<RadioButton>(panel19, 320, 80, 300, 22);
             panel3 = Add<Panel>(optionRows, 20, 350, 720, 30);

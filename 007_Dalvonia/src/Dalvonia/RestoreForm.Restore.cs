@@ -70,15 +70,15 @@ namespace Dalvonia
         }
 
         /// <summary>
-        /// A click in the versions column of a file lists its older versions; choosing one restores
-        /// that version alone.
+        /// A click in the versions column (the file's versions, the current one included) lists its
+        /// older versions; choosing one restores that version alone.
         /// </summary>
         void myListView1_MouseClick(object sender, MouseEventArgs e)
         {
             ListViewHitTestInfo hit = myListView1.HitTest(e.Location);
             MyListViewItem item = hit.Item as MyListViewItem;
             XmlNode xMessage;
-            if (item == null || item.IsFolder || hit.SubItem == null || item.SubItems.IndexOf(hit.SubItem) != _versions.Index || hit.SubItem.Text == "0"
+            if (item == null || item.IsFolder || hit.SubItem == null || item.SubItems.IndexOf(hit.SubItem) != _versions.Index || Convert.ToInt32(hit.SubItem.Text) < 2
                 || MetaFunctionHandler.Call(_UserInfo.Server, out xMessage, "Action", "ListVersionsForDownload", "AccountEmail", _UserInfo.UserName,
                     "AccountPassWord", _UserInfo.Password, "GUID", _UserInfo.GUID, "Path", item.ItemPath) != DalvoniaErrorCodes.Success)
                 return;
@@ -146,9 +146,9 @@ namespace Dalvonia
         }
 
         /// <summary>
-        /// Downloads the restore list in batches of MAX_FILES_PER_DOWNLOAD; files found in the hybrid
-        /// folder (its layout: drive letter, then the path) go with the first batch without a
-        /// download. A batch stopped by a connection error goes again, without the files it
+        /// Downloads the restore list in batches of MAX_FILES_PER_DOWNLOAD; current files found in the
+        /// hybrid folder (its layout: drive letter, then the path; it holds no older versions) go
+        /// with the first batch without a download. A batch stopped by a connection error goes again, without the files it
         /// finished, when Retry sets _retryEvent.
         /// </summary>
         void DownloadFeeder()
@@ -160,7 +160,7 @@ namespace Dalvonia
             {
                 RestoreFileInfoItem item = _restoreWorker.GetItemInRestoreListByID(key);
                 string sHybridFile = System.IO.Path.Combine(_restoreWorker.Options.sHybridLocation ?? string.Empty, item.FilePath);
-                if (_restoreWorker.Options.sRestoreHybrid && !item.IsBlockSource && !item.IsBlockFile && File.Exists(sHybridFile))
+                if (_restoreWorker.Options.sRestoreHybrid && !item.IsOlderVersion && !item.IsBlockSource && !item.IsBlockFile && File.Exists(sHybridFile))
                 {
                     item.TempCacheLocation = sHybridFile;
                     hybridList[key] = item;
