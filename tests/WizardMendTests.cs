@@ -1,12 +1,16 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Xml;
 using System.Windows.Forms;
 using Xunit;
 
 namespace Dalvonia.Tests
 {
-    /// <summary>Mends of the restore wizard: an abort during the copy, a chosen version with hybrid on.</summary>
+    /// <summary>
+    /// Mends of the restore wizard: an abort during the copy, a chosen version with hybrid on; the
+    /// restore status that outside readers get.
+    /// </summary>
     public class WizardMendTests
     {
         public WizardMendTests()
@@ -63,6 +67,37 @@ namespace Dalvonia.Tests
             }, "C/Docs/a.txt"))
                 RestoreTests.WaitFinished(host);
             Assert.Equal("a of 2020", File.ReadAllText(Path.Combine(target, "C/Docs/a.txt")));
+        }
+
+        [Fact]
+        public void TheRestoreStatusIsRunningDuringTheRestoreAndCarriesTheFinishPageCountsAfterIt()
+        {
+            Func<FormHost<RestoreForm>, XmlNode> status = host => host.Get(f =>
+            {
+                XmlDocument doc = new XmlDocument();
+                if (f.GetProgressStats() == null)
+                    return null;
+                doc.LoadXml(QuavaNix.RestoreProgress.BuildRestoreStatus(f.GetProgressStats()));
+                return doc.SelectSingleNode("root/response");
+            });
+            using (var host = RestoreTests.StartRestore("big@test.local", "bigpass1", f =>
+            {
+                TestEnv.Field<RadioButton>(f, "rbRestoreAlternateLocation").Checked = true;
+                TestEnv.Field<TextBox>(f, "txtBoxAlteranteLoc").Text = NewFolder();
+            }, "C/Large"))
+            {
+                Assert.True(host.WaitFor(f => status(host) != null && status(host)["progress_state"].InnerText == "1", 60000), "no running status");
+                Assert.Equal("1", status(host)["total_count"].InnerText);
+                RestoreTests.WaitFinished(host);
+                XmlNode finished = status(host);
+                Func<string, string> count = name => string.Format(TestEnv.Text("IDS_FILES_COUNT"), name);
+                Assert.Equal("0", finished["progress_state"].InnerText);
+                Assert.Equal(host.Get(f => TestEnv.Field<Label>(f, "lblRestoreFinishedRestored").Text), count(finished["completed_count"].InnerText + "/" + finished["total_count"].InnerText));
+                Assert.Equal(host.Get(f => TestEnv.Field<Label>(f, "lblRestoreFinishedFailed").Text), count(finished["failed_count"].InnerText));
+                Assert.Equal(host.Get(f => TestEnv.Field<Label>(f, "lblRestoreFinishedSize").Text), GHelper.SizeFormat(Convert.ToUInt64(finished["completed_size"].InnerText)));
+                Assert.Equal(TestEnv.HugeSize.ToString(), finished["total_size"].InnerText);
+                Assert.Equal("100", finished["progress_percentage"].InnerText);
+            }
         }
     }
 }

@@ -287,6 +287,8 @@ namespace Dalvonia
             _progressSet = _progressSet ?? new RestoreProgress();
             _progressSet.progressState = RestoreProgressState.Idle;
             _progressSet.FinishedCount = restored;
+            _progressSet.TotalCount = _totalFilesCount;
+            _progressSet.FinishedSize = restoredSize;
             _progressSet.FailedCount = failed;
             _progressSet.ProgressPercentage = percent;
             _progressSet.LogPath = RestoreLogPath;
