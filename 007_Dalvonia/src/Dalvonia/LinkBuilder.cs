@@ -30,7 +30,11 @@ namespace Dalvonia
             try
             {
                 CoreStaticMembers.ologger.LogToFile("Opening link " + url);
-                Process.Start(url);
+                // Mono no longer hands a URL to the desktop's opener itself.
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    Process.Start("xdg-open", "\"" + url + "\"");
+                else
+                    Process.Start(url);
             }
             catch (Exception ex)
             {
