@@ -152,7 +152,10 @@ namespace Dalvonia.Tests
             Show();
             Open(Path.Combine(_dir, "A"), "Sub");
             TreeNode a = Node(Path.Combine(_dir, "A")), parent = Node(_dir);
+            Genie_ShellTreeList.ItemCheckChangedEventArgs changed = null;
+            _host.Do(f => _control.ItemCheckChanged += (s, e) => changed = e);
             Toggle(a);
+            Assert.Equal(Path.Combine(_dir, "A") + " Checked", changed.Item.FileSystemPath + " " + changed.Action);
             Assert.True(_host.WaitFor(f => _list.Items.Cast<ListViewItem>().All(i => i.ImageIndex == (int)CheckState.Checked)));
             Assert.Equal((int)CheckState.Indeterminate, _host.Get(f => parent.ImageIndex));
 
@@ -194,6 +197,38 @@ namespace Dalvonia.Tests
             Assert.Equal(saved, Query());
             Open(Path.Combine(_dir, "A"), "Sub");
             Assert.Equal(new[] { "a3.txt" }, _host.Get(f => _list.Items.Cast<ListViewItem>().Where(i => i.ImageIndex == (int)CheckState.Checked).Select(i => i.Text).ToList()));
+        }
+
+        [Fact]
+        public void LoadAllSelectionsDisablesTheControlUntilLoadedEvenWithNoListener()
+        {
+            string file = Path.Combine(_dir, "selection.txt");
+            File.WriteAllText(file, Path.Combine(_dir, "B") + Environment.NewLine);
+            Show();
+            Assert.True(_host.Get(f => _control.LoadAllSelections(file, Path.Combine(_dir, "none.xml"), false) && !_control.Enabled));
+            Assert.True(_host.WaitFor(f => _control.Enabled));
+            Assert.Equal(new[] { Path.Combine(_dir, "B") }, Query());
+        }
+
+        [Fact]
+        public void SetNodeInActionStateUnchecksTheNodeTheUserChecked()
+        {
+            Show();
+            TreeNode b = Node(Path.Combine(_dir, "B"));
+            Toggle(b);
+            _host.Do(f => _control.SetNodeInActionState(false, Path.Combine(_dir, "B")));
+            Assert.Equal((int)CheckState.Unchecked, _host.Get(f => b.ImageIndex));
+            Assert.Empty(Query());
+        }
+
+        [Fact]
+        public void RefreshSelectionListsAFolderMadeSince()
+        {
+            Show();
+            Open(Path.Combine(_dir, "A"), "Sub");
+            Directory.CreateDirectory(Path.Combine(_dir, "A", "New"));
+            _host.Do(f => _control.RefreshSelection());
+            Assert.True(_host.WaitFor(f => _list.Items.Cast<ListViewItem>().Any(i => i.Text == "New")));
         }
 
         [Fact]

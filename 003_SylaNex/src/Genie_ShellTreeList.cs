@@ -203,10 +203,10 @@ namespace SylaNex
         /// </summary>
         private void OnSelectionLoadSaveFinished(object sender, ShellTreeView.SaveLoadSelectionFinishedEventArgs args)
         {
+            this.Enabled = true;
             if (LoadSaveSelectionFinished != null)
             {
                 SaveLoadSelectionFinishedEventArgs a = new SaveLoadSelectionFinishedEventArgs(args);
-                this.Enabled = true;
                 LoadSaveSelectionFinished(this, a);
             }
         }

@@ -87,7 +87,10 @@ namespace GongSolutions.Shell
             m_force = forceRefresh;
         }
 
-        /// <summary>Lists the current folder once the caller has returned; a folder already shown is only rebuilt when forced.</summary>
+        /// <summary>
+        /// Lists the current folder once the caller has returned; a folder already shown is only rebuilt, and its
+        /// folders read again, when forced.
+        /// </summary>
         public void PopulateAsync()
         {
             if (IsHandleCreated)
@@ -108,7 +111,7 @@ namespace GongSolutions.Shell
             Items.Clear();
             if (m_parentNode != null)
             {
-                m_tree.Populate(m_parentNode, false);
+                m_tree.Populate(m_parentNode, m_force);
                 var items = m_parentNode.Nodes.Cast<TreeNode>().Where(n => ShellTreeView.Data(n) != null)
                     .Select(n => NewItem(ShellTreeView.Data(n).m_item, n)).ToList();
                 try
