@@ -12,11 +12,19 @@ using Xunit;
 namespace Dalvonia.Tests
 {
     /// <summary>The agent's online handlers, sent as their callers send them, against the stand-in server.</summary>
-    public class AgentHandlersTests
+    public class AgentHandlersTests : System.IDisposable
     {
         public AgentHandlersTests()
         {
             TestEnv.Start();
+        }
+
+        /// <summary>The tests' files (under H) leave ANN-LAPTOP, whose listing other tests check.</summary>
+        public void Dispose()
+        {
+            foreach (string area in new[] { "files", "deleted", "versions" })
+                if (Directory.Exists(Machine(area + "/H")))
+                    Directory.Delete(Machine(area + "/H"), true);
         }
 
         class Result

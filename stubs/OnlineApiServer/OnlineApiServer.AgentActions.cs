@@ -64,11 +64,16 @@ namespace OnlineApiServer
         }
 
         /// <summary>
-        /// A client path (C:\Docs\a.txt) as the data folder stores it (C/Docs/a.txt).
+        /// A client path as the data folder stores it: C:\Docs\a.txt is C/Docs/a.txt, \\server\share\a.txt
+        /// NETWORK/server/share/a.txt, and a path with no drive letter (/home/a.txt) C/home/a.txt.
         /// </summary>
         private static string StoredPath(string path)
         {
-            return path.Replace('\\', '/').Replace(":", "").Trim('/');
+            if (path.StartsWith(@"\\"))
+                return "NETWORK/" + path.Substring(2).Replace('\\', '/');
+            if (path.Length > 1 && path[1] == ':')
+                return path.Substring(0, 1).ToUpper() + "/" + path.Substring(2).Replace('\\', '/').TrimStart('/');
+            return "C/" + path.TrimStart('/');
         }
 
         /// <summary>

@@ -98,10 +98,8 @@ namespace OnlineApiServer
         private string Answer(XElement action)
         {
             string name = (string)action.Attribute("Name");
-            // The actions other than MetaFunction carry the call's account in OnlineApi/Settings.
-            XElement fields = name == "MetaFunction" ? action.Element("ClientXml").Element("Root").Element("Settings") : action.Parent.Element("Settings");
-            if (fields == null)
-                return Reply(ClientException, "Unknown action " + name);
+            // The actions other than MetaFunction carry the call's account as children of the Action.
+            XElement fields = name == "MetaFunction" ? action.Element("ClientXml").Element("Root").Element("Settings") : action;
             Func<string, string> field = name => (string)fields.Element(name) ?? "";
             XElement[] accounts = XDocument.Load(Path.Combine(_dataFolder, "accounts.xml")).Root.Elements("Account").ToArray();
             string email = field(fields.Element("Username") != null ? "Username" : "AccountEmail");

@@ -8,8 +8,8 @@ namespace Dalvonia
 {
     /// <summary>
     /// The actions on backed-up files (Purge, RemoveFiles, Rename): they carry no account of their own,
-    /// so each goes out with the account of the call's settings document, and a reply with an error
-    /// code raises ErrorOccurred.
+    /// so each goes out with the AccountEmail, AccountPassWord and GUID of the call's settings document
+    /// added to its Action, and a reply with an error code raises ErrorOccurred.
     /// </summary>
     public partial class DalvoniaManager
     {
@@ -70,7 +70,8 @@ namespace Dalvonia
         private string sSendWithAccount(XmlDocument xSettings, XmlDocument xAction, out XmlNode xMessage)
         {
             xMessage = null;
-            xAction.DocumentElement.AppendChild(xAction.ImportNode(xSettings.SelectSingleNode("OnlineApi/Settings"), true));
+            foreach (string sName in new[] { "AccountEmail", "AccountPassWord", "GUID" })
+                xAction.SelectSingleNode("OnlineApi/Action").AppendChild(xAction.ImportNode(xSettings.SelectSingleNode("OnlineApi/Settings/" + sName), true));
             string sResponse = sPost(xAction);
             if (sResponse == null)
                 return null;

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Xml;
 using Dalvonia.CommonTypes;
 using DalvoniaSharedLib;
@@ -10,19 +9,15 @@ namespace Dalvonia
     /// Base of the online handlers: each builds an action document, hands it with a settings
     /// document to its own manager, and relays the manager's answer through its events.
     /// </summary>
-    public abstract class OnlineHandlerBase
+    public abstract partial class OnlineHandlerBase
     {
         public delegate void OnlineHandlerActionProgress(object info);
         public delegate void OnlineHandlerActionComplete(string sXmlResponse);
         public delegate void OnlineHandlerError(DalvoniaErrorCodes errorCode, string errorMessage);
-        public delegate void OnlineHandleDeleteFilesCompleteDelegate(Dictionary<string, bool> filesStates);
-        public delegate void OnlineHandleRenameFilesCompleteDelegate(Dictionary<string, bool> filesStates);
 
         public abstract event OnlineHandlerActionProgress OnlineHandlerActionProgressEvent;
         public abstract event OnlineHandlerActionComplete OnlineHandlerActionCompleteEvent;
         public abstract event OnlineHandlerError OnlineHandlerErrorEvent;
-        public virtual event OnlineHandleDeleteFilesCompleteDelegate OnlineHandleDeleteFilesCompleteEvent;
-        public virtual event OnlineHandleRenameFilesCompleteDelegate OnlineHandleRenameFilesCompleteEvent;
 
         /// <summary>
         /// The account's server (from the server lookup); empty means the settings' service URL.
@@ -37,11 +32,6 @@ namespace Dalvonia
 
         public virtual void vDownloadAbort(bool bAbort)
         {
-        }
-
-        public virtual bool bCheckStatus(string sLockFilePath)
-        {
-            return true;
         }
 
         /// <summary>
@@ -60,10 +50,9 @@ namespace Dalvonia
 
         /// <summary>
         /// The per-call connection document: &lt;OnlineApi&gt;&lt;Settings&gt;&lt;ServiceURL/&gt;. A null
-        /// settings object means the shared instance. The actions that carry no account of their own
-        /// (Purge, RemoveFiles, Rename) get the machine's AccountEmail, AccountPassWord and GUID here.
+        /// settings object means the shared instance.
         /// </summary>
-        protected XmlDocument xDocCreateSettingsXMLforOMCall(Settings oSettings, bool b1 = false, bool b2 = false, MachineInfo oMachineInfo = null)
+        protected XmlDocument xDocCreateSettingsXMLforOMCall(Settings oSettings, bool b1 = false, bool b2 = false)
         {
             if (oSettings == null)
                 oSettings = Settings.GetInstance();
@@ -73,14 +62,7 @@ namespace Dalvonia
             if (string.IsNullOrEmpty(sURL))
                 sURL = Convert.ToString(oSettings.GetValue("AppConfig:ServerPageName", Settings.SettingsType.FeaturesSetting));
             XmlDocument xdoc = new XmlDocument();
-            XmlNode xSettings = xdoc.AppendChild(xdoc.CreateElement("OnlineApi")).AppendChild(xdoc.CreateElement("Settings"));
-            xSettings.AppendChild(xdoc.CreateElement("ServiceURL")).InnerText = sURL;
-            if (oMachineInfo != null)
-            {
-                xSettings.AppendChild(xdoc.CreateElement("AccountEmail")).InnerText = oMachineInfo.AccountEmail;
-                xSettings.AppendChild(xdoc.CreateElement("AccountPassWord")).InnerText = oMachineInfo.AccountPassWord;
-                xSettings.AppendChild(xdoc.CreateElement("GUID")).InnerText = oMachineInfo.MachineGUID;
-            }
+            xdoc.AppendChild(xdoc.CreateElement("OnlineApi")).AppendChild(xdoc.CreateElement("Settings")).AppendChild(xdoc.CreateElement("ServiceURL")).InnerText = sURL;
             return xdoc;
         }
     }
