@@ -13,12 +13,6 @@ namespace Dalvonia.CommonTypes
         public static Logger ologger = new Logger("Dalvonia", new LogSettings(true, LogActionType.WriteToFile,
             Path.Combine(Settings.DataFolder, "Logs", "Dalvonia.log"), true, true, true));
 
-        /// <summary>
-        /// The program's settings (the shared instance).
-        /// </summary>
-        public static Settings oSettings
-        {
-            get { return Settings.GetInstance(); }
-        }
+        public static Settings oSettings = Settings.GetInstance();
     }
 }
