@@ -97,15 +97,15 @@ namespace OnlineApiServer
 
         private string Answer(XElement action)
         {
-            string name = (string)action.Attribute("Name");
+            bool metaFunction = (string)action.Attribute("Name") == "MetaFunction";
             // The actions other than MetaFunction carry the call's account as children of the Action.
-            XElement fields = name == "MetaFunction" ? action.Element("ClientXml").Element("Root").Element("Settings") : action;
+            XElement fields = metaFunction ? action.Element("ClientXml").Element("Root").Element("Settings") : action;
             Func<string, string> field = name => (string)fields.Element(name) ?? "";
             XElement[] accounts = XDocument.Load(Path.Combine(_dataFolder, "accounts.xml")).Root.Elements("Account").ToArray();
             string email = field(fields.Element("Username") != null ? "Username" : "AccountEmail");
             Func<XElement, bool> social = a => email != "" && (email == (string)a.Attribute("FacebookID") || email == (string)a.Attribute("GoogleID"));
             XElement account = accounts.FirstOrDefault(a => social(a) || string.Equals((string)a.Attribute("Email"), email, StringComparison.OrdinalIgnoreCase));
-            string actionName = name == "MetaFunction" ? field("Action") : name;
+            string actionName = metaFunction ? field("Action") : (string)action.Attribute("Name");
             switch (actionName)
             {
                 case "GetServerURL":
