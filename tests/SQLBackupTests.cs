@@ -70,6 +70,9 @@ namespace Dalvonia.Tests
             Assert.DoesNotContain("@Database = Sales", log);
             var count = new SQLiteCommand("SELECT COUNT(*) FROM Jobs WHERE Finished = 0 AND JobID IN ('job-q1', 'job-q2')", SQLPendingBackups.Instance().myConnection);
             Assert.Equal(2L, count.ExecuteScalar());
+            SQLPendingBackups.Instance().RemoveRow("job-q1", 0, "Sales");
+            SQLPendingBackups.Instance().RemoveRow("job-q2", 2, "Stock");
+            Assert.Equal(0L, count.ExecuteScalar());
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Dalvonia
     /// The backup agent: runs the backup manager until told to stop. -DelayServer (the service's
     /// launch) waits the configured start delay first. -ShutdownSrv (the service's stop) asks the
     /// running agent to end by a stop file in the data folder, waits for it to exit, and exits.
-    /// Other arguments (such as the SQL backup task's) do not keep it from starting.
+    /// Any other argument is the SQL backup task's; one that does not decode is logged and the agent starts.
     /// </summary>
     public static class DalvoniaMain
     {
@@ -37,6 +37,17 @@ namespace Dalvonia
             File.Delete(StopFilePath);
             File.WriteAllText(PidFilePath, Process.GetCurrentProcess().Id.ToString());
             CoreStaticMembers.ologger.LogToFile("Dalvonia started: " + string.Join(" ", args));
+            try
+            {
+                // The SQL backup task's argument ("-" + base64) queues its job; the latest pending job runs.
+                foreach (string arg in args.Where(a => a != "-DelayServer"))
+                    SQLBackupManager.SQLBackupManager.bAddPendingJob(arg);
+                SQLBackupManager.SQLPendingBackups.Instance().RetrieveAllPendingJobs();
+            }
+            catch (Exception ex)
+            {
+                CoreStaticMembers.ologger.LogException("Failed taking up the pending SQL backups", ex);
+            }
             DateTime startAt = DateTime.Now.AddMinutes(args.Contains("-DelayServer") ? settings._Configurations.DelayStartMinutes : 0);
             while (DateTime.Now < startAt && !File.Exists(StopFilePath))
                 Thread.Sleep(500);

@@ -16,7 +16,7 @@ namespace Dalvonia.SQLBackupManager
     /// optional SQL login and databases) are its Job element in the SQL job settings file:
     /// &lt;SQLJobs&gt;&lt;Job ID="..." Server="..." [UserName="..." Password="..."]&gt;&lt;Database&gt;name&lt;/Database&gt;...&lt;/Job&gt;&lt;/SQLJobs&gt;.
     /// Each database is backed up into the SQL backup cache folder; its pending row is flagged and removed once
-    /// the server has made the backup, and kept when it fails.
+    /// the server has made the backup, and kept when it fails or the agent ends first (the next start takes it up).
     /// </summary>
     public class SQLBackupManager
     {
@@ -30,7 +30,7 @@ namespace Dalvonia.SQLBackupManager
                 _jobs.Enqueue(job);
                 if (_runner != null)
                     return;
-                _runner = new Thread(RunJobs) { Name = "SQLBackupManager" };
+                _runner = new Thread(RunJobs) { Name = "SQLBackupManager", IsBackground = true };
                 _runner.Start();
             }
         }
