@@ -12,7 +12,6 @@ namespace Microsoft.Win32.TaskScheduler
     {
         public string Name { get; private set; }
         public TaskDefinition Definition { get; private set; }
-        public string UserId { get; private set; }
         /// <summary>MinValue until the task has run.</summary>
         public DateTime LastRunTime { get; private set; } = DateTime.MinValue;
         DateTime _registered;
@@ -47,9 +46,9 @@ namespace Microsoft.Win32.TaskScheduler
                 action.Run();
         }
 
-        internal static Task Create(string file, string name, TaskDefinition definition, string userId)
+        internal static Task Create(string file, string name, TaskDefinition definition)
         {
-            Task task = new Task { _file = file, Name = name, Definition = definition, UserId = userId, _registered = DateTime.Now };
+            Task task = new Task { _file = file, Name = name, Definition = definition, _registered = DateTime.Now };
             task.Save();
             return task;
         }
@@ -65,7 +64,6 @@ namespace Microsoft.Win32.TaskScheduler
             root.SetAttribute("Compatibility", Definition.Settings.Compatibility.ToString());
             root.SetAttribute("LogonType", Definition.Principal.LogonType.ToString());
             root.SetAttribute("RunLevel", Definition.Principal.RunLevel.ToString());
-            root.SetAttribute("UserId", UserId ?? "");
             foreach (Trigger trigger in Definition.Triggers)
                 trigger.Save((XmlElement)root.AppendChild(doc.CreateElement("Trigger")));
             foreach (ExecAction action in Definition.Actions.OfType<ExecAction>())
@@ -104,7 +102,6 @@ namespace Microsoft.Win32.TaskScheduler
                 _file = file,
                 Name = root.GetAttribute("Name"),
                 Definition = definition,
-                UserId = root.GetAttribute("UserId"),
                 _registered = DateTime.Parse(root.GetAttribute("Registered"), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind),
                 LastRunTime = DateTime.Parse(root.GetAttribute("LastRun"), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind)
             };

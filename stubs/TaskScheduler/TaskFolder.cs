@@ -24,7 +24,7 @@ namespace Microsoft.Win32.TaskScheduler
             if (File.Exists(FileOf(path)) ? createType == TaskCreation.Create : createType == TaskCreation.Update)
                 throw new InvalidOperationException("Task " + path + (createType == TaskCreation.Create ? " already exists" : " does not exist"));
             definition.Principal.LogonType = logonType;
-            return Task.Create(FileOf(path), path, definition, userId);
+            return Task.Create(FileOf(path), path, definition);
         }
 
         public void DeleteTask(string name, bool exceptionOnNotExists = true)
