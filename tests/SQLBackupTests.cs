@@ -48,6 +48,15 @@ namespace Dalvonia.Tests
         }
 
         [Fact]
+        public void TwelveOClockCountsAsNoonOrMidnightInTheScheduledTime()
+        {
+            var scheduler = new SQLTaskScheduler();
+            Assert.Equal(12 * 60 + 30, scheduler.MinutesAfterMidnight(12, 30, SharedClass.enumAMPM.PM));
+            Assert.Equal(30, scheduler.MinutesAfterMidnight(12, 30, SharedClass.enumAMPM.AM));
+            Assert.Equal(14 * 60, scheduler.MinutesAfterMidnight(2, 0, SharedClass.enumAMPM.PM));
+        }
+
+        [Fact]
         public void TheLatestPendingJobIsSentToItsServerAndKeptWhenTheConnectionFails()
         {
             File.WriteAllText(Settings.GetInstance()._DalvoniaPaths.SQLJobSettingsPath, @"<SQLJobs>
