@@ -48,6 +48,15 @@ namespace Dalvonia.Tests
         }
 
         [Fact]
+        public void TwelveOClockCountsAsNoonOrMidnightInTheScheduledTime()
+        {
+            var scheduler = new SQLTaskScheduler();
+            Assert.Equal(12 * 60 + 30, scheduler.MinutesAfterMidnight(12, 30, SharedClass.enumAMPM.PM));
+            Assert.Equal(30, scheduler.MinutesAfterMidnight(12, 30, SharedClass.enumAMPM.AM));
+            Assert.Equal(14 * 60, scheduler.MinutesAfterMidnight(2, 0, SharedClass.enumAMPM.PM));
+        }
+
+        [Fact]
         public void TheLatestPendingJobIsSentToItsServerAndKeptWhenTheConnectionFails()
         {
             File.WriteAllText(Settings.GetInstance()._DalvoniaPaths.SQLJobSettingsPath, @"<SQLJobs>
@@ -70,6 +79,9 @@ namespace Dalvonia.Tests
             Assert.DoesNotContain("@Database = Sales", log);
             var count = new SQLiteCommand("SELECT COUNT(*) FROM Jobs WHERE Finished = 0 AND JobID IN ('job-q1', 'job-q2')", SQLPendingBackups.Instance().myConnection);
             Assert.Equal(2L, count.ExecuteScalar());
+            SQLPendingBackups.Instance().RemoveRow("job-q1", 0, "Sales");
+            SQLPendingBackups.Instance().RemoveRow("job-q2", 2, "Stock");
+            Assert.Equal(0L, count.ExecuteScalar());
         }
     }
 }
