@@ -378,8 +378,12 @@ namespace PritaFen
             secAttr.nLength = Marshal.SizeOf(typeof(CommonWin32.SECURITY_ATTRIBUTES));
             secAttr.bInheritHandle = true;
             secAttr.pSecurityDescriptor = pSecDesc;
-            CommonWin32.InitializeSecurityDescriptor(pSecDesc, 1);
-            CommonWin32.SetSecurityDescriptorDacl(pSecDesc, true, IntPtr.Zero, false); 
+            try
+            {
+                CommonWin32.InitializeSecurityDescriptor(pSecDesc, 1);
+                CommonWin32.SetSecurityDescriptorDacl(pSecDesc, true, IntPtr.Zero, false);
+            }
+            catch (DllNotFoundException) { } // no advapi32 under Mono: the descriptor is not used
 
 			string sklog_username = "";
 			string sklog_password = "";
@@ -618,6 +622,7 @@ namespace PritaFen
             LogToFile("StartupProc -- Begin", LogActionStatus.ACTION_SUCCESS);
 
 			Settings.GetInstance().LoadFeaturesXML();
+			Settings.GetInstance().UpdatePaths();
 
 			m_evtTerminateSignal.Reset();
 
@@ -798,7 +803,7 @@ namespace PritaFen
             int matchCount = 0;
             foreach (Process pproc in proc)
             {
-                if (pproc.ProcessName == DalvoniaProcess)
+                if (pproc.ProcessName == DalvoniaProcess || MonoProgramName(pproc) == DalvoniaProcess)
                 {
                     matchCount++;
                     LogToFile("Process found: " + pproc.ProcessName, LogActionStatus.ACTION_SUCCESS);
@@ -816,6 +821,23 @@ namespace PritaFen
             return null;
         }
         
+        /// <summary>
+        /// Under Mono a program runs as "mono Name.exe ...", so its process name is the runtime's;
+        /// the program's own name is the first .exe on its command line.
+        /// </summary>
+        private static string MonoProgramName(Process proc)
+        {
+            try
+            {
+                string exe = File.ReadAllText("/proc/" + proc.Id + "/cmdline").Split('\0').FirstOrDefault(a => a.EndsWith(".exe", StringComparison.OrdinalIgnoreCase));
+                return exe == null ? null : Path.GetFileNameWithoutExtension(exe);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
         private string TryGetProcessStartTime(Process proc)
         {
             try
@@ -849,7 +871,7 @@ namespace PritaFen
 				LogToFile("1-I am: " + identity.Name, LogActionStatus.ACTION_SUCCESS);
 			}
 
-			CommonWin32.RevertToSelf();
+			try { CommonWin32.RevertToSelf(); } catch (DllNotFoundException) { } // no advapi32 under Mono: nothing to revert
 
 			WindowsIdentity identity1 = System.Security.Principal.WindowsIdentity.GetCurrent();
 			if (identity1!=null)
@@ -915,7 +937,7 @@ namespace PritaFen
 							}
 						}
 						
-						CommonWin32.RevertToSelf();
+						try { CommonWin32.RevertToSelf(); } catch (DllNotFoundException) { } // no advapi32 under Mono: nothing to revert
 						
 						m_process = new UserProcess.ProcessStarter(m_sDalvoniaExePath, m_sDalvoniaExePath, "-DelayServer");
 
@@ -1498,7 +1520,7 @@ namespace PritaFen
 					{
 						ShutdownDalvonia();
 						LogToFile("Dalvonia Killed. REVERT TO SELF. then run Dalvonia in session " + sessionID, LogActionStatus.ACTION_SUCCESS);
-						CommonWin32.RevertToSelf();
+						try { CommonWin32.RevertToSelf(); } catch (DllNotFoundException) { } // no advapi32 under Mono: nothing to revert
 
 						m_process = new UserProcess.ProcessStarter(m_sDalvoniaExePath, m_sDalvoniaExePath, "-DelayServer");
 						m_process.SetLogger(oLogger);
@@ -1530,7 +1552,7 @@ namespace PritaFen
 				LogToFile("No Dalvonia process is running on system", LogActionStatus.ACTION_SUCCESS);
 				LogToFile("REVERT TO SELF. then run Dalvonia in session " + sessionID, LogActionStatus.ACTION_SUCCESS);
 
-				CommonWin32.RevertToSelf();
+				try { CommonWin32.RevertToSelf(); } catch (DllNotFoundException) { } // no advapi32 under Mono: nothing to revert
 
 				//start Dalvonia in target session
 				m_process = new UserProcess.ProcessStarter(m_sDalvoniaExePath, m_sDalvoniaExePath, "-DelayServer");

@@ -19,5 +19,7 @@ namespace ZetaLongPaths
         public string FullName => _info.FullName;
 
         public long Length => _info.Length;
+
+        public FileStream OpenCreate() => new FileStream(_info.FullName, FileMode.Create, FileAccess.ReadWrite, FileShare.Read | FileShare.Write);
     }
 }

@@ -12,6 +12,8 @@ namespace ZetaLongPaths
 
         public static void CreateDirectory(string path) => Directory.CreateDirectory(path);
 
+        public static void DeleteFile(string path) => File.Delete(path);
+
         public static void DeleteDirectory(string path, bool recursive) => Directory.Delete(path, recursive);
 
         public static ZlpDirectoryInfo[] GetDirectories(string path, string pattern) =>

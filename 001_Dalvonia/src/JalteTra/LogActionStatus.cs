@@ -11,6 +11,8 @@ namespace JalteTra
         ERROR,
         FAILURE,
         STATUS_FAILED = FAILURE,
-        Failed = FAILURE
+        Failed = FAILURE,
+        ACTION_SUCCESS = Normal,
+        ACTION_FAILED = FAILURE
     }
 }

@@ -18,6 +18,10 @@ namespace JalteTra
         StateChanged,
         UserActions,
         Internal,
-        WriteToFile
+        WriteToFile,
+        INFO = Generic,
+        WARNING = Warning,
+        ERROR = Error,
+        EXCEPTION = Error
     }
 }

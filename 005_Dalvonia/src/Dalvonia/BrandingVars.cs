@@ -9,5 +9,7 @@ namespace Dalvonia
         public string ResellerServiceURL = string.Empty;
         public string ProductName = "Dalvonia";
         public string CompanyName = "Zenmevio LTD";
+        public string ProductExeName = "Dalvonia.exe";
+        public string RestoreExeName = "QuavaNix.exe";
     }
 }
