@@ -5,6 +5,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using JalteTra;
 
 namespace NAT.INFRA
@@ -63,6 +64,10 @@ namespace NAT.INFRA
                         WorkingDirectory = Path.GetDirectoryName(_exePath)
                     };
                     Process proc = Process.Start(psi);
+                    // CreateProcess returns with the program's image in place; Mono forks first and
+                    // runs the program a moment later, so wait for it to show on its command line.
+                    for (int i = 0; i < 50 && !proc.HasExited && !ReadCommandLine(proc).Contains(Path.GetFileName(_exePath)); i++)
+                        Thread.Sleep(100);
                     Log("ProcessStarter stand-in: started " + _exePath + " " + _args + " as process " + proc.Id);
                     return true;
                 }
@@ -71,6 +76,12 @@ namespace NAT.INFRA
                     Log("ProcessStarter stand-in: could not start " + _exePath + ": " + e.Message);
                     return false;
                 }
+            }
+
+            private static string ReadCommandLine(Process proc)
+            {
+                try { return File.ReadAllText("/proc/" + proc.Id + "/cmdline"); }
+                catch (Exception) { return string.Empty; }
             }
 
             private void Log(string msg)
