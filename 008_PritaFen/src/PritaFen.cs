@@ -803,7 +803,7 @@ namespace PritaFen
             int matchCount = 0;
             foreach (Process pproc in proc)
             {
-                if (pproc.ProcessName == DalvoniaProcess || MonoProgramName(pproc) == DalvoniaProcess)
+                if (ProgramName(pproc) == DalvoniaProcess)
                 {
                     matchCount++;
                     LogToFile("Process found: " + pproc.ProcessName, LogActionStatus.ACTION_SUCCESS);
@@ -822,15 +822,21 @@ namespace PritaFen
         }
         
         /// <summary>
-        /// Under Mono a program runs as "mono Name.exe ...", so its process name is the runtime's;
-        /// the program's own name is the first .exe on its command line.
+        /// The process name; under Mono a program runs as "mono Name.exe ...", so its process name is
+        /// the runtime's and the program's own name is the first .exe on its command line. One
+        /// started by its full path from another folder is another installation's, not this
+        /// service's. A process that has ended meanwhile has no name.
         /// </summary>
-        private static string MonoProgramName(Process proc)
+        private static string ProgramName(Process proc)
         {
             try
             {
-                string exe = File.ReadAllText("/proc/" + proc.Id + "/cmdline").Split('\0').FirstOrDefault(a => a.EndsWith(".exe", StringComparison.OrdinalIgnoreCase));
-                return exe == null ? null : Path.GetFileNameWithoutExtension(exe);
+                string exe = File.Exists("/proc/" + proc.Id + "/cmdline") ? File.ReadAllText("/proc/" + proc.Id + "/cmdline").Split('\0').FirstOrDefault(a => a.EndsWith(".exe", StringComparison.OrdinalIgnoreCase)) : null;
+                if (exe == null)
+                    return proc.ProcessName;
+                if (Path.IsPathRooted(exe) && Path.GetDirectoryName(exe) != Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location))
+                    return null;
+                return Path.GetFileNameWithoutExtension(exe);
             }
             catch (Exception)
             {
