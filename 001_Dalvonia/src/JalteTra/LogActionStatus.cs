@@ -6,13 +6,13 @@ namespace JalteTra
     public enum LogActionStatus
     {
         Normal,
+        ACTION_SUCCESS = Normal,
         Debug,
         InfoFail,
         ERROR,
         FAILURE,
+        ACTION_FAILED = FAILURE,
         STATUS_FAILED = FAILURE,
-        Failed = FAILURE,
-        ACTION_SUCCESS = Normal,
-        ACTION_FAILED = FAILURE
+        Failed = FAILURE
     }
 }

@@ -8,9 +8,13 @@ namespace JalteTra
     {
         Generic,
         Information = Generic,
+        INFO = Generic,
         DEBUG,
         Warning,
+        WARNING = Warning,
         Error,
+        ERROR = Error,
+        EXCEPTION = Error,
         FILE,
         TYPE_FILE = FILE,
         ACT_IO = FILE,
@@ -18,10 +22,6 @@ namespace JalteTra
         StateChanged,
         UserActions,
         Internal,
-        WriteToFile,
-        INFO = Generic,
-        WARNING = Warning,
-        ERROR = Error,
-        EXCEPTION = Error
+        WriteToFile
     }
 }

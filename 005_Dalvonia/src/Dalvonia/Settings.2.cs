@@ -747,10 +747,10 @@ namespace Dalvonia
                     catch { return string.Empty; }
 
                 case SettingsType.FeaturesSetting:
+                case SettingsType.REGISTRY:
                 case SettingsType.String:
                 case SettingsType.Settings_File_Read_Only:
                 case SettingsType.APP_SETTINGS:
-                case SettingsType.REGISTRY:
                     // Not converted to a string, so a non-string value makes the (string) casts in
                     // the callers throw. Those callers then fall back to their catch defaults.
                     try { return _FeaturesSetting[Key]; }
@@ -763,10 +763,10 @@ namespace Dalvonia
         {
             OnlineSetup,
             FeaturesSetting,
+            REGISTRY,
             String,
             Settings_File_Read_Only,
-            APP_SETTINGS,
-            REGISTRY
+            APP_SETTINGS
         }
 
         /// <summary>

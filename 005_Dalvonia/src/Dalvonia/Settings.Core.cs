@@ -16,10 +16,6 @@ namespace Dalvonia
         public const string DPK = "DPK.dat";
         private static readonly char OSSepChar = Path.DirectorySeparatorChar;
         public readonly string DalvoniaPWCheckAppName = "DalvoniaPWCheck.exe";
-        public readonly string MainExecName = "Dalvonia.exe";
-        public readonly string QuavaNixAppName = "QuavaNix.exe";
-        public readonly string COMPANY_NAME_GENERIC = "Zenmevio";
-        public readonly string PRODUCT_NAME_GENERIC = "Dalvonia";
 
         /// <summary>
         /// Config, user info, logs and cache live here, outside the program folder.
@@ -167,20 +163,9 @@ namespace Dalvonia
             return IsFeatureOn("AppConfig:SystemBackup");
         }
 
-        /// <summary>
-        /// In server mode the service starts the backup agent and keeps it running.
-        /// </summary>
         public bool IsServerMode()
         {
             return IsFeatureOn("AppConfig:ServerMode");
-        }
-
-        /// <summary>
-        /// The marker the agent leaves when the user exits it on purpose; the service then does not start it again.
-        /// </summary>
-        public static string GetExitConfigPath()
-        {
-            return Path.Combine(DataFolder, "Exit.cfg");
         }
 
         public bool IsPolar()
