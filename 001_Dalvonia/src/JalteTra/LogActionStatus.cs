@@ -5,8 +5,8 @@ namespace JalteTra
     /// </summary>
     public enum LogActionStatus
     {
-        Normal,
         ACTION_SUCCESS = Normal,
+        Normal = 0,
         Debug,
         InfoFail,
         ERROR,
