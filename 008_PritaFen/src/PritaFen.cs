@@ -823,15 +823,16 @@ namespace PritaFen
         
         /// <summary>
         /// The process name; under Mono a program runs as "mono Name.exe ...", so its process name is
-        /// the runtime's and the program's own name is the first .exe on its command line. One
-        /// started by its full path from another folder is another installation's, not this
+        /// the runtime's and the program's own name is the first .exe on the runtime's command line.
+        /// One started by its full path from another folder is another installation's, not this
         /// service's. A process that has ended meanwhile has no name.
         /// </summary>
         private static string ProgramName(Process proc)
         {
             try
             {
-                string exe = File.Exists("/proc/" + proc.Id + "/cmdline") ? File.ReadAllText("/proc/" + proc.Id + "/cmdline").Split('\0').FirstOrDefault(a => a.EndsWith(".exe", StringComparison.OrdinalIgnoreCase)) : null;
+                string[] cmdLine = File.Exists("/proc/" + proc.Id + "/cmdline") ? File.ReadAllText("/proc/" + proc.Id + "/cmdline").Split('\0') : new string[0];
+                string exe = cmdLine.Length > 0 && Path.GetFileName(cmdLine[0]).StartsWith("mono") ? cmdLine.FirstOrDefault(a => a.EndsWith(".exe", StringComparison.OrdinalIgnoreCase)) : null;
                 if (exe == null)
                     return proc.ProcessName;
                 if (Path.IsPathRooted(exe) && Path.GetDirectoryName(exe) != Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location))
