@@ -25,5 +25,7 @@ namespace ZetaLongPaths
         public bool Exists => File.Exists(FullName);
 
         public System.DateTime LastWriteTimeUtc => _info.LastWriteTimeUtc;
+
+        public FileStream OpenCreate() => new FileStream(_info.FullName, FileMode.Create, FileAccess.ReadWrite, FileShare.Read | FileShare.Write);
     }
 }

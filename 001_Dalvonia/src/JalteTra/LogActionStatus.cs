@@ -5,11 +5,13 @@ namespace JalteTra
     /// </summary>
     public enum LogActionStatus
     {
-        Normal,
+        ACTION_SUCCESS = Normal,
+        Normal = 0,
         Debug,
         InfoFail,
         ERROR,
         FAILURE,
+        ACTION_FAILED = FAILURE,
         STATUS_FAILED = FAILURE,
         OPERATION_FAILED = FAILURE,
         Failed = FAILURE

@@ -8,9 +8,13 @@ namespace JalteTra
     {
         Generic,
         Information = Generic,
+        INFO = Generic,
         DEBUG,
         Warning,
+        WARNING = Warning,
         Error,
+        ERROR = Error,
+        EXCEPTION = Error,
         FILE,
         TYPE_FILE = FILE,
         ACT_IO = FILE,

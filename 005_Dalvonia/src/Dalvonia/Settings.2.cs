@@ -747,6 +747,7 @@ namespace Dalvonia
                     catch { return string.Empty; }
 
                 case SettingsType.FeaturesSetting:
+                case SettingsType.REGISTRY:
                 case SettingsType.String:
                 case SettingsType.Settings_File_Read_Only:
                 case SettingsType.APP_SETTINGS:
@@ -762,6 +763,7 @@ namespace Dalvonia
         {
             OnlineSetup,
             FeaturesSetting,
+            REGISTRY,
             String,
             Settings_File_Read_Only,
             APP_SETTINGS
