@@ -15,22 +15,27 @@ namespace Dalvonia.Tests
 
         public BackupAgentTests()
         {
-            TestEnv.Start();
-            string accounts = Path.Combine(TestEnv.ServerData, "accounts.xml");
-            if (!File.ReadAllText(accounts).Contains("m-agent-1"))
-                File.WriteAllText(accounts, File.ReadAllText(accounts).Replace("</Accounts>",
-                    "<Account Email='agent@test.local' Password='agentpw1' State='active' UserID='6' Quota='1000000'><Machine GUID='m-agent-1' Name='AGENT-PC' /></Account></Accounts>"));
-            Settings settings = Settings.GetInstance();
-            File.WriteAllText(settings._DalvoniaPaths.MachineInfoPath,
-                "<MachineInfo><AccountEmail>agent@test.local</AccountEmail><AccountPassWord>agentpw1</AccountPassWord><MachineGUID>m-agent-1</MachineGUID></MachineInfo>");
-            _mine = Path.Combine(TestEnv.Root, "agent-" + Guid.NewGuid().ToString("N"));
+            _mine = UseAgentMachine();
             Write("Docs/a.txt", "a");
             Write("Docs/Deep/er/b.txt", "b");
             Write("Docs/Cache/c.txt", "excluded child");
             Write("Docs/d.tmp", "excluded extension");
             Write("Photos/p.jpg", "photo");
-            File.WriteAllText(settings._DalvoniaPaths.DataXMLPath, "<DataXML><Folder Path='" + _mine + "/Docs' ExcludedExtensions='.tmp'><ExcludedChild Path='"
+            File.WriteAllText(Settings.GetInstance()._DalvoniaPaths.DataXMLPath, "<DataXML><Folder Path='" + _mine + "/Docs' ExcludedExtensions='.tmp'><ExcludedChild Path='"
                 + _mine + "/Docs/Cache'/></Folder><Folder Path='" + _mine + "/Photos'/></DataXML>");
+        }
+
+        /// <summary>Makes this machine m-agent-1 of agent@test.local; returns a new folder for the selection.</summary>
+        internal static string UseAgentMachine()
+        {
+            TestEnv.Start();
+            string accounts = Path.Combine(TestEnv.ServerData, "accounts.xml");
+            if (!File.ReadAllText(accounts).Contains("m-agent-1"))
+                File.WriteAllText(accounts, File.ReadAllText(accounts).Replace("</Accounts>",
+                    "<Account Email='agent@test.local' Password='agentpw1' State='active' UserID='6' Quota='1000000'><Machine GUID='m-agent-1' Name='AGENT-PC' /></Account></Accounts>"));
+            File.WriteAllText(Settings.GetInstance()._DalvoniaPaths.MachineInfoPath,
+                "<MachineInfo><AccountEmail>agent@test.local</AccountEmail><AccountPassWord>agentpw1</AccountPassWord><MachineGUID>m-agent-1</MachineGUID></MachineInfo>");
+            return Path.Combine(TestEnv.Root, "agent-" + Guid.NewGuid().ToString("N"));
         }
 
         void Write(string path, string text)

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Xml;
@@ -8,6 +10,7 @@ using Backrack;
 using Dalvonia.CommonTypes;
 using Dalvonia.DataXMlHandler;
 using Dalvonia.Versioning;
+using Dalvonia.xDeltaManager;
 using DalvoniaSharedLib;
 using JalteTra;
 using ZetaLongPaths;
@@ -35,6 +38,16 @@ namespace Dalvonia.BackupManager
         private long nConsumedFilesCount = 0;
         private UpdateBackupDate oUpdateBackupDate;
         private readonly GlobalDeDup oGlobalDeDup = new GlobalDeDup();
+
+        /// <summary>
+        /// m_flags bit of an item kept in cold storage (VerifyBlockLevelSingleFileStorage reads it).
+        /// </summary>
+        private const ulong ColdStorageFlag = 262144ul;
+
+        /// <summary>
+        /// The versioning flags of each file this pass sends, recorded once the server has it.
+        /// </summary>
+        private readonly Dictionary<string, ulong> _sentFlags = new Dictionary<string, ulong>();
 
         public BackupManager()
         {
@@ -92,6 +105,7 @@ namespace Dalvonia.BackupManager
             Settings settings = Settings.GetInstance();
             CoreStaticMembers.ologger.LogToFile("Backup pass started", LogActionStatus.Normal, LogActionType.StateChanged);
             CoreStaticMembers.oCurrentBackupManagerState = BackupManagerStatus.Scanning;
+            VerifyBlockLevelFilesStorage();
             BackupList backupList = new BackupList();
             DataXMLHandler.nPopulatedCount = 0;
             foreach (DataXMLHandler.SelectedFolder folder in DataXMLHandler.LoadSelection(settings._DalvoniaPaths.DataXMLPath))
@@ -110,13 +124,30 @@ namespace Dalvonia.BackupManager
 
             CoreStaticMembers.oCurrentBackupManagerState = BackupManagerStatus.Uploading;
             Directory.CreateDirectory(settings._DalvoniaPaths.DeDupTempFolderPath);
+            ColdStorageValidator coldStorageValidator = new ColdStorageValidator(settings._DalvoniaPaths.DataXMLPath);
             int nQueued = 0;
             foreach (IZlpFileSystemInfo item in backupList.Entries)
             {
                 if (!(item is ZlpFileInfo))
                     continue;
                 XmlDocument xItem = new XmlDocument();
-                ((XmlElement)xItem.AppendChild(xItem.CreateElement("DeDupItem"))).SetAttribute("Path", item.FullName);
+                XmlElement xQueued = (XmlElement)xItem.AppendChild(xItem.CreateElement("DeDupItem"));
+                xQueued.SetAttribute("Path", item.FullName);
+                ulong nFlags = 0;
+                if (Settings.ValidateColdStorageitem(coldStorageValidator.IsColdStorageFile(item.FullName, !settings._Configurations.DontFollowJunctions)))
+                {
+                    xQueued.SetAttribute("ColdStorage", "1");
+                    nFlags |= ColdStorageFlag;
+                }
+                else if (IsBlockLevelFile(item.FullName))
+                {
+                    if (!bQueueBlockLevel(xQueued, item.FullName))
+                        continue;
+                    nFlags |= VersioningManager.BlockLevelFlag;
+                }
+                if (settings._Configurations.EnbaleHybridBackup)
+                    vCopyToHybrid(item.FullName, settings._Configurations.HybridBackupFolder);
+                _sentFlags[item.FullName] = nFlags;
                 xItem.Save(Path.Combine(settings._DalvoniaPaths.DeDupTempFolderPath, Guid.NewGuid().ToString("N") + ".xml"));
                 nQueued++;
             }
@@ -126,6 +157,59 @@ namespace Dalvonia.BackupManager
             CoreStaticMembers.oVersioningManager.Save();
             CoreStaticMembers.oCurrentBackupManagerState = BackupManagerStatus.Idle;
             CoreStaticMembers.ologger.LogToFile("Backup pass ended", LogActionStatus.Normal, LogActionType.StateChanged);
+        }
+
+        /// <summary>
+        /// A file named in the settings' BlockLevelFiles, or whose extension is in BlockLevelExt (';'-separated, dots optional).
+        /// </summary>
+        private static bool IsBlockLevelFile(string sPath)
+        {
+            Configurations config = Settings.GetInstance()._Configurations;
+            if (config.BlockLevelFiles != null && config.BlockLevelFiles.Exists(f => string.Equals(f, sPath, StringComparison.OrdinalIgnoreCase)))
+                return true;
+            string sExt = Path.GetExtension(sPath).TrimStart('.');
+            return sExt != "" && (config.BlockLevelExt ?? "").Split(';').Any(e => string.Equals(e.Trim().TrimStart('.'), sExt, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// Without a local base, the file becomes the base and is sent whole; otherwise its xdelta3 delta
+        /// against the base is sent. False when the delta cannot be made (the file waits for the next pass).
+        /// </summary>
+        private static bool bQueueBlockLevel(XmlElement xQueued, string sPath)
+        {
+            string sBase = xdeltaManager.GetBaseFilePath(sPath);
+            string sUpload = sBase;
+            if (File.Exists(sBase))
+                sUpload = xdeltaManager.CreateDelta(sBase, sPath);
+            else
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(sBase));
+                File.Copy(sPath, sBase, true);
+            }
+            if (sUpload == null)
+                return false;
+            xQueued.SetAttribute("BlockLevel", sUpload == sBase ? "base" : "delta");
+            xQueued.SetAttribute("Upload", sUpload);
+            xQueued.SetAttribute("Size", new FileInfo(sPath).Length.ToString());
+            return true;
+        }
+
+        /// <summary>
+        /// The hybrid copy: &lt;hybrid folder&gt;/&lt;the server's path of the file&gt;, as the hybrid restore reads it.
+        /// </summary>
+        private static void vCopyToHybrid(string sPath, string sHybridFolder)
+        {
+            try
+            {
+                string sCopy = Path.Combine(sHybridFolder, DalvoniaManager.sGetRemotePath(sPath));
+                Directory.CreateDirectory(Path.GetDirectoryName(sCopy));
+                File.Copy(sPath, sCopy, true);
+                File.SetLastWriteTimeUtc(sCopy, File.GetLastWriteTimeUtc(sPath));
+            }
+            catch (Exception ex)
+            {
+                CoreStaticMembers.ologger.LogException("Hybrid copy of " + sPath + " failed", ex);
+            }
         }
 
         private void oGlobalDeDup_DeDuplicationFailedEvent(string[] files, DalvoniaErrorCodes[] codes, string[] fileGuids, string[] serverIds, bool bRetry)
@@ -144,10 +228,14 @@ namespace Dalvonia.BackupManager
         {
             if (code != DalvoniaErrorCodes.Success)
             {
+                // A block-level base the server did not get is made again next time.
+                File.Delete(xdeltaManager.GetBaseFilePath(sPath));
                 CoreStaticMembers.ologger.LogError("Backup of " + sPath + " failed: " + code);
                 return;
             }
-            CoreStaticMembers.oVersioningManager.SetBackedUp(sPath, 0);
+            ulong nFlags;
+            _sentFlags.TryGetValue(sPath, out nFlags);
+            CoreStaticMembers.oVersioningManager.SetBackedUp(sPath, nFlags);
             CoreStaticMembers.ologger.LogToFile("Backed up " + sPath + ": " + sHow);
         }
     }

@@ -127,8 +127,6 @@ namespace Dalvonia.BackupManager
             // If the run-now event is null, nothing happens, including the server notification.
             if (eventRunBackupNow != null)
             {
-                eventRunBackupNow.Set();
-
                 if (Settings.GetInstance()._Configurations.EnbaleHybridBackup
                     && Settings.GetInstance()._Configurations.EnabledHybridPasswordProtection)
                 {
@@ -138,6 +136,8 @@ namespace Dalvonia.BackupManager
                     HybridNetworkLocationsAccess.INSTANCE.ConnectToRemoteNetworkLocation();
 
                 }
+
+                eventRunBackupNow.Set();
 
                 if (notifyServer)
                 {

@@ -12,7 +12,8 @@ namespace Dalvonia
 {
     /// <summary>
     /// The CheckDeDuplication action: the backup pass queues each file to send as a file
-    /// &lt;DeDupItem Path="local path"/&gt; (*.xml) in the folder the action names. The manager names the
+    /// &lt;DeDupItem Path="local path" [ColdStorage="1"] [BlockLevel="base|delta" Upload="the base or delta" Size]/&gt;
+    /// (*.xml) in the folder the action names. The manager names the
     /// queued files and their SHA-256 to the server, which answers which contents it already holds
     /// (and files those itself); the rest are uploaded (UploadFile), one call each. Results are raised as
     /// FilesDeDuplicationCheck (held by the server), UploadMultiFilesComplete (uploaded) and, when the
@@ -33,6 +34,7 @@ namespace Dalvonia
             MachineInfo oMachineInfo = new MachineInfo();
             oMachineInfo.bloadMachineInfoFromDisk();
             Dictionary<string, string> hashes = new Dictionary<string, string>();
+            Dictionary<string, XmlElement> queued = new Dictionary<string, XmlElement>();
             string[] queue = Directory.GetFiles(xAction.SelectSingleNode("DeDupTempDirDirectory").InnerText, "*.xml");
             foreach (string sItem in queue)
             {
@@ -42,8 +44,9 @@ namespace Dalvonia
                 try
                 {
                     using (SHA256 sha = SHA256.Create())
-                    using (FileStream stream = File.OpenRead(sPath))
+                    using (FileStream stream = File.OpenRead(sUploadPath(xItem.DocumentElement)))
                         hashes[sPath] = BitConverter.ToString(sha.ComputeHash(stream)).Replace("-", "");
+                    queued[sPath] = xItem.DocumentElement;
                 }
                 catch (Exception ex)
                 {
@@ -53,20 +56,25 @@ namespace Dalvonia
             if (hashes.Count > 0)
             {
                 vAddAccount(xAction, oMachineInfo);
+                // A block-level base or delta is always sent.
                 foreach (KeyValuePair<string, string> file in hashes)
-                    vAddFile(xAction, file.Key, file.Value);
-                XmlNode xReply = xSend(xDocAction);
-                if (xReply == null)
-                    return;
+                    if (!queued[file.Key].HasAttribute("BlockLevel"))
+                        vAddFile(xAction, file.Key, file.Value, queued[file.Key]);
                 HashSet<string> heldByServer = new HashSet<string>();
-                foreach (XmlElement xFile in xReply.SelectNodes("Files/File[@Held='1']"))
-                    heldByServer.Add(xFile.GetAttribute("Path"));
+                if (xAction.SelectSingleNode("File") != null)
+                {
+                    XmlNode xReply = xSend(xDocAction);
+                    if (xReply == null)
+                        return;
+                    foreach (XmlElement xFile in xReply.SelectNodes("Files/File[@Held='1']"))
+                        heldByServer.Add(xFile.GetAttribute("Path"));
+                }
                 List<string> held = new List<string>(), heldHashes = new List<string>(), heldRemote = new List<string>();
                 List<UploadedFileInfo> uploaded = new List<UploadedFileInfo>();
                 List<DalvoniaErrorCodes> codes = new List<DalvoniaErrorCodes>();
                 foreach (KeyValuePair<string, string> file in hashes)
                 {
-                    if (heldByServer.Contains(sGetRemotePath(file.Key)))
+                    if (heldByServer.Contains(sGetRemotePath(file.Key)) && !queued[file.Key].HasAttribute("BlockLevel"))
                     {
                         held.Add(file.Key);
                         heldHashes.Add(file.Value);
@@ -74,7 +82,7 @@ namespace Dalvonia
                         continue;
                     }
                     uploaded.Add(new UploadedFileInfo { sFileName = Convert.ToBase64String(Encoding.UTF8.GetBytes(file.Key)) });
-                    codes.Add(eUploadFile(oMachineInfo, file.Key, file.Value));
+                    codes.Add(eUploadFile(oMachineInfo, file.Key, file.Value, queued[file.Key]));
                 }
                 if (held.Count > 0)
                     FilesDeDuplicationCheck?.Invoke(held.ToArray(), held.ConvertAll(f => DalvoniaErrorCodes.Success).ToArray(), heldHashes.ToArray(), heldRemote.ToArray());
@@ -86,7 +94,15 @@ namespace Dalvonia
             CheckDeDupQueCompleteEvent?.Invoke();
         }
 
-        private DalvoniaErrorCodes eUploadFile(MachineInfo oMachineInfo, string sPath, string sHash)
+        /// <summary>
+        /// The bytes to send for a queued file: the file, or the block-level base or delta it names (Upload).
+        /// </summary>
+        private static string sUploadPath(XmlElement xQueued)
+        {
+            return xQueued.HasAttribute("Upload") ? xQueued.GetAttribute("Upload") : xQueued.GetAttribute("Path");
+        }
+
+        private DalvoniaErrorCodes eUploadFile(MachineInfo oMachineInfo, string sPath, string sHash, XmlElement xQueued)
         {
             XmlDocument xdoc = new XmlDocument();
             XmlElement xAction = (XmlElement)xdoc.AppendChild(xdoc.CreateElement("OnlineApi")).AppendChild(xdoc.CreateElement("Action"));
@@ -94,9 +110,9 @@ namespace Dalvonia
             vAddAccount(xAction, oMachineInfo);
             try
             {
-                XmlElement xFile = vAddFile(xAction, sPath, sHash);
+                XmlElement xFile = vAddFile(xAction, sPath, sHash, xQueued);
                 xFile.SetAttribute("M_Date", File.GetLastWriteTimeUtc(sPath).ToFileTimeUtc().ToString());
-                xFile.InnerText = Convert.ToBase64String(File.ReadAllBytes(sPath));
+                xFile.InnerText = Convert.ToBase64String(File.ReadAllBytes(sUploadPath(xQueued)));
             }
             catch (Exception ex)
             {
@@ -113,11 +129,18 @@ namespace Dalvonia
             xAction.AppendChild(xAction.OwnerDocument.CreateElement("GUID")).InnerText = oMachineInfo.MachineGUID;
         }
 
-        private static XmlElement vAddFile(XmlElement xAction, string sPath, string sHash)
+        /// <summary>
+        /// Names the file to the server, with how the pass stores it: ColdStorage="1", BlockLevel="base|delta"
+        /// and the file's Size.
+        /// </summary>
+        private static XmlElement vAddFile(XmlElement xAction, string sPath, string sHash, XmlElement xQueued)
         {
             XmlElement xFile = (XmlElement)xAction.AppendChild(xAction.OwnerDocument.CreateElement("File"));
             xFile.SetAttribute("Path", sGetRemotePath(sPath));
             xFile.SetAttribute("Hash", sHash);
+            foreach (string sName in new[] { "ColdStorage", "BlockLevel", "Size" })
+                if (xQueued.HasAttribute(sName))
+                    xFile.SetAttribute(sName, xQueued.GetAttribute(sName));
             return xFile;
         }
 
