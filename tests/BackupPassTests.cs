@@ -108,6 +108,18 @@ namespace Dalvonia.Tests
         }
 
         [Fact]
+        public void AFileWithAForcedVssExtensionIsReadThroughTheSnapshotPath()
+        {
+            Settings.GetInstance()._Configurations.ForcedVssExt = ".pst";
+            string local = Write("Mail/m.pst", TestEnv.Bytes(3000, 9));
+            Start("Mail", "1");
+            Assert.True(Wait(() => File.Exists(Stored("files", "Mail/m.pst"))));
+            Assert.Equal(File.ReadAllBytes(local), File.ReadAllBytes(Stored("files", "Mail/m.pst")));
+            string log = File.ReadAllText(Path.Combine(Settings.GetInstance()._DalvoniaPaths.LogsFolder, "Dalvonia.log"));
+            Assert.Contains("Reading " + local + " through the VSS snapshot path ", log);
+        }
+
+        [Fact]
         public void RunNowStartsAPassAtOnceAndTheServerRecordsTheBackupDate()
         {
             Write("Docs/a.txt", new byte[] { 5 });

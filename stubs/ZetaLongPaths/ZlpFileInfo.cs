@@ -24,6 +24,8 @@ namespace ZetaLongPaths
 
         public bool Exists => File.Exists(FullName);
 
+        public FileStream OpenRead() => _info.OpenRead();
+
         public System.DateTime LastWriteTimeUtc => _info.LastWriteTimeUtc;
     }
 }

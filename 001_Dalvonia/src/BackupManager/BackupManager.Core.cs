@@ -13,13 +13,15 @@ using Dalvonia.Versioning;
 using Dalvonia.xDeltaManager;
 using DalvoniaSharedLib;
 using JalteTra;
+using VSSManager;
 using ZetaLongPaths;
 
 namespace Dalvonia.BackupManager
 {
     /// <summary>
     /// The backup agent's engine: its worker runs one pass at start, then one each time RunBackup
-    /// wakes it or the configured backup interval passes, until Abort.
+    /// wakes it or the configured backup interval passes, until Abort. A file whose extension is in
+    /// ForcedVssExt is read through the VSS snapshot (EnableVSS), released at the end of the pass.
     /// </summary>
     internal partial class BackupManager
     {
@@ -126,6 +128,7 @@ namespace Dalvonia.BackupManager
             Directory.CreateDirectory(settings._DalvoniaPaths.DeDupTempFolderPath);
             ColdStorageValidator coldStorageValidator = new ColdStorageValidator(settings._DalvoniaPaths.DataXMLPath);
             int nQueued = 0;
+            bool bVssUsed = false;
             foreach (IZlpFileSystemInfo item in backupList.Entries)
             {
                 if (!(item is ZlpFileInfo))
@@ -133,6 +136,21 @@ namespace Dalvonia.BackupManager
                 XmlDocument xItem = new XmlDocument();
                 XmlElement xQueued = (XmlElement)xItem.AppendChild(xItem.CreateElement("DeDupItem"));
                 xQueued.SetAttribute("Path", item.FullName);
+                string sReadPath = item.FullName;
+                if (settings.EnableVSS() && HasExtension(item.FullName, settings._Configurations.ForcedVssExt))
+                {
+                    VSSSnapshotManager.GetInstance().SetLog(CoreStaticMembers.ologger);
+                    bVssUsed = true;
+                    string sVssPath;
+                    if (VSSSnapshotManager.GetInstance().GetVssVolumePath(item.FullName, out sVssPath))
+                    {
+                        sReadPath = sVssPath;
+                        xQueued.SetAttribute("Upload", sVssPath);
+                        CoreStaticMembers.ologger.LogToFile("Reading " + item.FullName + " through the VSS snapshot path " + sVssPath);
+                    }
+                    else
+                        CoreStaticMembers.ologger.LogToFile("No VSS snapshot path for " + item.FullName + ", reading it directly");
+                }
                 ulong nFlags = 0;
                 if (Settings.ValidateColdStorageitem(coldStorageValidator.IsColdStorageFile(item.FullName, !settings._Configurations.DontFollowJunctions)))
                 {
@@ -141,12 +159,12 @@ namespace Dalvonia.BackupManager
                 }
                 else if (IsBlockLevelFile(item.FullName))
                 {
-                    if (!bQueueBlockLevel(xQueued, item.FullName))
+                    if (!bQueueBlockLevel(xQueued, item.FullName, sReadPath))
                         continue;
                     nFlags |= VersioningManager.BlockLevelFlag;
                 }
                 if (settings._Configurations.EnbaleHybridBackup)
-                    vCopyToHybrid(item.FullName, settings._Configurations.HybridBackupFolder);
+                    vCopyToHybrid(item.FullName, sReadPath, settings._Configurations.HybridBackupFolder);
                 _sentFlags[item.FullName] = nFlags;
                 xItem.Save(Path.Combine(settings._DalvoniaPaths.DeDupTempFolderPath, Guid.NewGuid().ToString("N") + ".xml"));
                 nQueued++;
@@ -154,6 +172,8 @@ namespace Dalvonia.BackupManager
             CoreStaticMembers.ologger.LogToFile("Backup pass: " + nConsumedFilesCount + " item(s) scanned, " + nQueued + " to send");
             if (nQueued > 0 && !bBackupManagerAborted)
                 oGlobalDeDup.vSendOnlineHandlerRequest(null);
+            if (bVssUsed)
+                VSSSnapshotManager.GetInstance().DisposeSnapshot();
             CoreStaticMembers.oVersioningManager.Save();
             CoreStaticMembers.oCurrentBackupManagerState = BackupManagerStatus.Idle;
             CoreStaticMembers.ologger.LogToFile("Backup pass ended", LogActionStatus.Normal, LogActionType.StateChanged);
@@ -167,24 +187,32 @@ namespace Dalvonia.BackupManager
             Configurations config = Settings.GetInstance()._Configurations;
             if (config.BlockLevelFiles != null && config.BlockLevelFiles.Exists(f => string.Equals(f, sPath, StringComparison.OrdinalIgnoreCase)))
                 return true;
+            return HasExtension(sPath, config.BlockLevelExt);
+        }
+
+        /// <summary>
+        /// The file's extension is in the ';'-separated list (dots optional).
+        /// </summary>
+        private static bool HasExtension(string sPath, string sExtensions)
+        {
             string sExt = Path.GetExtension(sPath).TrimStart('.');
-            return sExt != "" && (config.BlockLevelExt ?? "").Split(';').Any(e => string.Equals(e.Trim().TrimStart('.'), sExt, StringComparison.OrdinalIgnoreCase));
+            return sExt != "" && (sExtensions ?? "").Split(';').Any(e => string.Equals(e.Trim().TrimStart('.'), sExt, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>
         /// Without a local base, the file becomes the base and is sent whole; otherwise its xdelta3 delta
         /// against the base is sent. False when the delta cannot be made (the file waits for the next pass).
         /// </summary>
-        private static bool bQueueBlockLevel(XmlElement xQueued, string sPath)
+        private static bool bQueueBlockLevel(XmlElement xQueued, string sPath, string sReadPath)
         {
             string sBase = xdeltaManager.GetBaseFilePath(sPath);
             string sUpload = sBase;
             if (File.Exists(sBase))
-                sUpload = xdeltaManager.CreateDelta(sBase, sPath);
+                sUpload = xdeltaManager.CreateDelta(sBase, sReadPath);
             else
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(sBase));
-                File.Copy(sPath, sBase, true);
+                File.Copy(sReadPath, sBase, true);
             }
             if (sUpload == null)
                 return false;
@@ -197,13 +225,13 @@ namespace Dalvonia.BackupManager
         /// <summary>
         /// The hybrid copy: &lt;hybrid folder&gt;/&lt;the server's path of the file&gt;, as the hybrid restore reads it.
         /// </summary>
-        private static void vCopyToHybrid(string sPath, string sHybridFolder)
+        private static void vCopyToHybrid(string sPath, string sReadPath, string sHybridFolder)
         {
             try
             {
                 string sCopy = Path.Combine(sHybridFolder, DalvoniaManager.sGetRemotePath(sPath));
                 Directory.CreateDirectory(Path.GetDirectoryName(sCopy));
-                File.Copy(sPath, sCopy, true);
+                File.Copy(sReadPath, sCopy, true);
                 File.SetLastWriteTimeUtc(sCopy, File.GetLastWriteTimeUtc(sPath));
             }
             catch (Exception ex)

@@ -26,6 +26,14 @@ namespace Dalvonia
             get { return Environment.ProcessorCount; }
         }
 
+        /// <summary>
+        /// Open files (the ForcedVssExt extensions) are read through a volume snapshot.
+        /// </summary>
+        public bool EnableVSS()
+        {
+            return IsFeatureOn("AppConfig:EnableVSS");
+        }
+
         public bool DisableCompression()
         {
             return !_Configurations.Compression;
