@@ -64,11 +64,6 @@ namespace Dalvonia.BackupManager
             oGlobalDeDup.OnlineHandlerUserFlagsUpdatedEvent += flags => CoreStaticMembers.ologger.LogToFile("User flags: " + flags);
         }
 
-        public CommonTypes.BackupManagerStatus State
-        {
-            get { return CoreStaticMembers.oCurrentBackupManagerState; }
-        }
-
         public void Start()
         {
             oBackupManagerWorker.RunWorkerAsync();

@@ -116,14 +116,14 @@ namespace Dalvonia
             _DalvoniaPaths.BrandFolder = Path.Combine(DataFolder, "Brand");
             _DalvoniaPaths.BackupCacheDirectory = string.IsNullOrEmpty(_Configurations.CacheFolder) ? Path.Combine(DataFolder, "Cache") : _Configurations.CacheFolder;
             _DalvoniaPaths.CSRestoreJobPath = Path.Combine(_DalvoniaPaths.BackupCacheDirectory, "CSRestoreJob");
+            _DalvoniaPaths.xDeltaTempFolder = Path.Combine(DataFolder, "Jobs", "xDelta");
+            _DalvoniaPaths.xDeltaBlocksTemp = Path.Combine(DataFolder, "Jobs", "xDeltaBlocks");
+            _DalvoniaPaths.xDeltaExecPath = "xdelta3";
+            _DalvoniaPaths.RSyncTempFolder = Path.Combine(DataFolder, "Jobs", "RSync");
             _DalvoniaPaths.DataXMLPath = Path.Combine(DataFolder, "DataXML.xml");
             _DalvoniaPaths.MachineInfoPath = Path.Combine(DataFolder, "MachineInfo.xml");
             _DalvoniaPaths.JobFolder = Path.Combine(DataFolder, "Jobs");
             _DalvoniaPaths.DeDupTempFolderPath = Path.Combine(_DalvoniaPaths.JobFolder, "DeDup");
-            _DalvoniaPaths.xDeltaTempFolder = Path.Combine(_DalvoniaPaths.JobFolder, "xDelta");
-            _DalvoniaPaths.xDeltaBlocksTemp = Path.Combine(_DalvoniaPaths.JobFolder, "xDeltaBlocks");
-            _DalvoniaPaths.xDeltaExecPath = "xdelta3";
-            _DalvoniaPaths.RSyncTempFolder = Path.Combine(_DalvoniaPaths.JobFolder, "RSync");
             Directory.CreateDirectory(DataFolder);
         }
 
