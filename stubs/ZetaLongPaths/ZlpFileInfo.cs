@@ -19,5 +19,7 @@ namespace ZetaLongPaths
         public string FullName => _info.FullName;
 
         public long Length => _info.Length;
+
+        public FileStream OpenRead() => _info.OpenRead();
     }
 }

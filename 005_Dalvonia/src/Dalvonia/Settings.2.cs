@@ -750,6 +750,7 @@ namespace Dalvonia
                 case SettingsType.String:
                 case SettingsType.Settings_File_Read_Only:
                 case SettingsType.APP_SETTINGS:
+                case SettingsType.Configuration:
                     // Not converted to a string, so a non-string value makes the (string) casts in
                     // the callers throw. Those callers then fall back to their catch defaults.
                     try { return _FeaturesSetting[Key]; }
@@ -764,7 +765,8 @@ namespace Dalvonia
             FeaturesSetting,
             String,
             Settings_File_Read_Only,
-            APP_SETTINGS
+            APP_SETTINGS,
+            Configuration
         }
 
         /// <summary>
