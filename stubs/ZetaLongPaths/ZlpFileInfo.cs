@@ -16,10 +16,10 @@ namespace ZetaLongPaths
         {
         }
 
+        public FileStream OpenRead() => _info.OpenRead();
+
         public string FullName => _info.FullName;
 
         public long Length => _info.Length;
-
-        public FileStream OpenRead() => _info.OpenRead();
     }
 }
