@@ -14,20 +14,12 @@ namespace Dalvonia.xDeltaManager
     {
         public static string GetBaseFilePath(string sItemFullPath)
         {
-            return Path.Combine(Settings.GetInstance()._DalvoniaPaths.xDeltaTempFolder, GetStoragePath(sItemFullPath)) + ".base";
+            return Path.Combine(Settings.GetInstance()._DalvoniaPaths.xDeltaTempFolder, GHelper.GetSHA(sItemFullPath).Replace('/', '_') + ".base");
         }
 
         public static string GetDeltaFilePath(string sItemFullPath)
         {
-            return Path.Combine(Settings.GetInstance()._DalvoniaPaths.xDeltaBlocksTemp, GetStoragePath(sItemFullPath)) + ".delta";
-        }
-
-        /// <summary>
-        /// The item's path as the server keeps it: no drive colon, no leading separator, '/' between names.
-        /// </summary>
-        public static string GetStoragePath(string sItemFullPath)
-        {
-            return sItemFullPath.Replace(":", "").Replace('\\', '/').TrimStart('/');
+            return Path.Combine(Settings.GetInstance()._DalvoniaPaths.xDeltaBlocksTemp, GHelper.GetSHA(sItemFullPath).Replace('/', '_') + ".delta");
         }
 
         /// <summary>
@@ -42,9 +34,9 @@ namespace Dalvonia.xDeltaManager
             try
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(sDeltaPath));
+                Directory.CreateDirectory(Path.GetDirectoryName(sBasePath));
                 if (bNewBase)
                 {
-                    Directory.CreateDirectory(Path.GetDirectoryName(sBasePath));
                     File.Copy(sSourcePath, sBasePath, true);
                 }
                 ProcessStartInfo start = new ProcessStartInfo("xdelta3", string.Format("-e -f -s \"{0}\" \"{1}\" \"{2}\"", sBasePath, sSourcePath, sDeltaPath));

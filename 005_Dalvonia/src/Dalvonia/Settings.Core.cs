@@ -118,7 +118,6 @@ namespace Dalvonia
             _DalvoniaPaths.CSRestoreJobPath = Path.Combine(_DalvoniaPaths.BackupCacheDirectory, "CSRestoreJob");
             _DalvoniaPaths.xDeltaTempFolder = Path.Combine(_DalvoniaPaths.BackupCacheDirectory, "xDelta");
             _DalvoniaPaths.xDeltaBlocksTemp = Path.Combine(_DalvoniaPaths.BackupCacheDirectory, "xDeltaBlocks");
-            _DalvoniaPaths.RSyncTempFolder = Path.Combine(_DalvoniaPaths.BackupCacheDirectory, "RSync");
             Directory.CreateDirectory(DataFolder);
         }
 
