@@ -141,8 +141,6 @@ namespace Dalvonia.BackupManager
             // If the run-now event is null, nothing happens, including the server notification.
             if (eventRunBackupNow != null)
             {
-                eventRunBackupNow.Set();
-
                 if (Settings.GetInstance()._Configurations.EnbaleHybridBackup
                     && Settings.GetInstance()._Configurations.EnabledHybridPasswordProtection)
                 {
@@ -152,6 +150,8 @@ namespace Dalvonia.BackupManager
                     HybridNetworkLocationsAccess.INSTANCE.ConnectToRemoteNetworkLocation();
 
                 }
+
+                eventRunBackupNow.Set();
 
                 if (notifyServer)
                 {
