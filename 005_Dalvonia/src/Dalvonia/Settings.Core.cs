@@ -116,8 +116,6 @@ namespace Dalvonia
             _DalvoniaPaths.BrandFolder = Path.Combine(DataFolder, "Brand");
             _DalvoniaPaths.BackupCacheDirectory = string.IsNullOrEmpty(_Configurations.CacheFolder) ? Path.Combine(DataFolder, "Cache") : _Configurations.CacheFolder;
             _DalvoniaPaths.CSRestoreJobPath = Path.Combine(_DalvoniaPaths.BackupCacheDirectory, "CSRestoreJob");
-            _DalvoniaPaths.xDeltaTempFolder = Path.Combine(_DalvoniaPaths.BackupCacheDirectory, "xDelta");
-            _DalvoniaPaths.xDeltaBlocksTemp = Path.Combine(_DalvoniaPaths.BackupCacheDirectory, "xDeltaBlocks");
             Directory.CreateDirectory(DataFolder);
         }
 
