@@ -27,16 +27,6 @@ namespace Dalvonia.HybridBackup
         }
 
         /// <summary>
-        /// Connects the configured hybrid location with the stored password-protection credentials.
-        /// </summary>
-        public NetworkLocationsAccessErrorCodes ConnectToRemoteNetworkLocation()
-        {
-            Settings settings = Settings.GetInstance();
-            return ConnectToRemoteNetworkLocation(settings._Configurations.HybridBackupFolder, settings._Configurations.HybridPasswordProtectionPassword,
-                settings._Configurations.HybridPasswordProtectionUserName, false);
-        }
-
-        /// <summary>
         /// Connects, and on failure tells the user through prompt(resource key, OK/Cancel).
         /// </summary>
         public bool ValidateConnectionToRemoteNetworkLocation(string sPath, string sPassword, string sUserName, Func<string, bool, bool> prompt)
