@@ -11,6 +11,8 @@ namespace Dalvonia
     /// The backup agent: runs the backup manager until told to stop. -DelayServer (the service's
     /// launch) waits the configured start delay first. -ShutdownSrv (the service's stop) asks the
     /// running agent to end by a stop file in the data folder, waits for it to exit, and exits.
+    /// -RunBackupNow asks the running agent, by a run-now file, for a pass at once (RunBackup, which also
+    /// sends the server the backup date), when the settings allow it.
     /// Other arguments (such as the SQL backup task's) do not keep it from starting.
     /// </summary>
     public static class DalvoniaMain
@@ -25,6 +27,11 @@ namespace Dalvonia
             get { return Path.Combine(Settings.DataFolder, "Dalvonia.pid"); }
         }
 
+        private static string RunNowFilePath
+        {
+            get { return Path.Combine(Settings.DataFolder, "Dalvonia.runnow"); }
+        }
+
         [STAThread]
         public static int Main(string[] args)
         {
@@ -34,6 +41,8 @@ namespace Dalvonia
             settings.LoadState();
             if (args.Contains("-ShutdownSrv"))
                 return ShutdownRunningAgent();
+            if (args.Contains("-RunBackupNow"))
+                return RequestBackupNow(settings);
             File.Delete(StopFilePath);
             File.WriteAllText(PidFilePath, Process.GetCurrentProcess().Id.ToString());
             CoreStaticMembers.ologger.LogToFile("Dalvonia started: " + string.Join(" ", args));
@@ -48,12 +57,28 @@ namespace Dalvonia
                 {
                     if (File.Exists(StopFilePath))
                         manager.Abort();
+                    if (File.Exists(RunNowFilePath))
+                    {
+                        File.Delete(RunNowFilePath);
+                        manager.RunBackup(true);
+                    }
                     Thread.Sleep(500);
                 }
             }
             File.Delete(PidFilePath);
             File.Delete(StopFilePath);
             CoreStaticMembers.ologger.LogToFile("Dalvonia ended");
+            return 0;
+        }
+
+        private static int RequestBackupNow(Settings settings)
+        {
+            if (!settings._Configurations.EnableRunBackupNow || !File.Exists(PidFilePath))
+            {
+                CoreStaticMembers.ologger.LogToFile("-RunBackupNow: " + (File.Exists(PidFilePath) ? "run now is turned off" : "no agent is running"));
+                return 1;
+            }
+            File.WriteAllText(RunNowFilePath, "");
             return 0;
         }
 

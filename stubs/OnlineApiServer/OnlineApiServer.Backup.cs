@@ -31,13 +31,18 @@ namespace OnlineApiServer
             if (!account.Elements("Machine").Any(m => (string)m.Attribute("GUID") == guid))
                 return Reply(10, "Unknown machine " + guid);
             string machine = Path.Combine(_dataFolder, "machines", guid);
+            if ((string)action.Attribute("Name") == "UploadBlockLevel")
+                return UploadBlockLevel(machine, action.Element("File"));
             if ((string)action.Attribute("Name") == "UploadFile")
             {
                 XElement upload = action.Element("File");
                 byte[] content = Convert.FromBase64String(upload.Value);
                 if (Hash(content) != (string)upload.Attribute("Hash"))
                     return Reply(ClientException, "The content does not match its hash");
-                Store(machine, (string)upload.Attribute("Path"), content, (string)upload.Attribute("M_Date"));
+                if ((string)upload.Attribute("ColdStorage") == "1")
+                    StoreCold(machine, (string)upload.Attribute("Path"), content, (string)upload.Attribute("M_Date"));
+                else
+                    Store(machine, (string)upload.Attribute("Path"), content, (string)upload.Attribute("M_Date"));
                 return Reply(Success, new XElement("File", new XAttribute("Path", (string)upload.Attribute("Path"))));
             }
             // A content the machine already holds (at this path, or under another one) needs no upload.

@@ -97,7 +97,7 @@ namespace OnlineApiServer
 
         private string Answer(XElement action)
         {
-            if ((string)action.Attribute("Name") == "CheckDeDuplication" || (string)action.Attribute("Name") == "UploadFile")
+            if ((string)action.Attribute("Name") == "CheckDeDuplication" || (string)action.Attribute("Name") == "UploadFile" || (string)action.Attribute("Name") == "UploadBlockLevel")
                 return BackupAction(action);
             if ((string)action.Attribute("Name") != "MetaFunction")
                 return Reply(ClientException, "Unknown action " + (string)action.Attribute("Name"));

@@ -92,6 +92,7 @@ namespace Dalvonia.BackupManager
             Settings settings = Settings.GetInstance();
             CoreStaticMembers.ologger.LogToFile("Backup pass started", LogActionStatus.Normal, LogActionType.StateChanged);
             CoreStaticMembers.oCurrentBackupManagerState = BackupManagerStatus.Scanning;
+            VerifyBlockLevelFilesStorage();
             BackupList backupList = new BackupList();
             DataXMLHandler.nPopulatedCount = 0;
             foreach (DataXMLHandler.SelectedFolder folder in DataXMLHandler.LoadSelection(settings._DalvoniaPaths.DataXMLPath))
@@ -111,18 +112,21 @@ namespace Dalvonia.BackupManager
             CoreStaticMembers.oCurrentBackupManagerState = BackupManagerStatus.Uploading;
             Directory.CreateDirectory(settings._DalvoniaPaths.DeDupTempFolderPath);
             int nQueued = 0;
+            ColdStorageValidator coldVal = new ColdStorageValidator(settings._DalvoniaPaths.DataXMLPath);
             foreach (IZlpFileSystemInfo item in backupList.Entries)
             {
                 if (!(item is ZlpFileInfo))
                     continue;
                 XmlDocument xItem = new XmlDocument();
                 ((XmlElement)xItem.AppendChild(xItem.CreateElement("DeDupItem"))).SetAttribute("Path", item.FullName);
+                vPrepareItem(xItem.DocumentElement, coldVal);
                 xItem.Save(Path.Combine(settings._DalvoniaPaths.DeDupTempFolderPath, Guid.NewGuid().ToString("N") + ".xml"));
                 nQueued++;
             }
             CoreStaticMembers.ologger.LogToFile("Backup pass: " + nConsumedFilesCount + " item(s) scanned, " + nQueued + " to send");
             if (nQueued > 0 && !bBackupManagerAborted)
                 oGlobalDeDup.vSendOnlineHandlerRequest(null);
+            vEndPass();
             CoreStaticMembers.oVersioningManager.Save();
             CoreStaticMembers.oCurrentBackupManagerState = BackupManagerStatus.Idle;
             CoreStaticMembers.ologger.LogToFile("Backup pass ended", LogActionStatus.Normal, LogActionType.StateChanged);
@@ -147,7 +151,7 @@ namespace Dalvonia.BackupManager
                 CoreStaticMembers.ologger.LogError("Backup of " + sPath + " failed: " + code);
                 return;
             }
-            CoreStaticMembers.oVersioningManager.SetBackedUp(sPath, 0);
+            CoreStaticMembers.oVersioningManager.SetBackedUp(sPath, nPassFlags(sPath));
             CoreStaticMembers.ologger.LogToFile("Backed up " + sPath + ": " + sHow);
         }
     }

@@ -32,18 +32,23 @@ namespace Dalvonia
             XmlElement xAction = (XmlElement)xDocAction.SelectSingleNode("OnlineApi/Action");
             MachineInfo oMachineInfo = new MachineInfo();
             oMachineInfo.bloadMachineInfoFromDisk();
-            Dictionary<string, string> hashes = new Dictionary<string, string>();
+            Dictionary<string, string> hashes = new Dictionary<string, string>(), sources = new Dictionary<string, string>();
+            List<XmlElement> stored = new List<XmlElement>();
             string[] queue = Directory.GetFiles(xAction.SelectSingleNode("DeDupTempDirDirectory").InnerText, "*.xml");
             foreach (string sItem in queue)
             {
                 XmlDocument xItem = new XmlDocument();
                 xItem.Load(sItem);
                 string sPath = xItem.DocumentElement.GetAttribute("Path");
+                if (xItem.DocumentElement.HasAttribute("Delta") || xItem.DocumentElement.HasAttribute("ColdStorage"))
+                {
+                    stored.Add(xItem.DocumentElement);
+                    continue;
+                }
+                sources[sPath] = sGetSource(xItem.DocumentElement);
                 try
                 {
-                    using (SHA256 sha = SHA256.Create())
-                    using (FileStream stream = File.OpenRead(sPath))
-                        hashes[sPath] = BitConverter.ToString(sha.ComputeHash(stream)).Replace("-", "");
+                    hashes[sPath] = sFileHash(sources[sPath]);
                 }
                 catch (Exception ex)
                 {
@@ -74,19 +79,21 @@ namespace Dalvonia
                         continue;
                     }
                     uploaded.Add(new UploadedFileInfo { sFileName = Convert.ToBase64String(Encoding.UTF8.GetBytes(file.Key)) });
-                    codes.Add(eUploadFile(oMachineInfo, file.Key, file.Value));
+                    codes.Add(eUploadFile(oMachineInfo, file.Key, file.Value, sources[file.Key], false));
                 }
                 if (held.Count > 0)
                     FilesDeDuplicationCheck?.Invoke(held.ToArray(), held.ConvertAll(f => DalvoniaErrorCodes.Success).ToArray(), heldHashes.ToArray(), heldRemote.ToArray());
                 if (uploaded.Count > 0)
                     UploadMultiFilesComplete?.Invoke(uploaded.ToArray(), codes.ToArray());
             }
+            if (stored.Count > 0)
+                vUploadStoredItems(oMachineInfo, stored);
             foreach (string sItem in queue)
                 File.Delete(sItem);
             CheckDeDupQueCompleteEvent?.Invoke();
         }
 
-        private DalvoniaErrorCodes eUploadFile(MachineInfo oMachineInfo, string sPath, string sHash)
+        private DalvoniaErrorCodes eUploadFile(MachineInfo oMachineInfo, string sPath, string sHash, string sSource, bool bColdStorage)
         {
             XmlDocument xdoc = new XmlDocument();
             XmlElement xAction = (XmlElement)xdoc.AppendChild(xdoc.CreateElement("OnlineApi")).AppendChild(xdoc.CreateElement("Action"));
@@ -96,7 +103,9 @@ namespace Dalvonia
             {
                 XmlElement xFile = vAddFile(xAction, sPath, sHash);
                 xFile.SetAttribute("M_Date", File.GetLastWriteTimeUtc(sPath).ToFileTimeUtc().ToString());
-                xFile.InnerText = Convert.ToBase64String(File.ReadAllBytes(sPath));
+                if (bColdStorage)
+                    xFile.SetAttribute("ColdStorage", "1");
+                xFile.InnerText = Convert.ToBase64String(File.ReadAllBytes(sSource));
             }
             catch (Exception ex)
             {

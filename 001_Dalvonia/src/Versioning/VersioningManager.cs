@@ -17,6 +17,11 @@ namespace Dalvonia.Versioning
         /// </summary>
         public const ulong BlockLevelFlag = 0x1000;
 
+        /// <summary>
+        /// m_flags bit of an item stored in cold storage.
+        /// </summary>
+        public const ulong ColdStorageFlag = 0x40000;
+
         private readonly string _sFilePath;
         private readonly Dictionary<string, VersioningInfoEx> _items = new Dictionary<string, VersioningInfoEx>();
         private readonly HashSet<string> _consumed = new HashSet<string>();

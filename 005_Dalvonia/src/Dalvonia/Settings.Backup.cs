@@ -32,6 +32,14 @@ namespace Dalvonia
         }
 
         /// <summary>
+        /// Files whose extension is in ForcedVssExt are read through a volume snapshot when this is on.
+        /// </summary>
+        public bool EnableVSS()
+        {
+            return IsFeatureOn("AppConfig:EnableVSS");
+        }
+
+        /// <summary>
         /// True when the storage type places the item in cold storage.
         /// </summary>
         public static bool ValidateColdStorageitem(StorageType storageType)

@@ -120,6 +120,9 @@ namespace Dalvonia
             _DalvoniaPaths.MachineInfoPath = Path.Combine(DataFolder, "MachineInfo.xml");
             _DalvoniaPaths.JobFolder = Path.Combine(DataFolder, "Jobs");
             _DalvoniaPaths.DeDupTempFolderPath = Path.Combine(_DalvoniaPaths.JobFolder, "DeDup");
+            _DalvoniaPaths.xDeltaTempFolder = Path.Combine(_DalvoniaPaths.BackupCacheDirectory, "xDelta");
+            _DalvoniaPaths.xDeltaBlocksTemp = Path.Combine(_DalvoniaPaths.JobFolder, "xDeltaBlocks");
+            _DalvoniaPaths.RSyncTempFolder = Path.Combine(_DalvoniaPaths.BackupCacheDirectory, "RSync");
             Directory.CreateDirectory(DataFolder);
         }
 
