@@ -14,6 +14,7 @@ namespace Dalvonia.Tests
     {
         readonly string _mine;
         readonly Configurations _saved;
+        readonly string _savedConfig;
 
         public BackupPassTests()
         {
@@ -29,12 +30,16 @@ namespace Dalvonia.Tests
             Directory.CreateDirectory(Path.Combine(_mine, "Cold"));
             File.WriteAllText(settings._DalvoniaPaths.DataXMLPath, "<DataXML><Folder Path='" + _mine + "/Docs'/><Folder Path='" + _mine + "/Cold' StorageType='2'/></DataXML>");
             _saved = settings._Configurations;
+            _savedConfig = File.Exists(settings._DalvoniaPaths.ConfigPath) ? File.ReadAllText(settings._DalvoniaPaths.ConfigPath) : null;
         }
 
         public void Dispose()
         {
             Settings.GetInstance()._Configurations = _saved;
-            File.Delete(Settings.GetInstance()._DalvoniaPaths.ConfigPath);
+            if (_savedConfig == null)
+                File.Delete(Settings.GetInstance()._DalvoniaPaths.ConfigPath);
+            else
+                File.WriteAllText(Settings.GetInstance()._DalvoniaPaths.ConfigPath, _savedConfig);
         }
 
         /// <summary>Writes the agent's settings (config.xml) with the change, leaving this process's settings as they were.</summary>
@@ -169,12 +174,14 @@ namespace Dalvonia.Tests
         [Fact]
         public void RunNowStartsAPassAtOnceAndTheServerHoldsTheNewDate()
         {
-            Configure(s => { });
+            Configure(s => { s._Configurations.EnableRunBackupNow = true; s._Configurations.EnableBackupInterval = false; });
             string file = Write("Docs/now.txt", new byte[] { 49 });
             Process agent = Agent("");
             try
             {
-                Until(() => File.Exists(Stored("files", "Docs/now.txt")));
+                // The pass has ended once the versioning file names the file.
+                string versioning = Path.Combine(Settings.DataFolder, "Versioning.xml");
+                Until(() => File.Exists(versioning) && File.ReadAllText(versioning).Contains(file));
                 Write("Docs/now.txt", new byte[] { 50 });
                 File.SetLastWriteTimeUtc(file, DateTime.UtcNow.AddMinutes(1));
                 DateTime asked = DateTime.UtcNow.AddSeconds(-1);
