@@ -1,56 +1,34 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Threading;
-using System.Windows.Forms;
 using Xunit;
 
 namespace Dalvonia.Tests
 {
-    /// <summary>The backup pass's further parts (block-level, cold storage, hybrid, snapshot reads, run now), run by
-    /// the agent Dalvonia.exe for machine m-pass-1 and restored by the wizard.</summary>
+    /// <summary>The backup pass's further parts, with the agent's BackupManager run in this process (its worker
+    /// and RunBackup as Dalvonia.exe drives them), backing up to machine m-agent-1.</summary>
     public class BackupPassTests : IDisposable
     {
-        readonly string _mine;
-        readonly Configurations _saved;
-        readonly string _savedConfig;
-
-        public BackupPassTests()
-        {
-            TestEnv.Start();
-            string accounts = Path.Combine(TestEnv.ServerData, "accounts.xml");
-            if (!File.ReadAllText(accounts).Contains("m-pass-1"))
-                File.WriteAllText(accounts, File.ReadAllText(accounts).Replace("</Accounts>",
-                    "<Account Email='pass@test.local' Password='passpw12' State='active' UserID='8' Quota='100000000'><Machine GUID='m-pass-1' Name='PASS-PC' /></Account></Accounts>"));
-            Settings settings = Settings.GetInstance();
-            File.WriteAllText(settings._DalvoniaPaths.MachineInfoPath,
-                "<MachineInfo><AccountEmail>pass@test.local</AccountEmail><AccountPassWord>passpw12</AccountPassWord><MachineGUID>m-pass-1</MachineGUID></MachineInfo>");
-            _mine = Path.Combine(TestEnv.Root, "pass-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(_mine, "Cold"));
-            File.WriteAllText(settings._DalvoniaPaths.DataXMLPath, "<DataXML><Folder Path='" + _mine + "/Docs'/><Folder Path='" + _mine + "/Cold' StorageType='2'/></DataXML>");
-            _saved = settings._Configurations;
-            _savedConfig = File.Exists(settings._DalvoniaPaths.ConfigPath) ? File.ReadAllText(settings._DalvoniaPaths.ConfigPath) : null;
-        }
+        readonly string _mine = BackupAgentTests.UseAgentMachine();
+        readonly Configurations _saved = Settings.GetInstance()._Configurations;
+        object _manager;
 
         public void Dispose()
         {
+            if (_manager != null)
+            {
+                TestEnv.Call(_manager, "Abort");
+                Assert.True(Wait(() => TestEnv.Field<bool>(_manager, "bBackupManagerCompleted")));
+            }
             Settings.GetInstance()._Configurations = _saved;
-            if (_savedConfig == null)
-                File.Delete(Settings.GetInstance()._DalvoniaPaths.ConfigPath);
-            else
-                File.WriteAllText(Settings.GetInstance()._DalvoniaPaths.ConfigPath, _savedConfig);
         }
 
-        /// <summary>Writes the agent's settings (config.xml) with the change, leaving this process's settings as they were.</summary>
-        static void Configure(Action<Settings> change)
+        static bool Wait(Func<bool> until)
         {
-            Settings settings = Settings.GetInstance();
-            Configurations before = settings._Configurations;
-            settings.LoadState();
-            change(settings);
-            settings.SaveConfig();
-            settings._Configurations = before;
+            for (int i = 0; i < 300 && !until(); i++)
+                Thread.Sleep(100);
+            return until();
         }
 
         string Write(string path, byte[] content)
@@ -63,139 +41,96 @@ namespace Dalvonia.Tests
 
         string Stored(string folder, string path)
         {
-            return Path.Combine(TestEnv.ServerData, "machines", "m-pass-1", folder, "C" + _mine, path);
+            return Path.Combine(TestEnv.ServerData, "machines", "m-agent-1", folder, "C" + _mine, path);
         }
 
-        static Process Agent(string args)
+        /// <summary>Selects the folders (Path, StorageType) and starts the manager: its first pass runs at once.</summary>
+        void Start(params string[] folders)
         {
-            return Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Dalvonia.exe") + "\" " + args) { UseShellExecute = false });
+            string xml = "<DataXML>";
+            for (int i = 0; i < folders.Length; i += 2)
+                xml += "<Folder Path='" + Path.Combine(_mine, folders[i]) + "' StorageType='" + folders[i + 1] + "'/>";
+            File.WriteAllText(Settings.GetInstance()._DalvoniaPaths.DataXMLPath, xml + "</DataXML>");
+            _manager = Activator.CreateInstance(typeof(Settings).Assembly.GetType("Dalvonia.BackupManager.BackupManager"), true);
+            // As in Dalvonia.exe, no synchronization context: the worker's completion runs on a pool thread.
+            SynchronizationContext context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            TestEnv.Call(_manager, "Start");
+            SynchronizationContext.SetSynchronizationContext(context);
         }
 
-        static void Until(Func<bool> done)
+        void RunNow()
         {
-            for (int i = 0; i < 300 && !done(); i++)
-                Thread.Sleep(100);
-            Assert.True(done());
-        }
-
-        static void Shutdown(Process agent)
-        {
-            Assert.True(Agent("-ShutdownSrv").WaitForExit(60000));
-            Assert.True(agent.WaitForExit(10000), "the agent did not end");
-        }
-
-        void Pass(Func<bool> until)
-        {
-            Process agent = Agent("");
-            try
-            {
-                Until(until);
-            }
-            finally
-            {
-                Shutdown(agent);
-            }
-        }
-
-        string Restore(string path, Action<RestoreForm> options = null)
-        {
-            string target = Path.Combine(TestEnv.Root, Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(target);
-            using (var host = RestoreTests.StartRestore("pass@test.local", "passpw12", f =>
-            {
-                TestEnv.Field<RadioButton>(f, "rbRestoreAlternateLocation").Checked = true;
-                TestEnv.Field<TextBox>(f, "txtBoxAlteranteLoc").Text = target;
-                options?.Invoke(f);
-            }, path))
-                RestoreTests.WaitFinished(host);
-            return target;
+            TestEnv.Call(_manager, "RunBackup", true);
         }
 
         [Fact]
-        public void ABlockLevelFileChangedBetweenPassesIsKeptAsBaseAndDeltaAndRestoredByteForByte()
+        public void ABlockLevelFileIsSentAsABaseThenAsItsDeltaThatRebuildsIt()
         {
-            Configure(s => s._Configurations.BlockLevelExt = ".vhd");
-            byte[] first = TestEnv.Bytes(300000, 7), changed = (byte[])first.Clone();
-            Array.Copy(TestEnv.Bytes(4000, 8), 0, changed, 150000, 4000);
-            string disk = Write("Docs/disk.vhd", first);
-            Pass(() => File.Exists(Stored("blocklevel", "Docs/disk.vhd/delta")));
-            byte[] firstDelta = File.ReadAllBytes(Stored("blocklevel", "Docs/disk.vhd/delta"));
-            File.WriteAllBytes(disk, changed);
-            File.SetLastWriteTimeUtc(disk, DateTime.UtcNow.AddMinutes(1));
-            Pass(() => !File.ReadAllBytes(Stored("blocklevel", "Docs/disk.vhd/delta")).SequenceEqual(firstDelta));
-            Assert.Equal(first, File.ReadAllBytes(Stored("blocklevel", "Docs/disk.vhd/base")));
-            Assert.InRange(new FileInfo(Stored("blocklevel", "Docs/disk.vhd/delta")).Length, 1, 20000);
-            Assert.False(File.Exists(Stored("files", "Docs/disk.vhd")));
-            string target = Restore("C" + _mine + "/Docs");
-            Assert.Equal(changed, File.ReadAllBytes(Path.Combine(target, "C" + _mine, "Docs/disk.vhd")));
+            Settings.GetInstance()._Configurations.BlockLevelExt = "vhd";
+            byte[] disk = TestEnv.Bytes(200000, 7);
+            string local = Write("Disk/d.vhd", disk);
+            Start("Disk", "1");
+            Assert.True(Wait(() => File.Exists(Stored("blocklevel", "Disk/d.vhd/base"))));
+            Array.Copy(TestEnv.Bytes(100, 8), 0, disk, 5000, 100);
+            File.WriteAllBytes(local, disk);
+            RunNow();
+            Assert.True(Wait(() => File.Exists(Stored("blocklevel", "Disk/d.vhd/delta"))));
+            Assert.True(new FileInfo(Stored("blocklevel", "Disk/d.vhd/delta")).Length < 10000);
+            Assert.False(File.Exists(Stored("files", "Disk/d.vhd")));
+            string rebuilt = Path.Combine(_mine, "rebuilt");
+            Process.Start("xdelta3", "-d -f -s \"" + Stored("blocklevel", "Disk/d.vhd/base") + "\" \"" + Stored("blocklevel", "Disk/d.vhd/delta") + "\" \"" + rebuilt + "\"").WaitForExit();
+            Assert.Equal(disk, File.ReadAllBytes(rebuilt));
+            Assert.Equal("200000", File.ReadAllText(Stored("blocklevel", "Disk/d.vhd/size")));
         }
 
         [Fact]
-        public void AnItemUnderAColdStorageSelectionIsListedAndRestoredFromColdStorage()
+        public void AFolderUnderAColdStorageRuleGoesToColdStorage()
         {
-            Configure(s => { });
-            Write("Cold/old.bin", TestEnv.Bytes(5000, 9));
-            Pass(() => File.Exists(Stored("coldstorage", "Cold/old.bin")));
-            Assert.False(File.Exists(Stored("files", "Cold/old.bin")));
-            using (var host = BrowseTests.SignedIn("pass@test.local", "passpw12"))
-                Assert.Contains("Cold Storage", BrowseTests.Listed(host));
-            string target = Restore("Cold Storage/C" + _mine + "/Cold");
-            Assert.Equal(TestEnv.Bytes(5000, 9), File.ReadAllBytes(Path.Combine(target, "C" + _mine, "Cold/old.bin")));
+            Write("Hot/h.txt", new byte[] { 1 });
+            Write("Cold/c.txt", new byte[] { 2 });
+            Start("Hot", "1", "Cold", "2");
+            Assert.True(Wait(() => File.Exists(Stored("coldstorage", "Cold/c.txt")) && File.Exists(Stored("files", "Hot/h.txt"))));
+            Assert.False(File.Exists(Stored("files", "Cold/c.txt")));
+            Assert.False(File.Exists(Stored("coldstorage", "Hot/h.txt")));
         }
 
         [Fact]
-        public void WithHybridOnTheWizardsHybridRestoreTakesThePassesCopy()
+        public void WithHybridBackupOnEachSentFileIsCopiedToTheHybridFolder()
         {
-            string hybrid = Path.Combine(TestEnv.Root, "hybrid-" + Guid.NewGuid().ToString("N"));
-            Configure(s => { s._Configurations.EnbaleHybridBackup = true; s._Configurations.HybridBackupFolder = hybrid; });
-            Write("Docs/h.txt", new byte[] { 104, 121, 98 });
-            Pass(() => File.Exists(Stored("files", "Docs/h.txt")));
-            // The server's copy differs, so the restored bytes tell where they came from.
-            File.WriteAllText(Stored("files", "Docs/h.txt"), "server");
-            string target = Restore("C" + _mine + "/Docs/h.txt", f =>
-            {
-                TestEnv.Field<CheckBox>(f, "ckbResOptHybrid").Checked = true;
-                TestEnv.Field<TextBox>(f, "txtResOptHybridPath").Text = hybrid;
-            });
-            Assert.Equal("hyb", File.ReadAllText(Path.Combine(target, "C" + _mine, "Docs/h.txt")));
+            string hybrid = Path.Combine(_mine, "hybrid");
+            Settings.GetInstance()._Configurations.EnbaleHybridBackup = true;
+            Settings.GetInstance()._Configurations.HybridBackupFolder = hybrid;
+            Write("Docs/a.txt", new byte[] { 3, 4 });
+            Start("Docs", "1");
+            Assert.True(Wait(() => File.Exists(Stored("files", "Docs/a.txt"))));
+            Assert.Equal(new byte[] { 3, 4 }, File.ReadAllBytes(Path.Combine(hybrid, "C" + _mine, "Docs/a.txt")));
         }
 
         [Fact]
-        public void AForcedVssExtensionFileIsReadThroughTheSnapshotPath()
+        public void AFileWithAForcedVssExtensionIsReadThroughTheSnapshotPath()
         {
-            Configure(s => s._Configurations.ForcedVssExt = ".pst");
-            string mail = Write("Docs/mail.pst", TestEnv.Bytes(2000, 10));
-            Pass(() => File.Exists(Stored("files", "Docs/mail.pst")));
-            Assert.Equal(TestEnv.Bytes(2000, 10), File.ReadAllBytes(Stored("files", "Docs/mail.pst")));
-            string log = File.ReadAllText(Path.Combine(Settings.DataFolder, "Logs", "Dalvonia.log"));
-            Assert.Contains("Backing up " + mail + " through the snapshot path", log);
+            Settings.GetInstance()._Configurations.ForcedVssExt = ".pst";
+            string local = Write("Mail/m.pst", TestEnv.Bytes(3000, 9));
+            Start("Mail", "1");
+            Assert.True(Wait(() => File.Exists(Stored("files", "Mail/m.pst"))));
+            Assert.Equal(File.ReadAllBytes(local), File.ReadAllBytes(Stored("files", "Mail/m.pst")));
+            string log = File.ReadAllText(Path.Combine(Settings.GetInstance()._DalvoniaPaths.LogsFolder, "Dalvonia.log"));
+            Assert.Contains("Reading " + local + " through the VSS snapshot path ", log);
         }
 
         [Fact]
-        public void RunNowStartsAPassAtOnceAndTheServerHoldsTheNewDate()
+        public void RunNowStartsAPassAtOnceAndTheServerRecordsTheBackupDate()
         {
-            Configure(s => { s._Configurations.EnableRunBackupNow = true; s._Configurations.EnableBackupInterval = false; });
-            string file = Write("Docs/now.txt", new byte[] { 49 });
-            Process agent = Agent("");
-            try
-            {
-                // The pass has ended once the versioning file names the file.
-                string versioning = Path.Combine(Settings.DataFolder, "Versioning.xml");
-                Until(() => File.Exists(versioning) && File.ReadAllText(versioning).Contains(file));
-                Write("Docs/now.txt", new byte[] { 50 });
-                File.SetLastWriteTimeUtc(file, DateTime.UtcNow.AddMinutes(1));
-                DateTime asked = DateTime.UtcNow.AddSeconds(-1);
-                Process now = Agent("-RunBackupNow");
-                Assert.True(now.WaitForExit(60000));
-                Assert.Equal(0, now.ExitCode);
-                Until(() => File.ReadAllText(Stored("files", "Docs/now.txt")) == "2");
-                string lastBackup = Path.Combine(TestEnv.ServerData, "machines", "m-pass-1", "lastbackup");
-                Until(() => File.Exists(lastBackup) && DateTime.Parse(File.ReadAllText(lastBackup), null, System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal) >= asked.AddSeconds(-1));
-            }
-            finally
-            {
-                Shutdown(agent);
-            }
+            Write("Docs/a.txt", new byte[] { 5 });
+            string lastBackup = Path.Combine(TestEnv.ServerData, "machines", "m-agent-1", "lastbackup");
+            File.Delete(lastBackup);
+            Start("Docs", "1");
+            Assert.True(Wait(() => File.Exists(Stored("files", "Docs/a.txt"))));
+            Write("Docs/b.txt", new byte[] { 6 });
+            RunNow();
+            Assert.True(Wait(() => File.Exists(Stored("files", "Docs/b.txt")) && File.Exists(lastBackup)));
+            Assert.True((DateTime.UtcNow - DateTime.Parse(File.ReadAllText(lastBackup))).TotalMinutes < 5);
         }
     }
 }

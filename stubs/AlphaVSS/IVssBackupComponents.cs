@@ -1,4 +1,4 @@
-// Stand-in for AlphaVSS's Alphaleonis.Win32.Vss.IVssBackupComponents: the members VSSSnapshotManager calls.
+// Stand-in for Alphaleonis.Win32.Vss.IVssBackupComponents (AlphaVSS): the requester calls VSSSnapshotManager makes.
 using System;
 using System.Threading.Tasks;
 
@@ -6,7 +6,7 @@ namespace Alphaleonis.Win32.Vss
 {
     public interface IVssBackupComponents : IDisposable
     {
-        void InitializeForBackup(string bwcmXml);
+        void InitializeForBackup(string bstrXml);
         void SetBackupState(bool selectComponents, bool backupBootableSystemState, VssBackupType backupType, bool partialFileSupport);
         Task GatherWriterMetadataAsync();
         Guid StartSnapshotSet();

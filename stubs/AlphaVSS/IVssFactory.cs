@@ -1,4 +1,4 @@
-// Stand-in for AlphaVSS's Alphaleonis.Win32.Vss.IVssFactory.
+// Stand-in for Alphaleonis.Win32.Vss.IVssFactory (AlphaVSS).
 namespace Alphaleonis.Win32.Vss
 {
     public interface IVssFactory

@@ -1,5 +1,5 @@
-// Stand-in for the AlphaVSS backup components. No VSS service runs here, so a snapshot of a volume is that volume:
-// the set records the volumes added to it, and a snapshot's device is the volume's own path.
+// Stand-in for the AlphaVSS backup components over no VSS: a snapshot set is a list of volumes, and the snapshot
+// of a volume is the volume itself, so its device object is the volume's root (a file's snapshot path is the file).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,11 +9,10 @@ namespace Alphaleonis.Win32.Vss
 {
     public class VssBackupComponents : IVssBackupComponents
     {
-        private Guid _setId = Guid.Empty;
-        private bool _done;
-        private readonly Dictionary<Guid, VssSnapshotProperties> _snapshots = new Dictionary<Guid, VssSnapshotProperties>();
+        private readonly Dictionary<Guid, string> _snapshots = new Dictionary<Guid, string>();
+        private Guid _snapshotSetId = Guid.Empty;
 
-        public void InitializeForBackup(string bwcmXml)
+        public void InitializeForBackup(string bstrXml)
         {
         }
 
@@ -28,10 +27,9 @@ namespace Alphaleonis.Win32.Vss
 
         public Guid StartSnapshotSet()
         {
-            if (_setId != Guid.Empty)
+            if (_snapshotSetId != Guid.Empty)
                 throw new VssSnapshotSetInProgressException("A snapshot set is already in progress");
-            _setId = Guid.NewGuid();
-            return _setId;
+            return _snapshotSetId = Guid.NewGuid();
         }
 
         public bool IsVolumeSupported(string volumeName)
@@ -41,18 +39,8 @@ namespace Alphaleonis.Win32.Vss
 
         public Guid AddToSnapshotSet(string volumeName)
         {
-            if (_setId == Guid.Empty || _done)
-                throw new InvalidOperationException("No snapshot set is open");
-            if (!IsVolumeSupported(volumeName))
-                throw new NotSupportedException("Volume not supported: " + volumeName);
             Guid id = Guid.NewGuid();
-            _snapshots[id] = new VssSnapshotProperties
-            {
-                SnapshotId = id,
-                SnapshotSetId = _setId,
-                OriginalVolumeName = volumeName,
-                SnapshotDeviceObject = volumeName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)
-            };
+            _snapshots[id] = volumeName;
             return id;
         }
 
@@ -63,28 +51,23 @@ namespace Alphaleonis.Win32.Vss
 
         public Task DoSnapshotSetAsync()
         {
-            _done = true;
             return Task.FromResult(0);
         }
 
         public VssSnapshotProperties GetSnapshotProperties(Guid snapshotId)
         {
-            VssSnapshotProperties props;
-            if (!_done || !_snapshots.TryGetValue(snapshotId, out props))
-                throw new ArgumentException("No such snapshot: " + snapshotId);
-            return props;
+            string volume;
+            if (!_snapshots.TryGetValue(snapshotId, out volume))
+                return null;
+            return new VssSnapshotProperties { SnapshotDeviceObject = volume.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) };
         }
 
         public int DeleteSnapshotSet(Guid snapshotSetId, bool forceDelete)
         {
-            int count = _snapshots.Count;
-            if (snapshotSetId == _setId)
-            {
-                _snapshots.Clear();
-                _setId = Guid.Empty;
-                _done = false;
-            }
-            return count - _snapshots.Count;
+            int n = _snapshots.Count;
+            _snapshots.Clear();
+            _snapshotSetId = Guid.Empty;
+            return n;
         }
 
         public void AbortBackup()

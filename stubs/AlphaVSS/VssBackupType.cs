@@ -1,14 +1,8 @@
-// Stand-in for AlphaVSS's Alphaleonis.Win32.Vss.VssBackupType.
+// Stand-in for Alphaleonis.Win32.Vss.VssBackupType (AlphaVSS): the member VSSSnapshotManager uses.
 namespace Alphaleonis.Win32.Vss
 {
     public enum VssBackupType
     {
-        Unknown,
-        Full,
-        Incremental,
-        Differential,
-        Log,
-        Copy,
-        Other
+        Full
     }
 }

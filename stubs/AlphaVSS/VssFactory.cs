@@ -1,4 +1,4 @@
-// Stand-in for the AlphaVSS platform factory: makes backup components over the file system (no VSS service here).
+// Stand-in for the AlphaVSS platform factory: makes the stand-in backup components.
 namespace Alphaleonis.Win32.Vss
 {
     public class VssFactory : IVssFactory

@@ -1,9 +1,9 @@
-// Stand-in for AlphaVSS's Alphaleonis.Win32.Vss.VssFactoryProvider: hands out the one factory this machine has.
+// Stand-in for Alphaleonis.Win32.Vss.VssFactoryProvider (AlphaVSS): hands out the stand-in factory.
 namespace Alphaleonis.Win32.Vss
 {
     public class VssFactoryProvider
     {
-        public static VssFactoryProvider Default { get; } = new VssFactoryProvider();
+        public static readonly VssFactoryProvider Default = new VssFactoryProvider();
 
         public IVssFactory GetVssFactory()
         {

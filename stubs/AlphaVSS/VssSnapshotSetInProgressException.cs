@@ -1,4 +1,4 @@
-// Stand-in for AlphaVSS's Alphaleonis.Win32.Vss.VssSnapshotSetInProgressException: another snapshot set is being made.
+// Stand-in for Alphaleonis.Win32.Vss.VssSnapshotSetInProgressException (AlphaVSS).
 using System;
 
 namespace Alphaleonis.Win32.Vss

@@ -16,8 +16,6 @@ namespace ZetaLongPaths
         {
         }
 
-        public FileStream OpenRead() => _info.OpenRead();
-
         public string FullName => _info.FullName;
 
         public long Length => _info.Length;
@@ -25,6 +23,8 @@ namespace ZetaLongPaths
         public string Extension => _info.Extension;
 
         public bool Exists => File.Exists(FullName);
+
+        public FileStream OpenRead() => _info.OpenRead();
 
         public System.DateTime LastWriteTimeUtc => _info.LastWriteTimeUtc;
     }

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Xml;
@@ -8,15 +10,18 @@ using Backrack;
 using Dalvonia.CommonTypes;
 using Dalvonia.DataXMlHandler;
 using Dalvonia.Versioning;
+using Dalvonia.xDeltaManager;
 using DalvoniaSharedLib;
 using JalteTra;
+using VSSManager;
 using ZetaLongPaths;
 
 namespace Dalvonia.BackupManager
 {
     /// <summary>
     /// The backup agent's engine: its worker runs one pass at start, then one each time RunBackup
-    /// wakes it or the configured backup interval passes, until Abort.
+    /// wakes it or the configured backup interval passes, until Abort. A file whose extension is in
+    /// ForcedVssExt is read through the VSS snapshot (EnableVSS), released at the end of the pass.
     /// </summary>
     internal partial class BackupManager
     {
@@ -35,6 +40,16 @@ namespace Dalvonia.BackupManager
         private long nConsumedFilesCount = 0;
         private UpdateBackupDate oUpdateBackupDate;
         private readonly GlobalDeDup oGlobalDeDup = new GlobalDeDup();
+
+        /// <summary>
+        /// m_flags bit of an item kept in cold storage (VerifyBlockLevelSingleFileStorage reads it).
+        /// </summary>
+        private const ulong ColdStorageFlag = 262144ul;
+
+        /// <summary>
+        /// The versioning flags of each file this pass sends, recorded once the server has it.
+        /// </summary>
+        private readonly Dictionary<string, ulong> _sentFlags = new Dictionary<string, ulong>();
 
         public BackupManager()
         {
@@ -111,25 +126,118 @@ namespace Dalvonia.BackupManager
 
             CoreStaticMembers.oCurrentBackupManagerState = BackupManagerStatus.Uploading;
             Directory.CreateDirectory(settings._DalvoniaPaths.DeDupTempFolderPath);
+            ColdStorageValidator coldStorageValidator = new ColdStorageValidator(settings._DalvoniaPaths.DataXMLPath);
             int nQueued = 0;
-            ColdStorageValidator coldVal = new ColdStorageValidator(settings._DalvoniaPaths.DataXMLPath);
+            bool bVssUsed = false;
             foreach (IZlpFileSystemInfo item in backupList.Entries)
             {
                 if (!(item is ZlpFileInfo))
                     continue;
                 XmlDocument xItem = new XmlDocument();
-                ((XmlElement)xItem.AppendChild(xItem.CreateElement("DeDupItem"))).SetAttribute("Path", item.FullName);
-                vPrepareItem(xItem.DocumentElement, coldVal);
+                XmlElement xQueued = (XmlElement)xItem.AppendChild(xItem.CreateElement("DeDupItem"));
+                xQueued.SetAttribute("Path", item.FullName);
+                string sReadPath = item.FullName;
+                if (settings.EnableVSS() && HasExtension(item.FullName, settings._Configurations.ForcedVssExt))
+                {
+                    VSSSnapshotManager.GetInstance().SetLog(CoreStaticMembers.ologger);
+                    bVssUsed = true;
+                    string sVssPath;
+                    if (VSSSnapshotManager.GetInstance().GetVssVolumePath(item.FullName, out sVssPath))
+                    {
+                        sReadPath = sVssPath;
+                        xQueued.SetAttribute("Upload", sVssPath);
+                        CoreStaticMembers.ologger.LogToFile("Reading " + item.FullName + " through the VSS snapshot path " + sVssPath);
+                    }
+                    else
+                        CoreStaticMembers.ologger.LogToFile("No VSS snapshot path for " + item.FullName + ", reading it directly");
+                }
+                ulong nFlags = 0;
+                if (Settings.ValidateColdStorageitem(coldStorageValidator.IsColdStorageFile(item.FullName, !settings._Configurations.DontFollowJunctions)))
+                {
+                    xQueued.SetAttribute("ColdStorage", "1");
+                    nFlags |= ColdStorageFlag;
+                }
+                else if (IsBlockLevelFile(item.FullName))
+                {
+                    if (!bQueueBlockLevel(xQueued, item.FullName, sReadPath))
+                        continue;
+                    nFlags |= VersioningManager.BlockLevelFlag;
+                }
+                if (settings._Configurations.EnbaleHybridBackup)
+                    vCopyToHybrid(item.FullName, sReadPath, settings._Configurations.HybridBackupFolder);
+                _sentFlags[item.FullName] = nFlags;
                 xItem.Save(Path.Combine(settings._DalvoniaPaths.DeDupTempFolderPath, Guid.NewGuid().ToString("N") + ".xml"));
                 nQueued++;
             }
             CoreStaticMembers.ologger.LogToFile("Backup pass: " + nConsumedFilesCount + " item(s) scanned, " + nQueued + " to send");
             if (nQueued > 0 && !bBackupManagerAborted)
                 oGlobalDeDup.vSendOnlineHandlerRequest(null);
-            vEndPass();
+            if (bVssUsed)
+                VSSSnapshotManager.GetInstance().DisposeSnapshot();
             CoreStaticMembers.oVersioningManager.Save();
             CoreStaticMembers.oCurrentBackupManagerState = BackupManagerStatus.Idle;
             CoreStaticMembers.ologger.LogToFile("Backup pass ended", LogActionStatus.Normal, LogActionType.StateChanged);
+        }
+
+        /// <summary>
+        /// A file named in the settings' BlockLevelFiles, or whose extension is in BlockLevelExt (';'-separated, dots optional).
+        /// </summary>
+        private static bool IsBlockLevelFile(string sPath)
+        {
+            Configurations config = Settings.GetInstance()._Configurations;
+            if (config.BlockLevelFiles != null && config.BlockLevelFiles.Exists(f => string.Equals(f, sPath, StringComparison.OrdinalIgnoreCase)))
+                return true;
+            return HasExtension(sPath, config.BlockLevelExt);
+        }
+
+        /// <summary>
+        /// The file's extension is in the ';'-separated list (dots optional).
+        /// </summary>
+        private static bool HasExtension(string sPath, string sExtensions)
+        {
+            string sExt = Path.GetExtension(sPath).TrimStart('.');
+            return sExt != "" && (sExtensions ?? "").Split(';').Any(e => string.Equals(e.Trim().TrimStart('.'), sExt, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// Without a local base, the file becomes the base and is sent whole; otherwise its xdelta3 delta
+        /// against the base is sent. False when the delta cannot be made (the file waits for the next pass).
+        /// </summary>
+        private static bool bQueueBlockLevel(XmlElement xQueued, string sPath, string sReadPath)
+        {
+            string sBase = xdeltaManager.GetBaseFilePath(sPath);
+            string sUpload = sBase;
+            if (File.Exists(sBase))
+                sUpload = xdeltaManager.CreateDelta(sBase, sReadPath);
+            else
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(sBase));
+                File.Copy(sReadPath, sBase, true);
+            }
+            if (sUpload == null)
+                return false;
+            xQueued.SetAttribute("BlockLevel", sUpload == sBase ? "base" : "delta");
+            xQueued.SetAttribute("Upload", sUpload);
+            xQueued.SetAttribute("Size", new FileInfo(sPath).Length.ToString());
+            return true;
+        }
+
+        /// <summary>
+        /// The hybrid copy: &lt;hybrid folder&gt;/&lt;the server's path of the file&gt;, as the hybrid restore reads it.
+        /// </summary>
+        private static void vCopyToHybrid(string sPath, string sReadPath, string sHybridFolder)
+        {
+            try
+            {
+                string sCopy = Path.Combine(sHybridFolder, DalvoniaManager.sGetRemotePath(sPath));
+                Directory.CreateDirectory(Path.GetDirectoryName(sCopy));
+                File.Copy(sReadPath, sCopy, true);
+                File.SetLastWriteTimeUtc(sCopy, File.GetLastWriteTimeUtc(sPath));
+            }
+            catch (Exception ex)
+            {
+                CoreStaticMembers.ologger.LogException("Hybrid copy of " + sPath + " failed", ex);
+            }
         }
 
         private void oGlobalDeDup_DeDuplicationFailedEvent(string[] files, DalvoniaErrorCodes[] codes, string[] fileGuids, string[] serverIds, bool bRetry)
@@ -148,10 +256,14 @@ namespace Dalvonia.BackupManager
         {
             if (code != DalvoniaErrorCodes.Success)
             {
+                // A block-level base the server did not get is made again next time.
+                File.Delete(xdeltaManager.GetBaseFilePath(sPath));
                 CoreStaticMembers.ologger.LogError("Backup of " + sPath + " failed: " + code);
                 return;
             }
-            CoreStaticMembers.oVersioningManager.SetBackedUp(sPath, nPassFlags(sPath));
+            ulong nFlags;
+            _sentFlags.TryGetValue(sPath, out nFlags);
+            CoreStaticMembers.oVersioningManager.SetBackedUp(sPath, nFlags);
             CoreStaticMembers.ologger.LogToFile("Backed up " + sPath + ": " + sHow);
         }
     }

@@ -5,11 +5,6 @@ using Dalvonia.CommonTypes;
 
 namespace Dalvonia.xDeltaManager
 {
-    /// <summary>
-    /// A block-level file is stored as a base (its bytes when the base was made) and an xdelta3 delta
-    /// from that base to its current bytes. The local copy of the base stays until the block-level
-    /// checks drop it; the next pass then makes a new base.
-    /// </summary>
     public static class xdeltaManager
     {
         /// <summary>
@@ -21,46 +16,29 @@ namespace Dalvonia.xDeltaManager
         }
 
         /// <summary>
-        /// The delta of a block-level file waiting to be sent.
+        /// Runs xdelta3 (-e -s base new delta) into xDeltaBlocksTemp; returns the delta's path, or null when it fails.
         /// </summary>
-        public static string GetDeltaFilePath(string sFilePath)
+        public static string CreateDelta(string sBasePath, string sNewPath)
         {
-            return Path.Combine(Settings.GetInstance()._DalvoniaPaths.xDeltaBlocksTemp, GHelper.GetSHA(sFilePath).Replace('/', '_') + ".delta");
-        }
-
-        /// <summary>
-        /// Makes the delta of sSourcePath (the file's bytes to back up, maybe read through a snapshot) against
-        /// the file's base; without a base the source first becomes the base (bNewBase). False when xdelta3 fails.
-        /// </summary>
-        public static bool CreateDelta(string sFilePath, string sSourcePath, out string sBasePath, out string sDeltaPath, out bool bNewBase)
-        {
-            sBasePath = GetBaseFilePath(sFilePath);
-            sDeltaPath = GetDeltaFilePath(sFilePath);
-            bNewBase = !File.Exists(sBasePath);
+            Settings settings = Settings.GetInstance();
+            string sDelta = Path.Combine(settings._DalvoniaPaths.xDeltaBlocksTemp, Path.GetFileNameWithoutExtension(sBasePath) + ".delta");
             try
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(sBasePath));
-                Directory.CreateDirectory(Path.GetDirectoryName(sDeltaPath));
-                if (bNewBase)
-                    File.Copy(sSourcePath, sBasePath, true);
-                ProcessStartInfo start = new ProcessStartInfo("xdelta3", string.Format("-e -f -s \"{0}\" \"{1}\" \"{2}\"", sBasePath, sSourcePath, sDeltaPath));
-                start.UseShellExecute = false;
-                start.CreateNoWindow = true;
+                Directory.CreateDirectory(settings._DalvoniaPaths.xDeltaBlocksTemp);
+                ProcessStartInfo start = new ProcessStartInfo(settings._DalvoniaPaths.xDeltaExecPath, "-e -f -s \"" + sBasePath + "\" \"" + sNewPath + "\" \"" + sDelta + "\"") { UseShellExecute = false };
                 using (Process xdelta = Process.Start(start))
                 {
                     xdelta.WaitForExit();
                     if (xdelta.ExitCode == 0)
-                        return true;
+                        return sDelta;
+                    CoreStaticMembers.ologger.LogError("xdelta3 failed for " + sNewPath + ": exit code " + xdelta.ExitCode);
                 }
-                CoreStaticMembers.ologger.LogError("xdelta3 could not make the delta of " + sFilePath);
             }
             catch (Exception ex)
             {
-                CoreStaticMembers.ologger.LogException("Making the delta of " + sFilePath + " failed", ex);
+                CoreStaticMembers.ologger.LogException("xdelta3 failed for " + sNewPath, ex);
             }
-            if (bNewBase)
-                File.Delete(sBasePath);
-            return false;
+            return null;
         }
     }
 }

@@ -26,17 +26,17 @@ namespace Dalvonia
             get { return Environment.ProcessorCount; }
         }
 
-        public bool DisableCompression()
-        {
-            return !_Configurations.Compression;
-        }
-
         /// <summary>
-        /// Files whose extension is in ForcedVssExt are read through a volume snapshot when this is on.
+        /// Open files (the ForcedVssExt extensions) are read through a volume snapshot.
         /// </summary>
         public bool EnableVSS()
         {
             return IsFeatureOn("AppConfig:EnableVSS");
+        }
+
+        public bool DisableCompression()
+        {
+            return !_Configurations.Compression;
         }
 
         /// <summary>
