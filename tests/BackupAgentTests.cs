@@ -98,6 +98,45 @@ namespace Dalvonia.Tests
         }
 
         [Fact]
+        public void RunBackupNowMakesTheRunningAgentPassAtOnceAndTheServerRecordsTheDate()
+        {
+            Settings settings = Settings.GetInstance();
+            string config = settings._DalvoniaPaths.ConfigPath, savedConfig = File.Exists(config) ? File.ReadAllText(config) : null;
+            Configurations before = settings._Configurations;
+            settings.LoadState();
+            settings._Configurations.EnableRunBackupNow = true;
+            settings._Configurations.EnableBackupInterval = false;
+            settings.SaveConfig();
+            settings._Configurations = before;
+            string lastBackup = Path.Combine(TestEnv.ServerData, "machines", "m-agent-1", "lastbackup");
+            File.Delete(lastBackup);
+            Process agent = Agent("");
+            try
+            {
+                // The first pass has ended once the versioning file names its files.
+                string versioning = Path.Combine(Settings.DataFolder, "Versioning.xml");
+                for (int i = 0; i < 300 && !(File.Exists(versioning) && File.ReadAllText(versioning).Contains(Path.Combine(_mine, "Photos/p.jpg"))); i++)
+                    Thread.Sleep(100);
+                Write("Photos/q.jpg", "taken later");
+                Process now = Agent("-RunBackupNow");
+                Assert.True(now.WaitForExit(60000));
+                Assert.Equal(0, now.ExitCode);
+                for (int i = 0; i < 300 && !(File.Exists(Path.Combine(Stored("files"), "Photos/q.jpg")) && File.Exists(lastBackup)); i++)
+                    Thread.Sleep(100);
+                Assert.Equal("taken later", File.ReadAllText(Path.Combine(Stored("files"), "Photos/q.jpg")));
+                Assert.InRange((DateTime.UtcNow - DateTime.Parse(File.ReadAllText(lastBackup))).TotalMinutes, -5, 5);
+            }
+            finally
+            {
+                Shutdown(agent);
+                if (savedConfig == null)
+                    File.Delete(config);
+                else
+                    File.WriteAllText(config, savedConfig);
+            }
+        }
+
+        [Fact]
         public void ShutdownSrvEndsTheRunningAgent()
         {
             Process agent = Agent("-DelayServer");

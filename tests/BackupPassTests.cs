@@ -118,19 +118,5 @@ namespace Dalvonia.Tests
             string log = File.ReadAllText(Path.Combine(Settings.GetInstance()._DalvoniaPaths.LogsFolder, "Dalvonia.log"));
             Assert.Contains("Reading " + local + " through the VSS snapshot path ", log);
         }
-
-        [Fact]
-        public void RunNowStartsAPassAtOnceAndTheServerRecordsTheBackupDate()
-        {
-            Write("Docs/a.txt", new byte[] { 5 });
-            string lastBackup = Path.Combine(TestEnv.ServerData, "machines", "m-agent-1", "lastbackup");
-            File.Delete(lastBackup);
-            Start("Docs", "1");
-            Assert.True(Wait(() => File.Exists(Stored("files", "Docs/a.txt"))));
-            Write("Docs/b.txt", new byte[] { 6 });
-            RunNow();
-            Assert.True(Wait(() => File.Exists(Stored("files", "Docs/b.txt")) && File.Exists(lastBackup)));
-            Assert.True((DateTime.UtcNow - DateTime.Parse(File.ReadAllText(lastBackup))).TotalMinutes < 5);
-        }
     }
 }
