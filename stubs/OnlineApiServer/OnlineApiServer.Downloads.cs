@@ -71,10 +71,14 @@ namespace OnlineApiServer
 
         /// <summary>
         /// A block-level file: its base and xdelta delta; Size is the rebuilt size (the size file, else the base's).
+        /// Without a delta yet, the base is the whole file.
         /// </summary>
         private XElement BlockEntry(string guid, string path, string dir)
         {
             FileInfo baseFile = new FileInfo(Path.Combine(dir, "base")), delta = new FileInfo(Path.Combine(dir, "delta"));
+            // Before its first delta, the file is its base.
+            if (!delta.Exists)
+                return Entry(guid, "File", path, baseFile, baseFile.LastWriteTimeUtc);
             return new XElement("File", new XAttribute("Path", path), new XAttribute("Size", BlockSize(dir)),
                 new XAttribute("M_Date", delta.LastWriteTimeUtc.ToFileTimeUtc()), new XAttribute("B_Date", delta.LastWriteTimeUtc.ToFileTimeUtc()),
                 new XAttribute("BaseURL", Url(guid, baseFile.FullName)), new XAttribute("BaseSize", baseFile.Length),

@@ -49,7 +49,7 @@ namespace OnlineApiServer
             if (info is DirectoryInfo && !File.Exists(Path.Combine(info.FullName, "base")))
                 return new XElement("File", new XAttribute("Path", name), new XAttribute("Size", 0), new XAttribute("M_Date", 0), new XAttribute("Flag", flag | FolderFlag));
             string versions = Path.Combine(machine, "versions", path, name);
-            FileInfo file = info as FileInfo ?? new FileInfo(Path.Combine(info.FullName, "delta"));
+            FileInfo file = info as FileInfo ?? new FileInfo(Path.Combine(info.FullName, File.Exists(Path.Combine(info.FullName, "delta")) ? "delta" : "base"));
             return new XElement("File", new XAttribute("Path", name), new XAttribute("Size", info is FileInfo ? file.Length : BlockSize(info.FullName)),
                 new XAttribute("M_Date", file.LastWriteTimeUtc.ToFileTimeUtc()), new XAttribute("Flag", flag),
                 new XAttribute("Versions", 1 + (Directory.Exists(versions) ? Directory.GetFiles(versions).Length : 0)));
