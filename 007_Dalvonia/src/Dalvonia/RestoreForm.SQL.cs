@@ -94,6 +94,8 @@ namespace Dalvonia
                 button.FlatAppearance.MouseOverBackColor = ThemeLoader.GetColor(ColorIds.ControlButtonMouseOverColor);
                 button.FlatAppearance.MouseDownBackColor = ThemeLoader.GetColor(ColorIds.ControlButtonMouseDownColor);
             }
+            // A failed database restore shows SQL Server's error there (the whole text is in the log).
+            lblRestoreFinishedState.AutoEllipsis = true;
             pnlSQLRestoreFooter.BackColor = pnlSQLRestoreOptionsFooter.BackColor = ThemeLoader.GetColor(ColorIds.FooterBackColor);
             foreach (Button button in new[] { btnSQLRestoreBack, btnSQLRestoreNext, btnSQLRestoreOptionsBack, btnSQLRestoreOptionsDone })
             {
@@ -105,6 +107,12 @@ namespace Dalvonia
             cmbMachines.SelectedIndexChanged += (s, e) => GetDatabases();
             btnRefresh2.Click += (s, e) => GetDatabases();
             dgvDatabases.CellContentClick += dgvDatabases_CellContentClick;
+            // The current row's link is drawn white, also when Next makes each checked row current.
+            dgvDatabases.SelectionChanged += (s, e) =>
+            {
+                if (dgvDatabases.CurrentRow != null)
+                    dgvDatabases_CellClick(s, new DataGridViewCellEventArgs((int)enumDGServerDBsIndex.DatabaseName, dgvDatabases.CurrentRow.Index));
+            };
             btnSQLRestoreBack.Click += (s, e) => GotoPage(Pages.PageResType);
             btnSQLRestoreOptionsBack.Click += (s, e) => GotoPage(Pages.PageResSQL);
             btnSQLRestoreOptionsDone.Click += btnSQLRestoreOptionsDone_Click;
