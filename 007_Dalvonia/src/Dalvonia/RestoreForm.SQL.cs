@@ -116,10 +116,22 @@ namespace Dalvonia
             btnSQLRestoreBack.Click += (s, e) => GotoPage(Pages.PageResType);
             btnSQLRestoreOptionsBack.Click += (s, e) => GotoPage(Pages.PageResSQL);
             btnSQLRestoreOptionsDone.Click += btnSQLRestoreOptionsDone_Click;
+            btnBrowseStandbyFile.Click += (s, e) => BrowseSQLFile(txtBoxStandbyFile);
+            btnBrowseBackupFile.Click += (s, e) => BrowseSQLFile(txtBoxBackupFile);
             sqlbrowserManager.eventListDatabasesComplete += databases => BeginInvoke(new UpdateDatabasesListDel(UpdateDatabasesList), new object[] { new object[] { databases } });
             sqlbrowserManager.eventListDatabasesError += code => BeginInvoke(new ListDatabasesErrorDelegate(ListDatabasesErrorHandler), code);
             sqlbrowserManager.eventListBackuptTypesComplete += new SQLBrowserManager.BackupTypesListCompleteDelegate(RetrieveDefaultBackups);
             sqlbrowserManager.eventListBackupTypesError += new SQLBrowserManager.BackupTypesListErrorDelegeate(BackupTypesError);
+        }
+
+        /// <summary>
+        /// The standby and tail-log backup files are written by SQL Server: a save dialog names them.
+        /// </summary>
+        void BrowseSQLFile(TextBox box)
+        {
+            using (SaveFileDialog dialog = new SaveFileDialog { FileName = box.Text, OverwritePrompt = false })
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                    box.Text = dialog.FileName;
         }
 
         /// <summary>
