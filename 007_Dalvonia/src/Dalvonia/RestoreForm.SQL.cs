@@ -113,7 +113,8 @@ namespace Dalvonia
                 if (dgvDatabases.CurrentRow != null)
                     dgvDatabases_CellClick(s, new DataGridViewCellEventArgs((int)enumDGServerDBsIndex.DatabaseName, dgvDatabases.CurrentRow.Index));
             };
-            btnSQLRestoreBack.Click += (s, e) => GotoPage(Pages.PageResType);
+            // The SQL calls go to _UserInfo.GUID, the SQL machine; back on the restore-type page it is the browse page's machine again.
+            btnSQLRestoreBack.Click += (s, e) => { _UserInfo.GUID = _CurrentMachine.GUID; GotoPage(Pages.PageResType); };
             btnSQLRestoreOptionsBack.Click += (s, e) => GotoPage(Pages.PageResSQL);
             btnSQLRestoreOptionsDone.Click += btnSQLRestoreOptionsDone_Click;
             btnBrowseStandbyFile.Click += (s, e) => BrowseSQLFile(txtBoxStandbyFile);
@@ -291,6 +292,9 @@ namespace Dalvonia
                         command.ExecuteNonQuery();
                     }
                 }
+                ProgressInfo restored = new ProgressInfo { type = ProgressInfo.ProgressType.DBRESTORE, ProgressSizeBytes = _restoreWorker.nTotalDBRestoreSize,
+                    TotalFileSizeBytes = _restoreWorker.nTotalDBRestoreSize, bComplete = true, bSuccess = true };
+                Invoke(new ComputeProgressDelegate(ComputeProgress), new object[] { new object[] { restored } });
                 if (ckbDeleteAfterRestore.Checked)
                     foreach (SqlCommand command in commands.Where(c => c.CommandText.StartsWith("RESTORE")))
                         File.Delete((string)command.Parameters["@file"].Value);
