@@ -94,6 +94,8 @@ namespace Dalvonia
                 button.FlatAppearance.MouseOverBackColor = ThemeLoader.GetColor(ColorIds.ControlButtonMouseOverColor);
                 button.FlatAppearance.MouseDownBackColor = ThemeLoader.GetColor(ColorIds.ControlButtonMouseDownColor);
             }
+            // A failed database restore shows SQL Server's error there (the whole text is in the log).
+            lblRestoreFinishedState.AutoEllipsis = true;
             pnlSQLRestoreFooter.BackColor = pnlSQLRestoreOptionsFooter.BackColor = ThemeLoader.GetColor(ColorIds.FooterBackColor);
             foreach (Button button in new[] { btnSQLRestoreBack, btnSQLRestoreNext, btnSQLRestoreOptionsBack, btnSQLRestoreOptionsDone })
             {
@@ -105,13 +107,32 @@ namespace Dalvonia
             cmbMachines.SelectedIndexChanged += (s, e) => GetDatabases();
             btnRefresh2.Click += (s, e) => GetDatabases();
             dgvDatabases.CellContentClick += dgvDatabases_CellContentClick;
-            btnSQLRestoreBack.Click += (s, e) => GotoPage(Pages.PageResType);
+            // The current row's link is drawn white, also when Next makes each checked row current.
+            dgvDatabases.SelectionChanged += (s, e) =>
+            {
+                if (dgvDatabases.CurrentRow != null)
+                    dgvDatabases_CellClick(s, new DataGridViewCellEventArgs((int)enumDGServerDBsIndex.DatabaseName, dgvDatabases.CurrentRow.Index));
+            };
+            // The SQL calls go to _UserInfo.GUID, the SQL machine; back on the restore-type page it is the browse page's machine again.
+            btnSQLRestoreBack.Click += (s, e) => { _UserInfo.GUID = _CurrentMachine.GUID; GotoPage(Pages.PageResType); };
             btnSQLRestoreOptionsBack.Click += (s, e) => GotoPage(Pages.PageResSQL);
             btnSQLRestoreOptionsDone.Click += btnSQLRestoreOptionsDone_Click;
+            btnBrowseStandbyFile.Click += (s, e) => BrowseSQLFile(txtBoxStandbyFile);
+            btnBrowseBackupFile.Click += (s, e) => BrowseSQLFile(txtBoxBackupFile);
             sqlbrowserManager.eventListDatabasesComplete += databases => BeginInvoke(new UpdateDatabasesListDel(UpdateDatabasesList), new object[] { new object[] { databases } });
             sqlbrowserManager.eventListDatabasesError += code => BeginInvoke(new ListDatabasesErrorDelegate(ListDatabasesErrorHandler), code);
             sqlbrowserManager.eventListBackuptTypesComplete += new SQLBrowserManager.BackupTypesListCompleteDelegate(RetrieveDefaultBackups);
             sqlbrowserManager.eventListBackupTypesError += new SQLBrowserManager.BackupTypesListErrorDelegeate(BackupTypesError);
+        }
+
+        /// <summary>
+        /// The standby and tail-log backup files are written by SQL Server: a save dialog names them.
+        /// </summary>
+        void BrowseSQLFile(TextBox box)
+        {
+            using (SaveFileDialog dialog = new SaveFileDialog { FileName = box.Text, OverwritePrompt = false })
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                    box.Text = dialog.FileName;
         }
 
         /// <summary>
@@ -271,6 +292,9 @@ namespace Dalvonia
                         command.ExecuteNonQuery();
                     }
                 }
+                ProgressInfo restored = new ProgressInfo { type = ProgressInfo.ProgressType.DBRESTORE, ProgressSizeBytes = _restoreWorker.nTotalDBRestoreSize,
+                    TotalFileSizeBytes = _restoreWorker.nTotalDBRestoreSize, bComplete = true, bSuccess = true };
+                Invoke(new ComputeProgressDelegate(ComputeProgress), new object[] { new object[] { restored } });
                 if (ckbDeleteAfterRestore.Checked)
                     foreach (SqlCommand command in commands.Where(c => c.CommandText.StartsWith("RESTORE")))
                         File.Delete((string)command.Parameters["@file"].Value);
