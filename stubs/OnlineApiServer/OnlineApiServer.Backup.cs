@@ -13,20 +13,11 @@ namespace OnlineApiServer
     public partial class OnlineApiServer
     {
         /// <summary>
-        /// CheckDeDuplication and UploadFile: AccountEmail, AccountPassWord and GUID are children of the Action.
+        /// CheckDeDuplication and UploadFile (AccountEmail, AccountPassWord and GUID are children of the
+        /// Action, checked by Answer).
         /// </summary>
-        private string BackupAction(XElement action)
+        private string BackupAction(XElement account, XElement action)
         {
-            string email = (string)action.Element("AccountEmail") ?? "";
-            XElement account = XDocument.Load(Path.Combine(_dataFolder, "accounts.xml")).Root.Elements("Account")
-                .FirstOrDefault(a => string.Equals((string)a.Attribute("Email"), email, StringComparison.OrdinalIgnoreCase));
-            if (account == null || (string)action.Element("AccountPassWord") != (string)account.Attribute("Password"))
-                return Reply(InvalidCredentials, "");
-            string state = (string)account.Attribute("State") ?? "active";
-            if (state == "blocked")
-                return Reply(InvalidCredentials, new XElement("BlockedUser", "true"));
-            if (StateCodes.ContainsKey(state))
-                return Reply(StateCodes[state], state);
             string guid = (string)action.Element("GUID");
             if (!account.Elements("Machine").Any(m => (string)m.Attribute("GUID") == guid))
                 return Reply(10, "Unknown machine " + guid);

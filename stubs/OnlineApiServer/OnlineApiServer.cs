@@ -97,8 +97,6 @@ namespace OnlineApiServer
 
         private string Answer(XElement action)
         {
-            if ((string)action.Attribute("Name") == "CheckDeDuplication" || (string)action.Attribute("Name") == "UploadFile")
-                return BackupAction(action);
             bool metaFunction = (string)action.Attribute("Name") == "MetaFunction";
             // The actions other than MetaFunction carry the call's account as children of the Action.
             XElement fields = metaFunction ? action.Element("ClientXml").Element("Root").Element("Settings") : action;
@@ -136,6 +134,8 @@ namespace OnlineApiServer
                 case "Purge":
                 case "RemoveFiles":
                 case "Rename":
+                case "CheckDeDuplication":
+                case "UploadFile":
                     string password = field(fields.Element("Password") != null ? "Password" : "AccountPassWord");
                     if (account == null || (password != (string)account.Attribute("Password") && !(social(account) && password == email)))
                         return Reply(InvalidCredentials, "");
@@ -144,6 +144,8 @@ namespace OnlineApiServer
                         return Reply(InvalidCredentials, new XElement("BlockedUser", "true"));
                     if (StateCodes.ContainsKey(state))
                         return Reply(StateCodes[state], state);
+                    if (actionName == "CheckDeDuplication" || actionName == "UploadFile")
+                        return BackupAction(account, action);
                     if (field("Action") == "UpdateBackupDate")
                         return UpdateBackupDate(account, field);
                     if (field("Action") == "ListDatabases" || field("Action") == "ListBackupTypes" || field("Action") == "ListDBForDownload")

@@ -149,25 +149,16 @@ namespace Dalvonia
         /// </summary>
         private XmlNode xSend(XmlDocument xDocAction)
         {
-            try
-            {
-                XmlDocument xReply = new XmlDocument();
-                using (WebClient client = new WebClient())
-                {
-                    client.Encoding = Encoding.UTF8;
-                    client.Headers[HttpRequestHeader.ContentType] = "text/xml; charset=utf-8";
-                    xReply.LoadXml(client.UploadString(_sServiceURL, xDocAction.OuterXml));
-                }
-                DalvoniaErrorCodes code = (DalvoniaErrorCodes)Convert.ToInt32(xReply.SelectSingleNode("OnlineApi/Response/ErrorCode").InnerText);
-                XmlNode xMessage = xReply.SelectSingleNode("OnlineApi/Response/Message");
-                if (code == DalvoniaErrorCodes.Success)
-                    return xMessage;
-                ErrorOccurred?.Invoke(code, xMessage.InnerText);
-            }
-            catch (Exception ex)
-            {
-                ErrorOccurred?.Invoke(DalvoniaErrorCodes.ERR_ONLINE_CONNECTION, ex.Message);
-            }
+            string sResponse = sPost(xDocAction);
+            if (sResponse == null)
+                return null;
+            XmlDocument xReply = new XmlDocument();
+            xReply.LoadXml(sResponse);
+            DalvoniaErrorCodes code = (DalvoniaErrorCodes)Convert.ToInt32(xReply.SelectSingleNode("OnlineApi/Response/ErrorCode").InnerText);
+            XmlNode xMessage = xReply.SelectSingleNode("OnlineApi/Response/Message");
+            if (code == DalvoniaErrorCodes.Success)
+                return xMessage;
+            ErrorOccurred?.Invoke(code, xMessage.InnerText);
             return null;
         }
 

@@ -30,11 +30,10 @@ namespace Dalvonia
             }
             if (sName != "RemoveFiles" && sName != "Rename")
                 return false;
-            XmlNode xMessage;
-            string sResponse = sSendWithAccount(xSettings, xAction, out xMessage);
-            if (sResponse != null && sName == "RemoveFiles")
-                MetaFunctionCompleteEvent?.Invoke(sResponse);
-            else if (sResponse != null)
+            XmlNode xMessage = xSendWithAccount(xSettings, xAction);
+            if (xMessage != null && sName == "RemoveFiles")
+                MetaFunctionCompleteEvent?.Invoke(xMessage.OwnerDocument.OuterXml);
+            else if (xMessage != null)
                 RenameFilesComplete?.Invoke(dicFilesStates(xMessage, new Dictionary<string, bool>()));
             return true;
         }
@@ -54,8 +53,8 @@ namespace Dalvonia
                 XmlNode xActionRoot = xAction.SelectSingleNode("OnlineApi/Action");
                 foreach (XmlNode xPath in xRequest.SelectNodes("OnlineApi/Action/Path"))
                     xActionRoot.AppendChild(xAction.ImportNode(xPath, true));
-                XmlNode xMessage;
-                if (sSendWithAccount(xSettings, xAction, out xMessage) == null)
+                XmlNode xMessage = xSendWithAccount(xSettings, xAction);
+                if (xMessage == null)
                     return;
                 dicFilesStates(xMessage, filesStates);
                 File.Delete(sRequest);
@@ -64,27 +63,14 @@ namespace Dalvonia
         }
 
         /// <summary>
-        /// Adds the settings document's account to the action and sends it. Returns the reply, or null
-        /// when the call failed or the reply has an error code (ErrorOccurred is raised).
+        /// Adds the settings document's account to the action and sends it. Returns the reply's Message,
+        /// or null when the call failed or the reply has an error code (ErrorOccurred is raised).
         /// </summary>
-        private string sSendWithAccount(XmlDocument xSettings, XmlDocument xAction, out XmlNode xMessage)
+        private XmlNode xSendWithAccount(XmlDocument xSettings, XmlDocument xAction)
         {
-            xMessage = null;
             foreach (string sName in new[] { "AccountEmail", "AccountPassWord", "GUID" })
                 xAction.SelectSingleNode("OnlineApi/Action").AppendChild(xAction.ImportNode(xSettings.SelectSingleNode("OnlineApi/Settings/" + sName), true));
-            string sResponse = sPost(xAction);
-            if (sResponse == null)
-                return null;
-            XmlDocument xReply = new XmlDocument();
-            xReply.LoadXml(sResponse);
-            XmlNode xError = xReply.SelectSingleNode("OnlineApi/Response/ErrorCode");
-            xMessage = xReply.SelectSingleNode("OnlineApi/Response/Message");
-            if (xError != null && (DalvoniaErrorCodes)Convert.ToInt32(xError.InnerText) != DalvoniaErrorCodes.Success)
-            {
-                ErrorOccurred?.Invoke((DalvoniaErrorCodes)Convert.ToInt32(xError.InnerText), xMessage.InnerText);
-                return null;
-            }
-            return sResponse;
+            return xSend(xAction);
         }
 
         /// <summary>
