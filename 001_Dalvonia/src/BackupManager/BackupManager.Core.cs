@@ -49,7 +49,7 @@ namespace Dalvonia.BackupManager
         /// <summary>
         /// The versioning flags of each file this pass sends, recorded once the server has it.
         /// </summary>
-        private readonly Dictionary<string, ulong> _sentFlags = new Dictionary<string, ulong>();
+        private readonly Dictionary<string, VersioningInfoEx> _sentItems = new Dictionary<string, VersioningInfoEx>();
 
         public BackupManager()
         {
@@ -128,6 +128,9 @@ namespace Dalvonia.BackupManager
             {
                 if (!(item is ZlpFileInfo))
                     continue;
+                // Recorded as it was when queued: a change made while the pass uploads is sent next pass.
+                FileInfo scanned = new FileInfo(item.FullName);
+                VersioningInfoEx sent = new VersioningInfoEx { m_sItemFullPath = item.FullName, m_lSize = scanned.Length, m_lModified = scanned.LastWriteTimeUtc.Ticks };
                 XmlDocument xItem = new XmlDocument();
                 XmlElement xQueued = (XmlElement)xItem.AppendChild(xItem.CreateElement("DeDupItem"));
                 xQueued.SetAttribute("Path", item.FullName);
@@ -160,7 +163,8 @@ namespace Dalvonia.BackupManager
                 }
                 if (settings._Configurations.EnbaleHybridBackup)
                     vCopyToHybrid(item.FullName, sReadPath, settings._Configurations.HybridBackupFolder);
-                _sentFlags[item.FullName] = nFlags;
+                sent.m_flags = nFlags;
+                _sentItems[item.FullName] = sent;
                 xItem.Save(Path.Combine(settings._DalvoniaPaths.DeDupTempFolderPath, Guid.NewGuid().ToString("N") + ".xml"));
                 nQueued++;
             }
@@ -256,9 +260,9 @@ namespace Dalvonia.BackupManager
                 CoreStaticMembers.ologger.LogError("Backup of " + sPath + " failed: " + code);
                 return;
             }
-            ulong nFlags;
-            _sentFlags.TryGetValue(sPath, out nFlags);
-            CoreStaticMembers.oVersioningManager.SetBackedUp(sPath, nFlags);
+            VersioningInfoEx sent;
+            if (_sentItems.TryGetValue(sPath, out sent))
+                CoreStaticMembers.oVersioningManager.SetBackedUp(sent);
             CoreStaticMembers.ologger.LogToFile("Backed up " + sPath + ": " + sHow);
         }
     }

@@ -72,13 +72,12 @@ namespace Dalvonia.Versioning
         }
 
         /// <summary>
-        /// Records the item as backed up as it is now on disk.
+        /// Records the item as backed up with the size and modification time it was sent with.
         /// </summary>
-        public void SetBackedUp(string sPath, ulong nFlags)
+        public void SetBackedUp(VersioningInfoEx info)
         {
-            FileInfo file = new FileInfo(sPath);
             lock (_items)
-                _items[sPath] = new VersioningInfoEx { m_sItemFullPath = sPath, m_flags = nFlags, m_lSize = file.Exists ? file.Length : 0, m_lModified = file.Exists ? file.LastWriteTimeUtc.Ticks : 0 };
+                _items[info.m_sItemFullPath] = info;
         }
 
         /// <summary>
