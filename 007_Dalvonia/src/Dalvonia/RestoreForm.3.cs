@@ -54,7 +54,9 @@ namespace Dalvonia {
             
             SetCalculatingState();
 
-            PopulateFiles populateForm = new PopulateFiles(_ThisForm._restoreWorker, ContinueOldCSRestore);
+            // The hidden window is made and shown on the UI thread: under Mono two threads laying out
+            // text at once (libgdiplus with pango) corrupt the heap.
+            PopulateFiles populateForm = (PopulateFiles)Invoke(new Func<PopulateFiles>(() => new PopulateFiles(_ThisForm._restoreWorker, ContinueOldCSRestore)));
 
             populateForm.StartPosition = FormStartPosition.CenterParent;
 
@@ -69,10 +71,10 @@ namespace Dalvonia {
 
             populateForm.SetUserInfo(_ThisForm._UserInfo);
 
-            populateForm.Show();
+            Invoke(new MethodInvoker(populateForm.Show));
 
             // Populate starts at Show, so hide it
-            populateForm.Hide();
+            Invoke(new MethodInvoker(populateForm.Hide));
 
             // Start populating files
             populateForm.StartPopulating(false);
