@@ -98,6 +98,18 @@ namespace Dalvonia.Tests
         }
 
         [Fact]
+        public void AFileDeletedOnTheMachineIsHeldAsDeletedByTheServerAndLeavesTheVersioningRecord()
+        {
+            Pass(() => StoredFiles("files").Length >= 3);
+            File.Delete(Path.Combine(_mine, "Docs/a.txt"));
+            Pass(() => StoredFiles("deleted").Length >= 1);
+            Assert.Equal(new[] { "Docs/a.txt" }, StoredFiles("deleted"));
+            Assert.Equal("a", File.ReadAllText(Path.Combine(Stored("deleted"), "Docs/a.txt")));
+            Assert.Equal(new[] { "Docs/Deep/er/b.txt", "Photos/p.jpg" }, StoredFiles("files"));
+            Assert.DoesNotContain(Path.Combine(_mine, "Docs/a.txt"), File.ReadAllText(Path.Combine(Settings.DataFolder, "Versioning.xml")));
+        }
+
+        [Fact]
         public void ShutdownSrvEndsTheRunningAgent()
         {
             Process agent = Agent("-DelayServer");

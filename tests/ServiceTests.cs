@@ -126,10 +126,24 @@ namespace Dalvonia.Tests
             Mode(true);
             TestEnv.Call(_svc, "ServiceStart");
             Assert.True(Until(() => Agent() != null));
+            Assert.Contains("-DelayServer", File.ReadAllText("/proc/" + Agent().Id + "/cmdline"));
             KillAgent();
             TestEnv.Call(_svc, "CheckUserElapsed", new object[] { null });
             Assert.True(Until(() => Agent() != null));
             StopEndsAgent();
+        }
+
+        [Fact]
+        public void StoppingTheServiceClosesTheOpenWizardWithoutKillingIt()
+        {
+            Mode(false);
+            TestEnv.Call(_svc, "ServiceStart");
+            Assert.True(Until(() => Agent() != null));
+            Process wizard = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "QuavaNix.exe") + "\"") { UseShellExecute = false });
+            Assert.True(Until(() => TestEnv.Call(_svc, "GetDalvoniaProcess", "QuavaNix") != null));
+            StopEndsAgent();
+            Assert.True(wizard.WaitForExit(1000));
+            Assert.Equal(0, wizard.ExitCode);
         }
 
         [Fact]

@@ -28,6 +28,11 @@ namespace Dalvonia
         /// </summary>
         private bool bEventsSubscribed = false;
 
+        /// <summary>
+        /// The backed-up files gone from the machine, sent with the next check (MarkDeleted).
+        /// </summary>
+        public System.Collections.Generic.List<string> lstDeletedItems = new System.Collections.Generic.List<string>();
+
         #region PUBLIC METHODEZ
 
         /// <summary>
@@ -48,7 +53,7 @@ namespace Dalvonia
                 // others throw if no one has subscribed.
                 oDalvoniaManager.RemoveItemEvent += ODalvoniaManager_RemoveItemEvent;
             }
-            oDalvoniaManager.vPrepareActions(new XmlDocument[] { xDocCreateSettingsXMLforOMCall(null, false, false), xDocCreateDeDupActionXML() }, true);
+            oDalvoniaManager.vPrepareActions(new XmlDocument[] { xDocCreateSettingsXMLforOMCall(null, false, false), xDocCreateDeDupActionXML(), xDocCreateDeletedActionXML() }, true);
         }
 
         private void ODalvoniaManager_RemoveItemEvent(string filePath, string guid)
@@ -161,6 +166,18 @@ namespace Dalvonia
             {
                 CoreStaticMembers.ologger.LogToFile("GlobalDeDup --- sCreateDeDupActionXML Exception ::: " + ex.Message, JalteTra.LogActionStatus.STATUS_FAILED, JalteTra.LogActionType.TYPE_FILE);
             }
+            return xDocAction;
+        }
+
+
+        /// <summary>
+        /// The "MarkDeleted" action: one Path element (Path attribute) for each file of lstDeletedItems.
+        /// </summary>
+        private XmlDocument xDocCreateDeletedActionXML()
+        {
+            XmlDocument xDocAction = xmlDocBuildActionHeader("MarkDeleted", 4, "");
+            foreach (string sPath in lstDeletedItems)
+                ((XmlElement)xDocAction.SelectSingleNode("OnlineApi/Action").AppendChild(xDocAction.CreateElement("Path"))).SetAttribute("Path", sPath);
             return xDocAction;
         }
 

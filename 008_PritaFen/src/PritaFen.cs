@@ -1047,7 +1047,7 @@ namespace PritaFen
 
 				m_process = null;
 
-				m_process = new UserProcess.ProcessStarter(sAppToLaunch, sAppToLaunch, Args);
+				m_process = new UserProcess.ProcessStarter(sAppToLaunch, sAppToLaunch, "-DelayServer");
 
                 m_process.SetLogger(oLogger);
 			}
@@ -1114,7 +1114,7 @@ namespace PritaFen
 
 				m_process = null;
 
-				m_process = new UserProcess.ProcessStarter(sAppToLaunch, sAppToLaunch, Args);
+				m_process = new UserProcess.ProcessStarter(sAppToLaunch, sAppToLaunch, "-DelayServer");
 				m_process.SetLogger(oLogger);
 			}
 			else

@@ -1,5 +1,6 @@
 // Stand-in for the online backup service's answers to the backup agent's handlers: the machine's policy,
-// the account's info, machine statistics, and the purge, removal and rename of a machine's backed-up files.
+// the account's info, machine statistics, and the purge, removal, rename and deletion on the machine of its
+// backed-up files.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +11,7 @@ namespace OnlineApiServer
 {
     public partial class OnlineApiServer
     {
-        private static readonly string[] AgentActions = { "GetMachinePolicy", "GetUserInfo", "SendMachineStatistics", "Purge", "RemoveFiles", "Rename" };
+        private static readonly string[] AgentActions = { "GetMachinePolicy", "GetUserInfo", "SendMachineStatistics", "Purge", "RemoveFiles", "Rename", "MarkDeleted" };
 
         private string AgentAction(XElement account, string name, XElement action, XElement fields)
         {
@@ -42,6 +43,19 @@ namespace OnlineApiServer
                 case "RemoveFiles":
                     string files = Path.Combine(folder, "files");
                     return FilesResult(action.Elements("Path").Select(p => (string)p.Attribute("Path")), p => Remove(Path.Combine(files, StoredPath(p)), files));
+                case "MarkDeleted":
+                    // A file gone from the machine moves from files/ to deleted/ (a deleted copy held there goes to versions/).
+                    string current = Path.Combine(folder, "files");
+                    return FilesResult(action.Elements("Path").Select(p => (string)p.Attribute("Path")), p =>
+                    {
+                        string file = Path.Combine(current, StoredPath(p));
+                        if (File.Exists(file))
+                        {
+                            Store(folder, "deleted", StoredPath(p), File.ReadAllBytes(file), File.GetLastWriteTimeUtc(file).ToFileTimeUtc().ToString());
+                            Remove(file, current);
+                        }
+                        return !File.Exists(file);
+                    });
                 default:
                     // The versions of a renamed file move with it.
                     Dictionary<string, string> renames = action.Elements("Path").ToDictionary(p => (string)p.Attribute("OldName"), p => (string)p.Attribute("NewName"));

@@ -134,6 +134,7 @@ namespace OnlineApiServer
                 case "Purge":
                 case "RemoveFiles":
                 case "Rename":
+                case "MarkDeleted":
                 case "CheckDeDuplication":
                 case "UploadFile":
                     string password = field(fields.Element("Password") != null ? "Password" : "AccountPassWord");

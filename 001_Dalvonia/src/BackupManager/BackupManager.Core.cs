@@ -62,6 +62,7 @@ namespace Dalvonia.BackupManager
             oGlobalDeDup.OnlineHandlerErrorEvent += (code, message) => CoreStaticMembers.ologger.LogError("GlobalDeDup failed: " + code + " " + message);
             oGlobalDeDup.OnlineHandlerWebDeletedFilesCompleteEvent += files => CoreStaticMembers.ologger.LogToFile("Deleted on the web: " + files.Count);
             oGlobalDeDup.OnlineHandlerUserFlagsUpdatedEvent += flags => CoreStaticMembers.ologger.LogToFile("User flags: " + flags);
+            oGlobalDeDup.RemoveDeletedItemEvent += (sPath, sGuid) => CoreStaticMembers.oVersioningManager.RemoveItem(sPath);
         }
 
         public void Start()
@@ -95,7 +96,7 @@ namespace Dalvonia.BackupManager
 
         /// <summary>
         /// Scans each selected folder, queues the files that changed since they were last backed up in
-        /// the de-duplication folder, and sends them (GlobalDeDup).
+        /// the de-duplication folder, and sends them (GlobalDeDup) with the backed-up files the scan no longer found.
         /// </summary>
         private void vBackupPass()
         {
@@ -118,6 +119,7 @@ namespace Dalvonia.BackupManager
                     return;
             }
             nConsumedFilesCount = DataXMLHandler.nPopulatedCount;
+            oGlobalDeDup.lstDeletedItems = CoreStaticMembers.oVersioningManager.GetUnconsumedItems();
 
             CoreStaticMembers.oCurrentBackupManagerState = BackupManagerStatus.Uploading;
             Directory.CreateDirectory(settings._DalvoniaPaths.DeDupTempFolderPath);
@@ -161,15 +163,15 @@ namespace Dalvonia.BackupManager
                         continue;
                     nFlags |= VersioningManager.BlockLevelFlag;
                 }
-                if (settings._Configurations.EnbaleHybridBackup)
+                if (settings._Configurations.EnbaleHybridBackup && !string.IsNullOrEmpty(settings._Configurations.HybridBackupFolder))
                     vCopyToHybrid(item.FullName, sReadPath, settings._Configurations.HybridBackupFolder);
                 sent.m_flags = nFlags;
                 _sentItems[item.FullName] = sent;
                 xItem.Save(Path.Combine(settings._DalvoniaPaths.DeDupTempFolderPath, Guid.NewGuid().ToString("N") + ".xml"));
                 nQueued++;
             }
-            CoreStaticMembers.ologger.LogToFile("Backup pass: " + nConsumedFilesCount + " item(s) scanned, " + nQueued + " to send");
-            if (nQueued > 0 && !bBackupManagerAborted)
+            CoreStaticMembers.ologger.LogToFile("Backup pass: " + nConsumedFilesCount + " item(s) scanned, " + nQueued + " to send, " + oGlobalDeDup.lstDeletedItems.Count + " deleted on the machine");
+            if ((nQueued > 0 || oGlobalDeDup.lstDeletedItems.Count > 0) && !bBackupManagerAborted)
                 oGlobalDeDup.vSendOnlineHandlerRequest(null);
             if (bVssUsed)
                 VSSSnapshotManager.GetInstance().DisposeSnapshot();

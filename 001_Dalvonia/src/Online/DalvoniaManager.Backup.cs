@@ -95,6 +95,25 @@ namespace Dalvonia
         }
 
         /// <summary>
+        /// The MarkDeleted action: the files the backup pass no longer found (Path elements), in one call with
+        /// this machine's account; each the server now holds as deleted is raised as RemoveItemEvent.
+        /// </summary>
+        private void vMarkDeleted(XmlDocument xDocAction)
+        {
+            XmlElement xAction = (XmlElement)xDocAction.SelectSingleNode("OnlineApi/Action");
+            if (xAction.SelectSingleNode("Path") == null)
+                return;
+            MachineInfo oMachineInfo = new MachineInfo();
+            oMachineInfo.bloadMachineInfoFromDisk();
+            vAddAccount(xAction, oMachineInfo);
+            XmlNode xMessage = xSend(xDocAction);
+            if (xMessage != null)
+                foreach (KeyValuePair<string, bool> file in dicFilesStates(xMessage, new Dictionary<string, bool>()))
+                    if (file.Value)
+                        RemoveItemEvent?.Invoke(file.Key, oMachineInfo.MachineGUID);
+        }
+
+        /// <summary>
         /// The bytes to send for a queued file: the file, or the block-level base or delta it names (Upload).
         /// </summary>
         private static string sUploadPath(XmlElement xQueued)

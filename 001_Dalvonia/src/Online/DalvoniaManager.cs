@@ -39,6 +39,11 @@ namespace Dalvonia
                     vCheckDeDuplication(xDocs[i]);
                     continue;
                 }
+                if (((XmlElement)xDocs[i].SelectSingleNode("OnlineApi/Action")).GetAttribute("Name") == "MarkDeleted")
+                {
+                    vMarkDeleted(xDocs[i]);
+                    continue;
+                }
                 if (bRunFilesAction(xDocs[0], xDocs[i]))
                     continue;
                 string sResponse = sPost(xDocs[i]);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using Dalvonia.BackupManager;
 
@@ -63,6 +64,28 @@ namespace Dalvonia.Versioning
         {
             lock (_items)
                 _consumed.Add(sPath);
+        }
+
+        /// <summary>
+        /// The recorded items this scan did not consume: gone from the machine. The next scan consumes afresh.
+        /// </summary>
+        public List<string> GetUnconsumedItems()
+        {
+            lock (_items)
+            {
+                List<string> gone = _items.Keys.Where(sPath => !_consumed.Contains(sPath)).ToList();
+                _consumed.Clear();
+                return gone;
+            }
+        }
+
+        /// <summary>
+        /// Drops the item's record (the server holds it as deleted).
+        /// </summary>
+        public void RemoveItem(string sPath)
+        {
+            lock (_items)
+                _items.Remove(sPath);
         }
 
         public bool IsBackedup(string sPath)

@@ -1,4 +1,7 @@
 using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Dalvonia;
 
@@ -9,15 +12,36 @@ namespace QuavaNix
         static RestoreForm _form;
         static NotifyIcon _tray;
 
+        /// <summary>
+        /// -ShutdownSrv (the service's stop) opens no window: it asks the running wizard to close by a stop file
+        /// in the data folder, and exits.
+        /// </summary>
         [STAThread]
-        static void Main()
+        static void Main(string[] args)
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Settings settings = Settings.GetInstance();
             settings.LoadFeaturesXML();
             settings.UpdatePaths();
+            string sStopFile = Path.Combine(Settings.DataFolder, "QuavaNix.stop");
+            if (args.Contains("-ShutdownSrv"))
+            {
+                File.WriteAllText(sStopFile, "");
+                return;
+            }
             _form = new RestoreForm();
+            // A stop file written since this wizard started closes it, as its own Close does.
+            DateTime started = Process.GetCurrentProcess().StartTime.ToUniversalTime();
+            Timer stopCheck = new Timer { Interval = 500, Enabled = true };
+            stopCheck.Tick += (sender, e) =>
+            {
+                if (File.Exists(sStopFile) && File.GetLastWriteTimeUtc(sStopFile) >= started)
+                {
+                    File.Delete(sStopFile);
+                    _form.Close();
+                }
+            };
             Application.Run(_form);
         }
 
