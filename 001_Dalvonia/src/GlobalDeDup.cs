@@ -169,7 +169,6 @@ namespace Dalvonia
             return xDocAction;
         }
 
-
         /// <summary>
         /// The "MarkDeleted" action: one Path element (Path attribute) for each file of lstDeletedItems.
         /// </summary>
