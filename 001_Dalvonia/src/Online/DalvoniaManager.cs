@@ -34,12 +34,13 @@ namespace Dalvonia
                 _sServiceURL = xDocs[0].SelectSingleNode("OnlineApi/Settings/ServiceURL").InnerText;
             for (int i = 1; i < xDocs.Length; i++)
             {
-                if (((XmlElement)xDocs[i].SelectSingleNode("OnlineApi/Action")).GetAttribute("Name") == "CheckDeDuplication")
+                string sName = ((XmlElement)xDocs[i].SelectSingleNode("OnlineApi/Action")).GetAttribute("Name");
+                if (sName == "CheckDeDuplication")
                 {
                     vCheckDeDuplication(xDocs[i]);
                     continue;
                 }
-                if (((XmlElement)xDocs[i].SelectSingleNode("OnlineApi/Action")).GetAttribute("Name") == "MarkDeleted")
+                if (sName == "MarkDeleted")
                 {
                     vMarkDeleted(xDocs[i]);
                     continue;
