@@ -169,6 +169,28 @@ namespace Dalvonia.Tests
         }
 
         [Fact]
+        public void TheSessionHelperGetsTheArgumentsWithTheirInnerDashes()
+        {
+            string helper = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SessionsManager.exe");
+            string seen = Path.Combine(TestEnv.Root, "helper-args");
+            File.WriteAllText(helper, "#!/bin/sh\necho \"$5\" > '" + seen + "'\n");
+            Process.Start("chmod", "+x \"" + helper + "\"").WaitForExit();
+            Type info = typeof(PritaFen.PritaFen).Assembly.GetType("PritaFen.SessionInfo.SessionInfo");
+            string Passed() => System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(File.ReadAllText(seen).Trim()));
+            try
+            {
+                Assert.True((bool)info.GetMethod("RunProcessInSession").Invoke(null, new object[] { "x.exe", "C:\\my-files\\a-b.txt", 1 }));
+                Assert.Equal("C:\\my-files\\a-b.txt", Passed());
+                Assert.True((bool)info.GetMethod("RunProcessAsInstaller").Invoke(null, new object[] { "x.exe", "/i C:\\set-up.msi", false }));
+                Assert.Equal("/i C:\\set-up.msi", Passed());
+            }
+            finally
+            {
+                File.Delete(helper);
+            }
+        }
+
+        [Fact]
         public void TheCommClientsTriggerMakesTheServiceCheckThatTheAgentRuns()
         {
             Mode(false);

@@ -28,6 +28,22 @@ namespace Dalvonia.Tests
         }
 
         [Fact]
+        public void ServerSettingsGiveTheUpgradeLinkAndTheNotificationFlag()
+        {
+            Settings settings = Settings.GetInstance();
+            try
+            {
+                Assert.True(settings.LoadConfigXML("<Settings><BrandUpgradeLink>https://example.com/upgrade</BrandUpgradeLink><NotifyWithNotification>1</NotifyWithNotification></Settings>", true));
+                Assert.Equal("https://example.com/upgrade", settings._Configurations.BrandUpgradeLink);
+                Assert.True(settings._Configurations.NotifyWithNotification);
+            }
+            finally
+            {
+                settings.LoadConfigXML(null, true);
+            }
+        }
+
+        [Fact]
         public void EveryColourIdHasAThemeEntryAndAliasesShareTheirGroupColour()
         {
             foreach (ColorIds id in Enum.GetValues(typeof(ColorIds)))

@@ -244,8 +244,8 @@ namespace VSSManager
                             // The name is read on every attempt, and a null or empty value means
                             // retries cannot be aborted. A named EventWaitHandle opens the
                             // existing event or creates one, so another process can signal it by
-                            // the same name.
-                            if (!string.IsNullOrEmpty(abortMutexName))
+                            // the same name; it is opened once and kept for the later attempts.
+                            if (abortEvent == null && !string.IsNullOrEmpty(abortMutexName))
                             {
                                 try
                                 {

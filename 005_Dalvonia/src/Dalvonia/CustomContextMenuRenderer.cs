@@ -90,12 +90,8 @@ namespace Dalvonia
 
         protected override void OnRenderImageMargin(ToolStripRenderEventArgs e)
         {
-            // The margin is as wide as the strip's left padding and as tall as the whole strip.
-            var imageMarginRect = new Rectangle(
-                0,
-                0,
-                e.ToolStrip.Padding.Left,
-                e.ToolStrip.Height);
+            // The margin is the area the strip sets aside for the item images.
+            var imageMarginRect = e.AffectedBounds;
 
             using (var brush = new SolidBrush(_colors.ImageMarginBackColor))
             {

@@ -1792,7 +1792,8 @@ namespace Dalvonia
                     catch
                     {
                         // Any failure in the path handling above, including an empty filtered
-                        // list, clears the hybrid folder.
+                        // list, clears the hybrid folder and switches hybrid backup off.
+                        _Configurations.EnbaleHybridBackup = false;
                         _Configurations.HybridBackupFolder = string.Empty;
                     }
 
@@ -1876,7 +1877,7 @@ namespace Dalvonia
 
                     try
                     {
-                        _Configurations.BrandUpgradeLink = xmlDocument.SelectSingleNode("Config/BrandUpgradeLink").InnerText;
+                        _Configurations.BrandUpgradeLink = xmlDocument.SelectSingleNode("Settings/BrandUpgradeLink").InnerText;
                     }
                     catch (Exception)
                     {
@@ -1885,7 +1886,7 @@ namespace Dalvonia
 
                     try
                     {
-                        _Configurations.NotifyWithNotification = xmlDocument.SelectSingleNode("Config/NotifyWithNotification").InnerText != "0";
+                        _Configurations.NotifyWithNotification = xmlDocument.SelectSingleNode("Settings/NotifyWithNotification").InnerText != "0";
                     }
                     catch (Exception) { _Configurations.NotifyWithNotification = false; }
 

@@ -88,13 +88,14 @@ namespace PritaFen.SessionInfo
 
                     if (!proc.WaitForExit(30 * 1000))
                     {
-                        try { proc.Kill(); }
+                        try { proc.Kill(); proc.WaitForExit(); }
                         catch (Exception) { }
                     }
 
                     // If Kill failed and the process is still running, reading ExitCode throws;
                     // the outer catch then returns the empty list.
                     exitCode = proc.ExitCode;
+                    proc.Dispose();
 
                     if (exitCode != 0 && count < 2)
                         Thread.Sleep(1000);
@@ -132,10 +133,10 @@ namespace PritaFen.SessionInfo
             int exitCode = -1;
             try
             {
-                // Every '-' is removed, not only a leading one, for example "-x a-b" becomes "x
-                // ab". Base64 lets spaces and quotes pass through as a single argument. A null
-                // arguments string throws here and the method returns false.
-                string encodedArgs = Convert.ToBase64String(Encoding.UTF8.GetBytes(arguments.Replace("-", "")));
+                // Only a leading '-' is removed, for example "-x a-b" becomes "x a-b". Base64
+                // lets spaces and quotes pass through as a single argument. A null arguments
+                // string throws here and the method returns false.
+                string encodedArgs = Convert.ToBase64String(Encoding.UTF8.GetBytes(arguments.TrimStart('-')));
                 int counter = 0;
                 string args = String.Format("-RunSession -p \"{0}\" -a \"{1}\" -i {2}", StripQuotes(process), encodedArgs, sessionId);
                 do
@@ -161,11 +162,12 @@ namespace PritaFen.SessionInfo
 
                     if (!proc.WaitForExit(WaitTimeOut))
                     {
-                        try { proc.Kill(); }
+                        try { proc.Kill(); proc.WaitForExit(); }
                         catch (Exception) { }
                     }
 
                     exitCode = proc.ExitCode;
+                    proc.Dispose();
 
                     if (exitCode != 0 && counter < 2)
                         Thread.Sleep(1000);
@@ -191,7 +193,7 @@ namespace PritaFen.SessionInfo
             int exitCode = -1;
             try
             {
-                string encodedArgs = Convert.ToBase64String(Encoding.UTF8.GetBytes(arguments.Replace("-", "")));
+                string encodedArgs = Convert.ToBase64String(Encoding.UTF8.GetBytes(arguments.TrimStart('-')));
                 int counter = 0;
                 string args = (RunSystem ? "-RunInstSys" : "-RunInst") + String.Format(" -p \"{0}\" -a \"{1}\"", StripQuotes(process), encodedArgs);
                 do
@@ -209,11 +211,12 @@ namespace PritaFen.SessionInfo
 
                     if (!proc.WaitForExit(WaitTimeOut))
                     {
-                        try { proc.Kill(); }
+                        try { proc.Kill(); proc.WaitForExit(); }
                         catch (Exception) { }
                     }
 
                     exitCode = proc.ExitCode;
+                    proc.Dispose();
 
                     if (exitCode != 0 && counter < 2)
                         Thread.Sleep(1000);
@@ -253,6 +256,7 @@ namespace PritaFen.SessionInfo
                     // Set as soon as the start succeeds, so the loop ends after the first
                     // successful start.
                     exitCode = 0;
+                    proc.Dispose();
 
                     if (exitCode != 0 && counter < 2)
                         Thread.Sleep(1000);
@@ -281,8 +285,8 @@ namespace PritaFen.SessionInfo
                 //clear - sign in front, DSrestore does not like it.
                 string encodedArgs = Convert.ToBase64String(Encoding.UTF8.GetBytes(arguments.TrimStart(new char[] { '-', '/' })));
                 int counter = 0;
-                // Unlike the other Run methods, only leading '-' and '/' are trimmed here; dashes
-                // inside the arguments are kept.
+                // Unlike the other Run methods, a leading '/' is trimmed here as well as a
+                // leading '-'; dashes inside the arguments are kept.
                 string args = String.Format("-RunUser -p \"{0}\" -a \"{1}\" -u \"{2}\" -d \"{3}\" -s \"{4}\"", StripQuotes(process), encodedArgs, StripQuotes(username), StripQuotes(domain), StripQuotes(SID));
                 do
                 {
@@ -305,11 +309,12 @@ namespace PritaFen.SessionInfo
 
                     if (!proc.WaitForExit(WaitTimeOut))
                     {
-                        try { proc.Kill(); }
+                        try { proc.Kill(); proc.WaitForExit(); }
                         catch (Exception) { }
                     }
 
                     exitCode = proc.ExitCode;
+                    proc.Dispose();
 
                     if (exitCode != 0 && counter < 2)
                         Thread.Sleep(1000);
