@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using Dalvonia.CommonTypes;
 using DalvoniaSharedLib;
@@ -36,6 +37,15 @@ namespace Dalvonia.Tests
             var options = new RestoreOptions { RL = RestoreOptions.RestoreLocation.NewLocation, sAlternativeLocation = "/r", sCurrentViewParentPath = "C/tmp" };
             VerifyRestoreRequirements.BuildRestoreDestiantion(ref item, options);
             Assert.Equal("/r/x/a.txt", item.RestoreLocation);
+        }
+
+        [Fact]
+        public void AFontShrunkForAVeryNarrowBoxStopsAtOnePoint()
+        {
+            using (var bitmap = new Bitmap(10, 10))
+            using (var graphics = Graphics.FromImage(bitmap))
+            using (var font = new Font(FontFamily.GenericSansSerif, 12))
+                Assert.Equal(1, GHelper.GetCorrectFont(graphics, new string('W', 200), new Size(5, 20), font).Size);
         }
 
         static List<string> Download(string url)

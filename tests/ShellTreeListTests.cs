@@ -241,6 +241,14 @@ namespace Dalvonia.Tests
         }
 
         [Fact]
+        public void ApplyThemeColorsKeepsTheOwnerDrawnHeaderOwnerDrawn()
+        {
+            Show();
+            _host.Do(f => { _list.OwnerDraw = true; _control.ApplyThemeColors(Color.Black, Color.White, Color.DimGray, true); });
+            Assert.True(_host.Get(f => _list.OwnerDraw && _list._headerBackColor == Color.DimGray));
+        }
+
+        [Fact]
         public void APreventedRootFolderCannotBeChecked()
         {
             Show();

@@ -51,9 +51,9 @@ namespace Dalvonia
                 try
                 {
                     // The catch only sees exceptions such as a missing entry point. A failing
-                    // HRESULT comes back as a return value, is ignored, and does not trigger the
-                    // fallback to the older attribute id.
-                    DwmSetWindowAttribute(form.Handle, DWMWA_USE_IMMERSIVE_DARK_MODE, ref darkMode, sizeof(int));
+                    // HRESULT comes back as a return value and tries the older attribute id.
+                    if (DwmSetWindowAttribute(form.Handle, DWMWA_USE_IMMERSIVE_DARK_MODE, ref darkMode, sizeof(int)) != 0)
+                        DwmSetWindowAttribute(form.Handle, DWMWA_USE_IMMERSIVE_DARK_MODE_OLD, ref darkMode, sizeof(int));
                 }
                 catch
                 {

@@ -44,14 +44,16 @@ namespace Dalvonia
                 return false;
             }
 
-            while (separator.IndexOf(";;") != -1)
-                separator = separator.Replace(";;", ";");
-
             // The loops repeat until no double separator is left, because a single Replace pass
-            // can leave pairs behind, as with ";;;" becoming ";;".
+            // can leave pairs behind, as with ";;;" becoming ";;". The ';' runs collapse after the
+            // commas become ';', so a mixed run such as ",;" collapses too.
             for (; separator.IndexOf(",,") != -1; separator = separator.Replace(",,", ","));
 
             separator = separator.Replace(",", ";");
+
+            while (separator.IndexOf(";;") != -1)
+                separator = separator.Replace(";;", ";");
+
             separator = separator.TrimStart(';');
             separator = separator.TrimEnd(';');
 
@@ -108,10 +110,10 @@ namespace Dalvonia
 
             try
             {
-                // When n-3 is odd, nStart moves one further right, so the tail is one shorter than
-                // the head. For example, with n = 10 on a 20-character path, nStart is 20 - 3 + 1
-                // = 18, which keeps 2 characters and gives 3 + 3 + 2 = 8 in total.
-                int nStart = sPath.Length - (nMaxAllowedChars - 3) / 2 + (nMaxAllowedChars - 3) % 2;
+                // When n-3 is odd, nStart moves one further left, so the tail is one longer than
+                // the head. For example, with n = 10 on a 20-character path, nStart is 20 - 3 - 1
+                // = 16, which keeps 4 characters and gives 3 + 3 + 4 = 10 in total.
+                int nStart = sPath.Length - (nMaxAllowedChars - 3) / 2 - (nMaxAllowedChars - 3) % 2;
 
                 if (nStart >= sPath.Length)
                 {
@@ -174,12 +176,14 @@ namespace Dalvonia
             SizeF textSize = graphic.MeasureString(text, labelFont);
             Font correctFont = new Font(labelFont.Name, labelFont.Size);
 
-            while (textSize.Width > maxStringSize.Width)
+            while (textSize.Width > maxStringSize.Width && correctFont.Size > 1)
             {
                 float percent = (float)maxStringSize.Width / (float)textSize.Width;
                 // The int cast truncates, so each pass shrinks by at least the ratio. For example,
-                // 12pt text at 150px in a 100px box becomes (int)(12 * 0.667) = 8pt.
-                int newFontSize = (int)(correctFont.Size * percent);
+                // 12pt text at 150px in a 100px box becomes (int)(12 * 0.667) = 8pt. The size
+                // stops at 1pt, the smallest a Font takes, even when the text is still too wide.
+                int newFontSize = Math.Max(1, (int)(correctFont.Size * percent));
+                correctFont.Dispose();
                 correctFont = new Font(labelFont.Name, newFontSize);
                 textSize = graphic.MeasureString(text, correctFont);
             }
@@ -269,9 +273,9 @@ namespace Dalvonia
                     {
                         FileSize = FileSize - remain;
                         _filesize = FileSize / (double)GB;
-                        // The fraction here is remain in MB divided by 1000, not by 1024. For
-                        // example, 1 GB plus 512 MB shows 1.51 rather than 1.5.
-                        double fractional = (remain / 1048576.0) / 1000.0;
+                        // The fraction is remain in MB divided by 1024. For example, 1 GB plus
+                        // 512 MB shows 1.5.
+                        double fractional = (remain / 1048576.0) / 1024.0;
                         _filesize = _filesize + fractional;
                     }
                     strSize = string.Format("{0:0.##}", _filesize) + " " + GetResourceString("GIGA_BYTE");
@@ -284,8 +288,8 @@ namespace Dalvonia
                     {
                         FileSize = FileSize - remain;
                         _filesize = FileSize / (double)MB;
-                        // The same 1000-based scaling applies: 1 MB plus 512 KB shows 1.51.
-                        double fractional = (remain / 1024.0) / 1000.0;
+                        // The same 1024-based scaling applies: 1 MB plus 512 KB shows 1.5.
+                        double fractional = (remain / 1024.0) / 1024.0;
                         _filesize = _filesize + fractional;
                     }
                     strSize = string.Format("{0:0.##}", _filesize) + " " + GetResourceString("MEGA_BYTE");
@@ -348,9 +352,10 @@ namespace Dalvonia
 
         public static bool IsValidPath(string path)
         {
-            // Accepts a drive letter or a leading backslash, followed by segments that each start
-            // with a backslash. A new Regex is built on every call. Throws on null.
-            var regex = new Regex(@"^(([a-zA-Z]:)|(\\))(\{1}|((\\{1})[^\\]([^/:*?<>""|]*))+)$");
+            // Accepts a drive letter or a leading backslash, followed by a lone backslash (a root
+            // such as "C:\") or by segments that each start with a backslash. A new Regex is built
+            // on every call. Throws on null.
+            var regex = new Regex(@"^(([a-zA-Z]:)|(\\))(\\{1}|((\\{1})[^\\]([^/:*?<>""|]*))+)$");
             return regex.IsMatch(path);
         }
 
@@ -616,7 +621,7 @@ namespace Dalvonia
                 if (DalvoniaImageResource.GetResInstance(ref res))
                 {
                     //fallback if light object not exist in dark resource file
-                    if (isDarkTheme && res.GetObject(sObjectName) == null)
+                    if (isDarkTheme && f != null && res.GetObject(sObjectName) == null)
                     {
                         sObjectName = sObjectName.Remove(0, darkThemePrefix.Length);
                     }

@@ -524,10 +524,12 @@ namespace SylaNex
             // Force invalidate to redraw everything
             shellTreeView1.Invalidate();
 
-            // Disable OwnerDraw to force full invalidation
+            // Disable OwnerDraw to force full invalidation, then set it back as it was, so that
+            // owner-drawn headers draw the colors set above.
+            bool bOwnerDraw = triStateCheckBoxesListView1.OwnerDraw;
             triStateCheckBoxesListView1.OwnerDraw = false;
-            // OwnerDraw stays false after a theme change; nothing in this method turns it back on.
             triStateCheckBoxesListView1.Invalidate();
+            triStateCheckBoxesListView1.OwnerDraw = bOwnerDraw;
         }
 
         /// <summary>
@@ -703,6 +705,7 @@ namespace SylaNex
             STRRET strRet = new STRRET();
             parentFolder.GetDisplayNameOf(pidl, SHGNO.NORMAL, out strRet);
             ShlWapi.StrRetToBuf(ref strRet, pidl, sbName, (uint)sbName.Capacity);
+            Shell32.ILFree(pidl);
 
             return sbName.ToString();
         }
