@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Dalvonia.CommonTypes;
 using DalvoniaListViewLib;
+using Dalvonia.Theme;
 using DalvoniaSharedLib;
 using Xunit;
 
@@ -218,6 +221,43 @@ namespace Dalvonia.Tests
             {
                 late.Stop();
             }
+        }
+
+        [Fact]
+        public void TheHybridDialogShowsItsMessageOnItsOwnThreadAndTheCheckAloneClosesIt()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(TestEnv.Root, "hybrid")).FullName;
+            using (var host = new FormHost<QuavaNix.HybridLocationSelector>(() => new QuavaNix.HybridLocationSelector(Path.Combine(folder, "missing"), false, "", "")))
+            {
+                bool onDialogThread = false;
+                host.Answer = f => { onDialogThread = !f.InvokeRequired; FormHost<Form>.PressButton(f, 0); };
+                host.Do(f => TestEnv.Field<Button>(f, "btnDone").PerformClick());
+                Assert.True(host.WaitForMessage(1));
+                Assert.Contains(TestEnv.Text("RESTORE_CANT_ACCESS_DIRECTORY"), host.Shown[0]);
+                Assert.True(host.WaitFor(f => TestEnv.Field<Button>(f, "btnDone").Enabled));
+                Assert.True(onDialogThread);
+                // The title bar close while the check runs is refused; the check then closes the dialog.
+                Assert.True(host.Get(f =>
+                {
+                    TestEnv.Field<TextBox>(f, "txtHybridLocationPath").Text = folder;
+                    TestEnv.Field<Button>(f, "btnDone").PerformClick();
+                    f.Close();
+                    return f.Visible;
+                }));
+                Assert.True(host.WaitClosed());
+                Assert.Equal(folder, host.Form.HybridLocationPath);
+            }
+        }
+
+        [Fact]
+        public void ClosedDialogsLeaveTheThemeEvent()
+        {
+            Func<int> handlers = () => ((Delegate)typeof(ThemeLoader).GetField("ThemeChanged", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))?.GetInvocationList().Length ?? 0;
+            int before = handlers();
+            foreach (Func<Form> create in new Func<Form>[] { () => new QuavaNix.HybridLocationSelector("", false, "", ""), () => new Forms.PIN(),
+                () => new Forms.SimpleErrorMessage(Forms.SimpleErrorMessage.SimpleError.ConnectionError, ""), () => new QuavaNix.MigrationInfo("OLD-PC"), () => new QuavaNix.MigrationRestoreFail() })
+                new FormHost<Form>(create).Dispose();
+            Assert.Equal(before, handlers());
         }
     }
 }

@@ -1,10 +1,11 @@
 // Stand-in for CommonOpenFileDialog of Microsoft.WindowsAPICodePack.Dialogs (the Vista COM file dialog):
 // the members the project calls, over FolderBrowserDialog and OpenFileDialog.
+using System;
 using System.Windows.Forms;
 
 namespace Microsoft.WindowsAPICodePack.Dialogs
 {
-    public class CommonOpenFileDialog
+    public class CommonOpenFileDialog : IDisposable
     {
         public bool IsFolderPicker { get; set; }
         public string Title { get; set; }
@@ -32,6 +33,11 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
                 }
             }
             return CommonFileDialogResult.Ok;
+        }
+
+        /// <summary>The Windows dialog holds a native object; here each ShowDialog disposes its own.</summary>
+        public void Dispose()
+        {
         }
     }
 }

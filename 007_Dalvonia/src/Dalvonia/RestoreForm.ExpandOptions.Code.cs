@@ -208,7 +208,7 @@ namespace Dalvonia
 			// Storage/NETWORK/server/share" becomes "server/share" in two steps.
 			if (RemotePath.StartsWith("NETWORK"))
 			{
-				RemotePath = RemotePath.Replace("NETWORK", "");
+				RemotePath = RemotePath.Remove(0, "NETWORK".Length);
 				if (!string.IsNullOrEmpty(RemotePath))
 				{
 					RemotePath = RemotePath.Remove(0, 1);
@@ -401,7 +401,7 @@ namespace Dalvonia
 			}
 			try
 			{
-				Paths.Add(RestoreOptions.MachinePaths.ProgramFiles86, Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles));
+				Paths.Add(RestoreOptions.MachinePaths.ProgramFiles86, Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86));
 			}
 			catch
 			{
@@ -418,7 +418,7 @@ namespace Dalvonia
 				// The buffer is handed to SHGetFolderPath to write into; its capacity is far above
 				// MAX_PATH.
 				var sb = new System.Text.StringBuilder(32000);
-				int CSIDL = 14;
+				int CSIDL = 0x002e; // CSIDL_COMMON_DOCUMENTS
 				Settings.SHGetFolderPath(IntPtr.Zero, CSIDL, IntPtr.Zero, 0, sb);
 				string path = sb.ToString();
 				Paths.Add(RestoreOptions.MachinePaths.SharedDocuments, path);
@@ -831,6 +831,7 @@ namespace Dalvonia
 			{
 				txtBoxAlteranteLoc.Text = DalvoniaSharedLib.PathHelper.TrimLongPathSymbol(DalvoniaSharedLib.PathHelper.GetWindowsLongPathName(dialog.FileName));
 			}
+			dialog.Dispose();
 		}
 
 		/// <summary>

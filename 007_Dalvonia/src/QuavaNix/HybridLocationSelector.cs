@@ -223,6 +223,7 @@ namespace QuavaNix
             {
                 this.txtHybridLocationPath.Text = DalvoniaSharedLib.PathHelper.AddBS(DalvoniaSharedLib.PathHelper.TrimLongPathSymbol(DalvoniaSharedLib.PathHelper.GetWindowsLongPathName(folderDialog.FileName)));
             }
+            folderDialog.Dispose();
         }
 
         private void btnCancel_Click(Object sender, EventArgs e)
@@ -230,23 +231,24 @@ namespace QuavaNix
             this.Close();
         }
 
-        private bool IsConnectionSuccessfullyCreated()
+        private bool IsConnectionSuccessfullyCreated(string path, string password, string username)
         {
             // The message argument is a resource key. The flag chooses OK/Cancel over OK alone.
-            // The delegate returns true only when the user presses OK.
+            // The delegate returns true only when the user presses OK. The check thread calls it,
+            // so the message is shown on the UI thread.
             Func<string,bool,bool> promptDelegate = (msg, flag) =>
             {
-                return (GHelper.GMessageBox(
+                return ((DialogResult)Invoke(new Func<DialogResult>(() => GHelper.GMessageBox(
                     GHelper.GetResourceString(msg, true), GHelper.GetResourceString("APP_TITLE", true),
                     (flag ? MessageBoxButtons.OKCancel : MessageBoxButtons.OK),
-                    MessageBoxIcon.None, MessageBoxDefaultButton.Button1) == DialogResult.OK);
+                    MessageBoxIcon.None, MessageBoxDefaultButton.Button1))) == DialogResult.OK);
             };
 
             // Arguments are passed as path, password, then username.
             return HybridNetworkLocationsAccess.INSTANCE.ValidateConnectionToRemoteNetworkLocation(
-                this.txtHybridLocationPath.Text,
-                this.txtHybridPasswordProtectionPassword.Text,
-                this.txtHybridPasswordProtectionUsername.Text,
+                path,
+                password,
+                username,
                 promptDelegate
                 );
         }
@@ -309,6 +311,13 @@ namespace QuavaNix
 
         private void HybridLocationSelector_FormClosing(object sender, FormClosingEventArgs e)
         {
+            // While the check runs (the loader shows and Cancel is disabled) the title bar close
+            // is refused too, as the check thread still uses the form.
+            if (e.CloseReason == CloseReason.UserClosing && this.pnlProcessingLoader.Visible)
+            {
+                e.Cancel = true;
+                return;
+            }
             // Uses the stored fields, not the text boxes. On Cancel this is the path given to the
             // constructor; after Done it is the accepted path. It runs on every close, including
             // after a successful Done.
@@ -325,39 +334,51 @@ namespace QuavaNix
             // The check runs on a separate thread so the loader panel stays on screen while it
             // works. ShowProcessing has already disabled Browse, Done and Cancel, so a second
             // click cannot start another check. Every early return must call HideProcessing, or
-            // the buttons stay disabled.
+            // the buttons stay disabled. The thread touches no control: it works on the values read
+            // here and shows its messages through Invoke.
+            bool credentialsEnabled = this.ckbEnableHybridPasswordProtection.Checked;
+            string path = this.txtHybridLocationPath.Text;
+            string username = this.txtHybridPasswordProtectionUsername.Text;
+            string password = this.txtHybridPasswordProtectionPassword.Text;
             Thread testThread = new Thread(() =>
             {
                 // The connection is validated only when protection is checked, and before the
                 // folder is tested, so a share that needs credentials is connected first. On
                 // failure the form stays open.
-                if ( this.ckbEnableHybridPasswordProtection.Checked && !IsConnectionSuccessfullyCreated() )
+                if ( credentialsEnabled && !IsConnectionSuccessfullyCreated(path, password, username) )
                 {
                     this.HideProcessing();
                     return;
                 }
 
-                if ( !ZetaLongPaths.ZlpIOHelper.DirectoryExists(this.txtHybridLocationPath.Text) )
+                if ( !ZetaLongPaths.ZlpIOHelper.DirectoryExists(path) )
                 {
-                    GHelper.GMessageBox(
+                    // The share connected above for this path is dropped again.
+                    if ( credentialsEnabled )
+                    {
+                        HybridNetworkLocationsAccess.INSTANCE.DisconnectFromRemoteNetworkLocation(path, false);
+                    }
+                    Invoke(new Func<DialogResult>(() => GHelper.GMessageBox(
                     GHelper.GetResourceString("RESTORE_CANT_ACCESS_DIRECTORY", true), GHelper.GetResourceString("APP_TITLE", true),
                     MessageBoxButtons.OK, MessageBoxIcon.None,
-                    MessageBoxDefaultButton.Button1);
+                    MessageBoxDefaultButton.Button1)));
                     this.HideProcessing();
                     return;
                 }
 
-                if ( ZetaLongPaths.ZlpIOHelper.DirectoryExists(this.txtHybridLocationPath.Text) )
+                if ( ZetaLongPaths.ZlpIOHelper.DirectoryExists(path) )
                 {
                     // Only here do the accepted values reach the fields read by the properties. A
                     // failed check or Cancel leaves the values given to the constructor.
-                    this.hybridLocationPath = this.txtHybridLocationPath.Text;
-                    this.hybridCredentialsEnabled = this.ckbEnableHybridPasswordProtection.Checked;
-                    this.hybridCredentialsUsername = this.txtHybridPasswordProtectionUsername.Text;
-                    this.hybridCredentialsPassword = this.txtHybridPasswordProtectionPassword.Text;
+                    this.hybridLocationPath = path;
+                    this.hybridCredentialsEnabled = credentialsEnabled;
+                    this.hybridCredentialsUsername = username;
+                    this.hybridCredentialsPassword = password;
                 }
 
-                // Goes through CloseForm because this runs off the UI thread.
+                // The loader goes first, as FormClosing refuses to close while it shows. Goes
+                // through CloseForm because this runs off the UI thread.
+                this.HideProcessing();
                 this.CloseForm();
             });
             testThread.Start();
@@ -390,6 +411,7 @@ namespace QuavaNix
             {
                 components.Dispose();
             }
+            ThemeLoader.ThemeChanged -= OnThemeChanged;
             base.Dispose(disposing);
         }
 

@@ -130,6 +130,7 @@ namespace QuavaNix
             {
                 this.components.Dispose();
             }
+            Dalvonia.Theme.ThemeLoader.ThemeChanged -= new EventHandler(OnThemeChanged);
             base.Dispose(disposing);
         }
 

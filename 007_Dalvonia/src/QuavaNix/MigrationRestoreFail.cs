@@ -145,6 +145,7 @@ namespace QuavaNix
             {
                 this.components.Dispose();
             }
+            Dalvonia.Theme.ThemeLoader.ThemeChanged -= new EventHandler(OnThemeChanged);
             base.Dispose(disposing);
         }
 

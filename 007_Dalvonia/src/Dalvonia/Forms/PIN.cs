@@ -441,6 +441,7 @@ namespace Dalvonia.Forms
             {
                 components.Dispose();
             }
+            ThemeLoader.ThemeChanged -= OnThemeChanged;
             base.Dispose(disposing);
         }
 

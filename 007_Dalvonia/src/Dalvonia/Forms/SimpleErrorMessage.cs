@@ -929,6 +929,7 @@ namespace Dalvonia.Forms
             {
                 this.components.Dispose();
             }
+            ThemeLoader.ThemeChanged -= this.OnThemeChanged;
             base.Dispose(disposing);
         }
 
