@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -109,6 +110,45 @@ namespace Dalvonia.Tests
                 Assert.Contains("RESTORE LOG @db FROM DISK = @file WITH RECOVERY; @db = HR, @file = " + Path.Combine(restored, "HR/20201206030000_Log.bak"), log);
                 Assert.StartsWith(TestEnv.Text("SQL_ERROR_TITLE"), host.Get(f => TestEnv.Field<Label>(f, "lblRestoreFinishedState").Text));
                 Assert.Contains(TestEnv.Text("SQL_ERROR_TITLE"), log);
+            }
+        }
+
+        [Fact]
+        public void ADatabaseNameOfFewerThanThreePartsKeepsThePageWithItsMessage()
+        {
+            using (var host = SQLPage())
+            {
+                host.Do(f =>
+                {
+                    TestEnv.Call(f, "UpdateDatabasesList", new object[] { new object[] { new List<Databases> { new Databases { Name = "SQL-PC/Sales", JobID = "7",
+                        ListTimelineSelection = new List<Databases.TimelineSelection>() } } } });
+                    Check(f, 0);
+                    TestEnv.Call(f, "btnSQLRestoreOptionsNext_Click", null, null);
+                });
+                Assert.Equal(RestoreForm.Pages.PageResSQL, Page(host));
+                Assert.Contains("There were no files to restore", Assert.Single(host.Shown));
+            }
+        }
+
+        [Fact]
+        public void ADatabaseRestoreWithADateRangeIsListed()
+        {
+            using (var host = SQLPage())
+            {
+                host.Answer = f => { };
+                GetFilesAndFolders.UserInfo user = host.Get(f => TestEnv.Field<GetFilesAndFolders.UserInfo>(f, "_UserInfo"));
+                RestoreWorkers worker = new RestoreWorkers { EnableDateRange = true };
+                PopulateFiles populate = host.Get(f => { PopulateFiles p = new PopulateFiles(worker); p.Show(); p.Hide(); return p; });
+                RestoreWorkers.RestoreMachineSQLItemInfo backups = new RestoreWorkers.RestoreMachineSQLItemInfo();
+                backups.Items.Add(new RestoreWorkers.RestoreSQLItemInfo { Path = "7/SQLEXPRESS/Sales/20201201020000_Full.bak" });
+                populate.SetSQLFilesToPopulate(new Dictionary<string, RestoreWorkers.RestoreMachineSQLItemInfo> { { user.GUID, backups } });
+                populate.SetUserInfo(user);
+                populate.StartPopulating();
+                for (int i = 0; i < 200 && populate.IsRunning(); i++)
+                    System.Threading.Thread.Sleep(100);
+                Assert.False(populate.IsRunning(), "the listing did not complete");
+                Assert.Equal(PopulateFiles.PopulationError.ErrSuccess, populate.GetExitCode().ExitError);
+                Assert.Equal(1, worker.GetRestoreFilesCount());
             }
         }
     }

@@ -9,7 +9,7 @@ namespace Dalvonia.Tests
 {
     /// <summary>
     /// Mends of the restore wizard: an abort during the copy, a chosen version with hybrid on; the
-    /// restore status that outside readers get.
+    /// restore status that outside readers get; a continued job that cannot be read.
     /// </summary>
     public class WizardMendTests
     {
@@ -98,6 +98,25 @@ namespace Dalvonia.Tests
                 Assert.Equal(TestEnv.HugeSize.ToString(), finished["total_size"].InnerText);
                 Assert.Equal("100", finished["progress_percentage"].InnerText);
             }
+        }
+
+        [Fact]
+        public void AContinuedJobWhoseSavedStateCannotBeReadIsCancelledAndClosesTheWizard()
+        {
+            // Not interactive (as under Mono), a failed integrity check closes the wizard once the population is cancelled.
+            string job = Path.Combine(Directory.CreateDirectory(Settings.GetInstance()._DalvoniaPaths.CSRestoreJobPath).FullName, "job.xml");
+            File.WriteAllText(job, "not a saved job");
+            using (var host = RestoreTests.StartRestore(f =>
+            {
+                TestEnv.Field<RadioButton>(f, "rbRestoreAlternateLocation").Checked = true;
+                TestEnv.Field<TextBox>(f, "txtBoxAlteranteLoc").Text = NewFolder();
+                typeof(RestoreForm).GetField("ContinueOldCSRestore", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(f, true);
+            }, "C/Docs/a.txt"))
+            {
+                Assert.True(host.WaitClosed(60000), "the population was not cancelled");
+                Assert.Contains(TestEnv.Text("RESTORE_ABORT_WARNING"), Assert.Single(host.Shown));
+            }
+            File.Delete(job);
         }
     }
 }

@@ -277,10 +277,10 @@ namespace Dalvonia
                 }
 
                 // Reads the abort list from populationManager, which is created only in the files
-                // branch; with a database restore and a date range it is null here.
+                // branch; a database restore with a date range has no files to look up again.
                 if (_RestoreWorker.EnableDateRange)
                 {
-                    List<string> abortList = populationManager.GetAbortList();
+                    List<string> abortList = populationManager != null ? populationManager.GetAbortList() : new List<string>();
 
                     pendingVersions = true;
                     versionsPopulationManager = new ListVersionsForDownload();
@@ -371,8 +371,9 @@ namespace Dalvonia
                 else
                 {
                     // After a resume integrity failure, an error goes to the same
-                    // confirm-and-cancel flow as the Cancel button.
-                    btnCancel_Click(null, null);
+                    // confirm-and-cancel flow as the Cancel button, on the UI thread, since it
+                    // stops the population thread that reports here.
+                    Invoke(new EventHandler(btnCancel_Click), null, EventArgs.Empty);
                 }
             }
         }

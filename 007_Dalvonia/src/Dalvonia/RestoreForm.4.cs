@@ -198,13 +198,14 @@ namespace Dalvonia
                                 } while (!bVerifyResult && bVerifyRetry);
 
                                 // User gave up or no destination could be built: the pair is
-                                // recorded as failed with ERR_UNKNOWN. bRestoreFinished stays
-                                // false in this path.
+                                // recorded as failed with ERR_UNKNOWN, and, as no delta step
+                                // follows, the countdown is signalled below.
                                 if (!bVerifyResult)
                                 {
                                     // Setting bSuccess false here makes the failure counting and
                                     // the progress entry below report a failure.
                                     bSuccess = false;
+                                    bRestoreFinished = true;
                                     // enqueue file
                                     RestoreWorkers.FinishedItems fItem = new RestoreWorkers.FinishedItems();
                                     fItem.IsSuccess = false;

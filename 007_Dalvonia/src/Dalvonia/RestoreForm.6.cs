@@ -316,6 +316,9 @@ namespace Dalvonia
             if (!Convert.ToBoolean(((DataGridViewCheckBoxCell)row.Cells[0]).Value))
                 continue;
             dgvDatabases.CurrentCell = row.Cells[(int)enumDGServerDBsIndex.DatabaseName];
+            // A name GetDatabaseInfo cannot read has already sent the user back with its message.
+            if (GetDatabaseInfo(dgvDatabases) == null)
+                return;
             // ListOfDatabasesAndTheirBackups is keyed by grid row index, so it must stay aligned
             // with dgvDatabases' row order. A cached timeline is used directly; otherwise the
             // default backups are fetched on a worker thread.
@@ -335,6 +338,9 @@ namespace Dalvonia
                     _FetchBackupTypesThread.Name = "DefaultBackups";
                     _FetchBackupTypesThread.Start();
                     _FetchBackupTypesThread.Join();
+                    // A failed fetch added no entry: BackupTypesError shows why, and the page stays.
+                    if (!DicRestoreCriteria.ContainsKey(GetDatabaseInfo(dgvDatabases)))
+                        return;
                 }
             }
             }
@@ -389,6 +395,7 @@ namespace Dalvonia
 
         private void BackupTypesError(DalvoniaSharedLib.DalvoniaErrorCodes zCode)
         {
+            BeginInvoke(new ListDatabasesErrorDelegate(ListDatabasesErrorHandler), zCode);
         }
 
         /// <summary>
