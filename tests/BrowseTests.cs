@@ -255,7 +255,8 @@ namespace Dalvonia.Tests
             Func<int> handlers = () => ((Delegate)typeof(ThemeLoader).GetField("ThemeChanged", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))?.GetInvocationList().Length ?? 0;
             int before = handlers();
             foreach (Func<Form> create in new Func<Form>[] { () => new QuavaNix.HybridLocationSelector("", false, "", ""), () => new Forms.PIN(),
-                () => new Forms.SimpleErrorMessage(Forms.SimpleErrorMessage.SimpleError.ConnectionError, ""), () => new QuavaNix.MigrationInfo("OLD-PC"), () => new QuavaNix.MigrationRestoreFail() })
+                () => new Forms.SimpleErrorMessage(Forms.SimpleErrorMessage.SimpleError.ConnectionError, ""), () => new QuavaNix.MigrationInfo("OLD-PC"), () => new QuavaNix.MigrationRestoreFail(),
+                () => new QuavaNix.Restore.AccountExpiredMessage() })
                 new FormHost<Form>(create).Dispose();
             Assert.Equal(before, handlers());
         }

@@ -10,6 +10,7 @@ namespace Dalvonia
             {
                 components.Dispose();
             }
+            Dalvonia.Theme.ThemeLoader.ThemeChanged -= OnThemeChanged;
             base.Dispose(disposing);
         }
 

@@ -12,6 +12,7 @@ namespace QuavaNix.Restore {
             if (disposing && (components != null)) {
                 components.Dispose();
             }
+            Dalvonia.Theme.ThemeLoader.ThemeChanged -= OnThemeChanged;
             base.Dispose(disposing);
         }
         #region Windows Form Designer generated code
