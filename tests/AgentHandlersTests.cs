@@ -87,6 +87,15 @@ namespace Dalvonia.Tests
         }
 
         [Fact]
+        public void GetUserInfoSignsInWithAPasswordHoldingTheEndOfACDataSection()
+        {
+            ListMachinesTests.AddCDataAccount();
+            var info = new MachineInfo { AccountEmail = "cdata@test.local", AccountPassWord = "pa]]>ss1", MachineGUID = "m-cdata-1" };
+            XElement user = XElement.Parse(Send(new GetUserInfo(), info).Xml).Element("Response").Element("Message").Element("UserInfo");
+            Assert.Equal("cdata@test.local", (string)user.Element("Email"));
+        }
+
+        [Fact]
         public void SendMachineStatisticsIsStoredForTheMachine()
         {
             Assert.Contains("<EnableStreaming>1</EnableStreaming>", Send(new SendMachineStatistics(), Ann()).Xml);

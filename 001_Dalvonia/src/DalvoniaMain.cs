@@ -39,7 +39,7 @@ namespace Dalvonia
             CoreStaticMembers.ologger.LogToFile("Dalvonia started: " + string.Join(" ", args));
             try
             {
-                // The SQL backup task's argument ("-" + base64) queues its job; the latest pending job runs.
+                // The SQL backup task's argument ("-" + base64) queues its job; the pending jobs run, the latest first.
                 foreach (string arg in args.Where(a => a != "-DelayServer"))
                     SQLBackupManager.SQLBackupManager.bAddPendingJob(arg);
                 SQLBackupManager.SQLPendingBackups.Instance().RetrieveAllPendingJobs();

@@ -35,10 +35,12 @@ namespace Dalvonia
         }
 
         /// <summary>
-        /// Subscribes on every call, so repeat calls on one instance relay each result twice.
+        /// Unsubscribe-then-subscribe keeps exactly one handler per instance across repeated sends.
         /// </summary>
         public override void vSendOnlineHandlerRequest(MachineInfo oMachineInfo)
         {
+            oDalvoniaManager.MetaFunctionCompleteEvent -= new SharedEvents.MetaFunctionsCompleteDelegate(oDalvoniaManager_MetaFunctionCompleteEvent);
+            oDalvoniaManager.ErrorOccurred -= new SharedEvents.ErrorDelegate(oDalvoniaManager_ErrorOccurred);
             oDalvoniaManager.MetaFunctionCompleteEvent += new SharedEvents.MetaFunctionsCompleteDelegate(oDalvoniaManager_MetaFunctionCompleteEvent);
             oDalvoniaManager.ErrorOccurred += new SharedEvents.ErrorDelegate(oDalvoniaManager_ErrorOccurred);
             oDalvoniaManager.vPrepareActions(new XmlDocument[] { xDocCreateSettingsXMLforOMCall(_Settings, false, false), xDocCreateGetUserInfoActionXML(oMachineInfo) }, true);
@@ -77,12 +79,12 @@ namespace Dalvonia
                 sBuilder.Append("<Root><Settings>");
                 sBuilder.Append("<Action>GetUserInfo</Action>");
 
-                sBuilder.Append("<AccountEmail><![CDATA[" + oMachineInfo.AccountEmail + "]]></AccountEmail>");
-                sBuilder.Append("<AccountPassWord><![CDATA[" + oMachineInfo.AccountPassWord + "]]></AccountPassWord>");
+                sBuilder.Append("<AccountEmail><![CDATA[" + (oMachineInfo.AccountEmail ?? "").Replace("]]>", "]]]]><![CDATA[>") + "]]></AccountEmail>");
+                sBuilder.Append("<AccountPassWord><![CDATA[" + (oMachineInfo.AccountPassWord ?? "").Replace("]]>", "]]]]><![CDATA[>") + "]]></AccountPassWord>");
                 
                 
                 
-                sBuilder.Append("<GUID><![CDATA[" + oMachineInfo.MachineGUID + "]]></GUID>");
+                sBuilder.Append("<GUID><![CDATA[" + (oMachineInfo.MachineGUID ?? "").Replace("]]>", "]]]]><![CDATA[>") + "]]></GUID>");
                 // MachineName and IsOneMachine are always sent as empty CDATA sections.
                 sBuilder.Append("<MachineName><![CDATA[" + string.Empty + "]]></MachineName>");
                 sBuilder.Append("<IsOneMachine><![CDATA[" + string.Empty + "]]></IsOneMachine>");

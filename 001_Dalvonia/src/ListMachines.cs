@@ -101,6 +101,7 @@ namespace Dalvonia
             }
             catch (Exception _ex)
             {
+                OnlineHandlerErrorEvent(DalvoniaErrorCodes.ClientException, _ex.Message);
             }
         }
 
@@ -120,12 +121,12 @@ namespace Dalvonia
                 StringBuilder sbSubElemet = new StringBuilder();
                 sbSubElemet.Append(@"<Root><Settings>");
                 sbSubElemet.Append(@"<Action>ListMachines</Action>");
-                sbSubElemet.Append(@"<AccountEmail><![CDATA[" + oMachineInfo.AccountEmail + "]]></AccountEmail>");
-                sbSubElemet.Append(@"<AccountPassWord><![CDATA[" + oMachineInfo.AccountPassWord + "]]></AccountPassWord>");
+                sbSubElemet.Append(@"<AccountEmail><![CDATA[" + (oMachineInfo.AccountEmail ?? "").Replace("]]>", "]]]]><![CDATA[>") + "]]></AccountEmail>");
+                sbSubElemet.Append(@"<AccountPassWord><![CDATA[" + (oMachineInfo.AccountPassWord ?? "").Replace("]]>", "]]]]><![CDATA[>") + "]]></AccountPassWord>");
                 sbSubElemet.Append(@"<IsDeploy><![CDATA[" + ((!string.IsNullOrEmpty(_token) || ADFS) ? "1" : "0") + "]]></IsDeploy>");
                 sbSubElemet.Append(@"<IsSigninRequest><![CDATA[" + _isManualLogin.ToString() + "]]></IsSigninRequest>");
                 if(!string.IsNullOrEmpty(_token))
-                    sbSubElemet.Append(@"<AccountToken><![CDATA[" + _token + "]]></AccountToken>");
+                    sbSubElemet.Append(@"<AccountToken><![CDATA[" + _token.Replace("]]>", "]]]]><![CDATA[>") + "]]></AccountToken>");
                 // A token or ADFS login is never treated as a manual or different-user sign-in.
                 // The flag is cleared after IsSigninRequest has already been written, so
                 // IsSigninRequest still carries the original value.

@@ -72,8 +72,8 @@ namespace Dalvonia.BackupManager
         }
 
         /// <summary>
-        /// Exceptions are swallowed, so one failure stops the scan of the remaining items with
-        /// nothing logged.
+        /// A failure reading the list or building the validator is logged and ends the scan; each
+        /// item's own failure is logged by VerifyBlockLevelSingleFileStorage.
         /// </summary>
         public void VerifyBlockLevelFilesStorage()
         {
@@ -90,7 +90,7 @@ namespace Dalvonia.BackupManager
             }
             catch (Exception ex)
             {
-
+                CoreStaticMembers.ologger.LogException("VerifyBlockLevelFilesStorage failed", ex);
             }
         }
 
@@ -118,7 +118,7 @@ namespace Dalvonia.BackupManager
             }
             catch (Exception ex)
             {
-
+                CoreStaticMembers.ologger.LogException("VerifyBlockLevelSingleFileStorage failed for " + info.m_sItemFullPath, ex);
             }
         }
 

@@ -55,11 +55,12 @@ namespace Dalvonia.SQLBackupManager
             }
         }
         /// <summary>
-        /// Clears the cached instance without taking padlock or closing myConnection, so the next
-        /// Instance() opens a new connection beside the old one.
+        /// Closes the cached instance's connection and clears it without taking padlock; the next
+        /// Instance() opens a new connection.
         /// </summary>
         public static void DestroyedInstance()
         {
+            instance?.myConnection?.Dispose();
             instance = null;
         }
 
@@ -116,8 +117,7 @@ namespace Dalvonia.SQLBackupManager
                       
         }
         /// <summary>
-        /// Runs without TableLock and without a try block, so a database error here reaches the
-        /// caller.
+        /// Runs under TableLock without a try block, so a database error here reaches the caller.
         /// </summary>
         public void FlagRow(string ID, int backupType, string DatabaseName)
         {
@@ -128,12 +128,13 @@ namespace Dalvonia.SQLBackupManager
             insertCmd.Parameters.AddWithValue("$HashKey", HashKey);
             insertCmd.Parameters.AddWithValue("$Finished", FlagFinished);
 
-            insertCmd.ExecuteNonQuery();
+            lock (TableLock)
+                insertCmd.ExecuteNonQuery();
         }
 
         /// <summary>
-        /// The count runs under TableLock but the delete runs after the lock is released, so
-        /// another thread may change the table in between.
+        /// The count and the delete run under one TableLock, so no other thread changes the table in
+        /// between.
         /// </summary>
         public void RemoveRow(string ID, int backupType, string DatabaseName)
         {
@@ -150,35 +151,36 @@ namespace Dalvonia.SQLBackupManager
                     nCount = Convert.ToInt32(cmdCount.ExecuteScalar());
                 }
                 catch (Exception ex) { CoreStaticMembers.ologger.LogException(ex.Message, ex); }
-            }
-            
-            // A nonzero count is required, so finished rows are only purged when a matching row
-            // still exists.
-            if (nCount > 0)
-            {
-                try
-                {
-                    int FlaggedFinished = 1;
-                    // Besides the matching row, this also deletes every other row already flagged
-                    // finished.
-                    SQLiteCommand delete = new SQLiteCommand("DELETE FROM Jobs WHERE [HashKey]=$HashKey OR [Finished]=$Finished", myConnection);
-                    delete.Parameters.AddWithValue("$HashKey", HashKey);
-                    delete.Parameters.AddWithValue("$Finished", FlaggedFinished);
 
-                    delete.ExecuteNonQuery();
-                } catch (Exception ex) { CoreStaticMembers.ologger.LogException(ex.Message, ex); }
+                // A nonzero count is required, so finished rows are only purged when a matching row
+                // still exists.
+                if (nCount > 0)
+                {
+                    try
+                    {
+                        int FlaggedFinished = 1;
+                        // Besides the matching row, this also deletes every other row already flagged
+                        // finished.
+                        SQLiteCommand delete = new SQLiteCommand("DELETE FROM Jobs WHERE [HashKey]=$HashKey OR [Finished]=$Finished", myConnection);
+                        delete.Parameters.AddWithValue("$HashKey", HashKey);
+                        delete.Parameters.AddWithValue("$Finished", FlaggedFinished);
+
+                        delete.ExecuteNonQuery();
+                    } catch (Exception ex) { CoreStaticMembers.ologger.LogException(ex.Message, ex); }
+                }
             }
             
         }
 
         /// <summary>
-        /// LIMIT 1 with DESC means only the single most recently inserted row is queued, whatever
-        /// its Finished flag.
+        /// Each job and backup type with an unfinished row is queued once, the most recently inserted
+        /// first.
         /// </summary>
         public void RetrieveAllPendingJobs()
         {
-            SQLiteCommand select = new SQLiteCommand("SELECT * from Jobs ORDER BY DateTime(InsertionDate) DESC Limit 1", myConnection);
-            SQLiteDataReader reader = select.ExecuteReader();
+            lock (TableLock)
+            using (SQLiteCommand select = new SQLiteCommand("SELECT JobID, BackupType from Jobs WHERE Finished = 0 GROUP BY JobID, BackupType ORDER BY MAX(DateTime(InsertionDate)) DESC", myConnection))
+            using (SQLiteDataReader reader = select.ExecuteReader())
             while (reader.Read())
             {
                 Job ibJob = new Job();

@@ -236,11 +236,9 @@ namespace Dalvonia.Scheduler
                     string prefix = string.Format("-BackupSQL {0} -SQLType {1}", JOBID, iBackupType);
                     prefix = "-" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(prefix));               
 
-                    // With isStart false the task is registered with no action.
-                    if (isStart) 
-                    {                       
-                        td.Actions.Add(new ExecAction(sDalvoniaLauncherPath, prefix, null));
-                    }
+                    // Every task, whatever isStart, starts the launcher with this argument; the Task
+                    // Scheduler rejects a task without an action.
+                    td.Actions.Add(new ExecAction(sDalvoniaLauncherPath, prefix, null));
 
                     if (settings.IsSystemBackup() || settings.IsServerMode())
                     {
@@ -284,11 +282,13 @@ namespace Dalvonia.Scheduler
 
         /// <summary>
         /// The end time is three minutes from now; after that each one-minute tick raises the event.
+        /// A timer of an earlier call is disposed first.
         /// </summary>
         public void vStartEndTimeChecker()
         {
             int endtimeminutes = 3;
             dtSQLBackupEndtime = DateTime.Now.AddMinutes(endtimeminutes);
+            oEndTimeChecker?.Dispose();
             this.oEndTimeChecker = new Timer();
             oEndTimeChecker.Interval = 60000;
             oEndTimeChecker.Elapsed += new System.Timers.ElapsedEventHandler(oEndTimeChecker_Elapsed);            
@@ -340,7 +340,8 @@ namespace Dalvonia.Scheduler
         }
 
         /// <summary>
-        /// The first failure ends the loop, leaving later tasks and their Policy entries in place.
+        /// A task that fails to be removed is logged and keeps its Policy entry; the loop goes on
+        /// with the next one.
         /// </summary>
         public static void RemoveAllSQLJobs()
         {
@@ -364,7 +365,7 @@ namespace Dalvonia.Scheduler
                 catch (Exception ex)
                 {
                     CoreStaticMembers.ologger.LogException(ex.Message, ex);
-                    return;
+                    continue;
                 }
             }
         }
