@@ -63,10 +63,10 @@ namespace Dalvonia
                 StringBuilder sBuilder = new StringBuilder();
                 sBuilder.Append("<Root><Settings>");
                 sBuilder.Append("<Action>GetMachinePolicy</Action>");
-                // Values go inside CDATA; one that contains "]]>" makes InnerXml throw, and that
-                // is caught below.
-                sBuilder.Append("<AccountEmail><![CDATA[" + oMachineInfo.AccountEmail + "]]></AccountEmail>");
-                sBuilder.Append("<AccountPassWord><![CDATA[" + oMachineInfo.AccountPassWord + "]]></AccountPassWord>");
+                // Values go inside CDATA; a "]]>" in the email or password is split across two
+                // sections so that it stays text.
+                sBuilder.Append("<AccountEmail><![CDATA[" + (oMachineInfo.AccountEmail ?? "").Replace("]]>", "]]]]><![CDATA[>") + "]]></AccountEmail>");
+                sBuilder.Append("<AccountPassWord><![CDATA[" + (oMachineInfo.AccountPassWord ?? "").Replace("]]>", "]]]]><![CDATA[>") + "]]></AccountPassWord>");
                 sBuilder.Append("<GUID><![CDATA[" + oMachineInfo.MachineGUID + "]]></GUID>");
                 sBuilder.Append("</Settings></Root>");
                 xELementMetaActionMetadata.InnerXml = sBuilder.ToString();

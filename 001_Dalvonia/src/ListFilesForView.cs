@@ -360,8 +360,8 @@ namespace Dalvonia
                 StringBuilder sbSubElemet = new StringBuilder();
                 sbSubElemet.Append(@"<Root><Settings>");
                 sbSubElemet.Append(@"<Action>ListFiles</Action>");
-                sbSubElemet.Append(@"<AccountEmail><![CDATA[" + oMachineInfo.AccountEmail + "]]></AccountEmail>");
-                sbSubElemet.Append(@"<AccountPassWord><![CDATA[" + oMachineInfo.AccountPassWord + "]]></AccountPassWord>");
+                sbSubElemet.Append(@"<AccountEmail><![CDATA[" + (oMachineInfo.AccountEmail ?? "").Replace("]]>", "]]]]><![CDATA[>") + "]]></AccountEmail>");
+                sbSubElemet.Append(@"<AccountPassWord><![CDATA[" + (oMachineInfo.AccountPassWord ?? "").Replace("]]>", "]]]]><![CDATA[>") + "]]></AccountPassWord>");
                 // _Index counts pages, not items. _Limit is the page size of 1000 items.
                 sbSubElemet.Append(@"<Index><![CDATA["+_Index+"]]></Index>");
                 sbSubElemet.Append(@"<Limit><![CDATA["+_Limit+"]]></Limit>");

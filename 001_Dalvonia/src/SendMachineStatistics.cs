@@ -73,9 +73,9 @@ namespace Dalvonia
                 sBuilder.Append("<Root><Settings>");
                 sBuilder.Append("<Action>SendMachineStatistics</Action>");
                 // Values are wrapped in CDATA, so markup characters in them are kept as text; a
-                // value that contains "]]>" would end the section early and InnerXml would throw.
-                sBuilder.Append("<Username><![CDATA[" + oMachineInfo.AccountEmail + "]]></Username>");
-                sBuilder.Append("<Password><![CDATA[" + oMachineInfo.AccountPassWord + "]]></Password>");
+                // "]]>" in the email or password is split across two sections.
+                sBuilder.Append("<Username><![CDATA[" + (oMachineInfo.AccountEmail ?? "").Replace("]]>", "]]]]><![CDATA[>") + "]]></Username>");
+                sBuilder.Append("<Password><![CDATA[" + (oMachineInfo.AccountPassWord ?? "").Replace("]]>", "]]]]><![CDATA[>") + "]]></Password>");
                 sBuilder.Append("<GUID><![CDATA[" + oMachineInfo.MachineGUID + "]]></GUID>");
                 sBuilder.Append("<EnableStreaming>1</EnableStreaming>");
                 sBuilder.Append("<CustomEnc>0</CustomEnc>");
