@@ -231,5 +231,121 @@ namespace Dalvonia.Tests
                 Assert.Single(host.Shown);
             }
         }
+
+        static void Set(object owner, string name, object value)
+        {
+            owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(owner, value);
+        }
+
+        /// <summary>The wizard in a cold-storage restore of big's files (as the population leaves it) to target; keys are the files' IDs.</summary>
+        static FormHost<RestoreForm> ColdRestore(string target, out RestoreWorkers worker, params string[] urls)
+        {
+            RestoreWorkers w = worker = new RestoreWorkers { TempServer = TestEnv.Url, bIsColdStorageRestore = true };
+            w.Options.RL = RestoreOptions.RestoreLocation.NewLocation;
+            w.Options.sAlternativeLocation = target;
+            w.Options.sDownloadCacheFolder = NewFolder() + Path.DirectorySeparatorChar;
+            w.SetMachineInfo(new CommonTypes.MachineInfo { AccountEmail = "big@test.local", AccountPassWord = "bigpass1", MachineGUID = "m-big-1" });
+            for (int i = 0; i < urls.Length; i++)
+            {
+                RestoreFileInfoItem item = new RestoreFileInfoItem { FilePath = "Cold Storage/C/Cold/" + i + "_" + Path.GetFileName(urls[i]), DownloadURL = TestEnv.Url + "download/m-big-1/" + urls[i] };
+                VerifyRestoreRequirements.BuildRestoreDestiantion(ref item, w.Options);
+                w.AddOrUpdateItemInRestoreList(Platform.ComputeHash(item.FilePath), item, false);
+            }
+            FormHost<RestoreForm> host = TestEnv.Wizard();
+            host.Do(f =>
+            {
+                Set(f, "_restoreWorker", w);
+                Set(f, "_restoreFinishEvent", new GCountdownEvent(urls.Length));
+            });
+            return host;
+        }
+
+        static ulong Key(int i, string url)
+        {
+            return Platform.ComputeHash("Cold Storage/C/Cold/" + i + "_" + Path.GetFileName(url));
+        }
+
+        [Theory]
+        [InlineData("FakeComplete")]
+        [InlineData("IsRangedFile")]
+        [InlineData("NoURL")]
+        public void TheLastColdStorageBatchIsSentWhenItsLastReadyFileIsNotDownloaded(string last)
+        {
+            string target = NewFolder(), a = "coldstorage/C/Cold/a.bin", b = "coldstorage/C/Cold/Sub/b.bin";
+            RestoreWorkers worker;
+            using (var host = ColdRestore(target, out worker, a, b))
+            {
+                RestoreFileInfoItem item = worker.GetItemInRestoreListByID(Key(1, b));
+                item.FakeComplete = last == "FakeComplete";
+                item.IsRangedFile = last == "IsRangedFile";
+                if (last == "NoURL")
+                    item.DownloadURL = "";
+                worker.AddOrUpdateItemInRestoreList(Key(1, b), item, false);
+                var feeder = new System.Threading.Thread(() => TestEnv.Call(host.Form, "ColdStorageDownloadFeeder", new System.Collections.Generic.List<ulong> { Key(0, a), Key(1, b) }));
+                feeder.Start();
+                Assert.True(feeder.Join(60000), "the feeder did not end");
+                Assert.True(host.WaitFor(f => File.Exists(Path.Combine(target, "C/Cold/0_a.bin")) && !worker.IsProcessingFiles()), "the queued file was not restored");
+                Assert.False(File.Exists(Path.Combine(target, "C/Cold/1_b.bin")));
+                Assert.Equal(last == "FakeComplete" ? 0UL : 1UL, host.Get(f => TestEnv.Field<ulong>(f, "_totalFailedCount")));
+            }
+        }
+
+        static string ColdJob(string name, int id, string url)
+        {
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(TestEnv.ServerData, "machines/m-big-1/csjobs")).FullName, name + ".xml"),
+                string.Format("<Job Next='{0}'><Item ID='{1}' FileID='{2}' URL='{3}' /></Job>", id + 1, id, Key(0, url), TestEnv.Url + "download/m-big-1/" + url));
+            return name;
+        }
+
+        [Fact]
+        public void EachColdStorageJobKeepsItsReceivedIDsForItsNextRequest()
+        {
+            RestoreWorkers worker;
+            using (var host = ColdRestore(NewFolder(), out worker, "coldstorage/C/Cold/a.bin"))
+            {
+                worker.sColdStorageJobIDs[ColdJob("ids-a", 7, "coldstorage/C/Cold/a.bin")] = "m-big-1";
+                worker.sColdStorageJobIDs[ColdJob("ids-b", 9, "coldstorage/C/Cold/a.bin")] = "m-big-1";
+                // Aborted, the check stops after asking the jobs.
+                host.Get(f => TestEnv.Field<System.Threading.ManualResetEvent>(f, "_abortEvent").Set());
+                TestEnv.Call(host.Form, "SendColdStorageListCheckRequest");
+                var ids = host.Get(f => TestEnv.Field<System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<int>>>(f, "_lastNonConfirmedIDs"));
+                Assert.Equal(new[] { 7 }, ids["ids-a"]);
+                Assert.Equal(new[] { 9 }, ids["ids-b"]);
+            }
+            foreach (string job in Directory.GetFiles(Path.Combine(TestEnv.ServerData, "machines/m-big-1/csjobs"), "ids-*"))
+                File.Delete(job);
+        }
+
+        [Fact]
+        public void TheReadyFilesOfAColdStorageJobAreRestoredWhenALaterJobFails()
+        {
+            string target = NewFolder();
+            RestoreWorkers worker;
+            using (var host = ColdRestore(target, out worker, "coldstorage/C/Cold/a.bin"))
+            {
+                host.Answer = f => { };
+                worker.sColdStorageJobIDs[ColdJob("ready", 1, "coldstorage/C/Cold/a.bin")] = "m-big-1";
+                worker.sColdStorageJobIDs["gone"] = "m-big-1";
+                TestEnv.Call(host.Form, "SendColdStorageListCheckRequest");
+                Assert.True(host.WaitFor(f => File.Exists(Path.Combine(target, "C/Cold/0_a.bin"))), "the ready file was not restored");
+            }
+        }
+
+        [Fact]
+        public void AnAbortDuringAColdStorageBatchStartsNoFurtherBatch()
+        {
+            string[] urls = new[] { "files/C/Large/huge.bin" }.Concat(Enumerable.Repeat("coldstorage/C/Cold/a.bin", RestoreWorkers.MAX_FILES_PER_DOWNLOAD)).ToArray();
+            RestoreWorkers worker;
+            using (var host = ColdRestore(NewFolder(), out worker, urls))
+            {
+                var feeder = new System.Threading.Thread(() => TestEnv.Call(host.Form, "ColdStorageDownloadFeeder", urls.Select((u, i) => Key(i, u)).ToList()));
+                feeder.Start();
+                Assert.True(host.WaitFor(f => TestEnv.Field<ulong>(f, "_currentDownloadBytes") > 0, 60000), "the download did not start");
+                object handler = host.Get(f => TestEnv.Field<DownloadHandler>(f, "_downloadHandler"));
+                host.Do(f => f.AbortRestoreAndClose());
+                Assert.True(feeder.Join(60000), "the feeder did not end");
+                Assert.Same(handler, host.Get(f => TestEnv.Field<DownloadHandler>(f, "_downloadHandler")));
+            }
+        }
     }
 }

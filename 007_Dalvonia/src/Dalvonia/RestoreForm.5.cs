@@ -51,10 +51,12 @@ namespace Dalvonia
                 List<ulong> failed_lst = new List<ulong>();
                 Dictionary<string, List<int>> lastCSIDs = new Dictionary<string, List<int>>();
                 ulong fails = 0;
-                bool IsThereMore = true;
+                // True once any job reports more; with no job to ask it stays true, so the list
+                // check is repeated later.
+                bool IsThereMore = _restoreWorker.sColdStorageJobIDs.Count == 0;
                 bool isAnydataReceived = false;
-                // Each job's results replace the previous job's, so code, IsThereMore and
-                // lastCSIDs after the loop hold only the last job's values.
+                // Each job's results replace the previous job's, so code and lastCSIDs after the
+                // loop hold only the last job's values.
                 foreach (var item in _restoreWorker.sColdStorageJobIDs)
                 {
                     success_lst.Clear();
@@ -87,7 +89,7 @@ namespace Dalvonia
                     failed_lst = _csListCompHandler.GetFailedKeys();
                     fails = _csListCompHandler.GetFailedCount();
                     lastCSIDs = _csListCompHandler.GetLastCSIDs();
-                    IsThereMore = _csListCompHandler.IsThereMore();
+                    IsThereMore |= _csListCompHandler.IsThereMore();
 
                     CoreStaticMembers.ologger.LogToFile("Error code from retrieving CS files: " + code.ToString());
                     CoreStaticMembers.ologger.LogToFile("Last recieved jobIDs count: " + lastCSIDs.Count());
@@ -102,10 +104,10 @@ namespace Dalvonia
                         failedKeys.AddRange(failed_lst);
                         totalFailedCount += fails;
 
-                        CoreStaticMembers.ologger.LogToFile(string.Format("Remove all items from _lastNonConfirmedIDs, the count before remove is {0}", _lastNonConfirmedIDs.Count));
-                        // The whole dictionary is cleared, so only the IDs of the job just handled
-                        // stay for the next request.
-                        _lastNonConfirmedIDs.Clear();
+                        CoreStaticMembers.ologger.LogToFile(string.Format("Remove job {1} from _lastNonConfirmedIDs, the count before remove is {0}", _lastNonConfirmedIDs.Count, item.Key));
+                        // Only this job's entry is replaced; the other jobs keep their IDs for
+                        // their next request.
+                        _lastNonConfirmedIDs.Remove(item.Key);
                         _lastNonConfirmedIDs[item.Key] = new List<int>();
                         // A missing entry becomes an empty list so the AddRange below always has a
                         // list to read.
@@ -122,7 +124,9 @@ namespace Dalvonia
                 {
                     return;
                 }
-                if (code == DalvoniaSharedLib.DalvoniaErrorCodes.Success)
+                // The keys received from the jobs that answered are handled even when the last
+                // job failed, since their IDs are confirmed with the next request.
+                if (code == DalvoniaSharedLib.DalvoniaErrorCodes.Success || isAnydataReceived)
                 {
                     HideNonBlockingErrorMessage();
                     if (failedKeys.Count > 0 || totalFailedCount > 0)
@@ -198,15 +202,15 @@ namespace Dalvonia
                 }
                 AddCSFileToAbortList(fileID);
             }
-            // Failures without a key add only one to the failed total, but each one signals the
-            // finish countdown once.
+            // Each failure without a key adds one to the failed total and signals the finish
+            // countdown once.
             if (nUnknownFailsCount > 0)
             {
                 CoreStaticMembers.ologger.LogError("Unknown failed files detected");
                 lock (FailedCountLock)
                 {
                     if (FilesRestore)
-                        _totalFailedCount++;
+                        _totalFailedCount += nUnknownFailsCount;
                 }
                 // Each unknown failure counts down once, so 3 unknown fails signal the restore
                 // finish event 3 times.
@@ -272,11 +276,11 @@ namespace Dalvonia
                     RestoreFileInfoItem item = _restoreWorker.GetItemInRestoreListByID(fileID);
 
                     // Fake-complete items are reported as copied without a download and never
-                    // added to a batch.
+                    // added to a batch; the batch-flush check below still runs for them.
                     if (item.FakeComplete)
                     {
                         CopyComplete(fileID, true, 0);
-                        continue;
+                        goto flush;
                     }
 
 
@@ -312,14 +316,10 @@ namespace Dalvonia
                                 DownloadComplete(DalvoniaSharedLib.DalvoniaErrorCodes.RestoreFileNotInCloud, fileID, DalvoniaSharedLib.RestoreErrors.Unknown, false);
                             }
                             AddCSFileToAbortList(fileID);
-                            // On the last key the loop falls through instead of continuing, so the
-                            // batch-flush check below still runs and any files already queued are
-                            // downloaded.
-                            if (key != lastKey)
-                                continue;
+                            // The file is not queued, but the batch-flush check below still runs,
+                            // so on the last key any files already queued are downloaded.
+                            goto flush;
                         }
-                        // The cache path is set even when the URL check above failed on the last
-                        // key, so that item is still updated in the list.
                         chunkInfo.TempCacheLocation = fileInfo.sDownloadDestination;
                         item.AddOrUpdateChunkInfo(key, chunkInfo);
                     }
@@ -333,10 +333,9 @@ namespace Dalvonia
                                 DownloadComplete(DalvoniaSharedLib.DalvoniaErrorCodes.RestoreFileNotInCloud, fileID, DalvoniaSharedLib.RestoreErrors.Unknown, false);
                             }
                             AddCSFileToAbortList(fileID);
-                            // As with ranged files, the last key is not skipped so the final
-                            // partial batch is still sent even when this file has no URL.
-                            if (key != lastKey)
-                                continue;
+                            // As with ranged files, the file is not queued but the final partial
+                            // batch is still sent.
+                            goto flush;
                         }
                         item.TempCacheLocation = fileInfo.sDownloadDestination;
                     }
@@ -388,6 +387,7 @@ namespace Dalvonia
 
                     // A batch is sent when it reaches MAX_FILES_PER_DOWNLOAD or at the last key;
                     // the last key may leave a smaller remainder batch.
+                    flush:
                     if ((DownloadList.Count == RestoreWorkers.MAX_FILES_PER_DOWNLOAD) || key == lastKey)
                     {
                         // The list can be empty at the last key if every file since the previous
@@ -545,6 +545,9 @@ namespace Dalvonia
                                         break;
                                 }
                             } while (shouldRetry);
+                            // An abort ends the feed: no further batch is started.
+                            if (IsAbort())
+                                break;
                         }
                     }
                 }
