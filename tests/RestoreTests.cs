@@ -340,7 +340,7 @@ namespace Dalvonia.Tests
             {
                 var feeder = new System.Threading.Thread(() => TestEnv.Call(host.Form, "ColdStorageDownloadFeeder", urls.Select((u, i) => Key(i, u)).ToList()));
                 feeder.Start();
-                Assert.True(host.WaitFor(f => TestEnv.Field<ulong>(f, "_currentDownloadBytes") > 0, 60000), "the download did not start");
+                Assert.True(host.WaitFor(f => File.Exists(worker.Options.sDownloadCacheFolder + Key(0, urls[0])), 60000), "the download did not start");
                 object handler = host.Get(f => TestEnv.Field<DownloadHandler>(f, "_downloadHandler"));
                 host.Do(f => f.AbortRestoreAndClose());
                 Assert.True(feeder.Join(60000), "the feeder did not end");
