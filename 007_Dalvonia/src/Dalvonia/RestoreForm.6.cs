@@ -317,14 +317,15 @@ namespace Dalvonia
                 continue;
             dgvDatabases.CurrentCell = row.Cells[(int)enumDGServerDBsIndex.DatabaseName];
             // A name GetDatabaseInfo cannot read has already sent the user back with its message.
-            if (GetDatabaseInfo(dgvDatabases) == null)
+            string sDatabase = GetDatabaseInfo(dgvDatabases);
+            if (sDatabase == null)
                 return;
             // ListOfDatabasesAndTheirBackups is keyed by grid row index, so it must stay aligned
             // with dgvDatabases' row order. A cached timeline is used directly; otherwise the
             // default backups are fetched on a worker thread.
             if (ListOfDatabasesAndTheirBackups[dgvDatabases.CurrentRow.Index].ListTimelineSelection != null)
             {
-                DicRestoreCriteria.Add(GetDatabaseInfo(dgvDatabases), ListOfDatabasesAndTheirBackups[dgvDatabases.CurrentRow.Index].ListTimelineSelection);
+                DicRestoreCriteria.Add(sDatabase, ListOfDatabasesAndTheirBackups[dgvDatabases.CurrentRow.Index].ListTimelineSelection);
             }
             else
             {
@@ -339,7 +340,7 @@ namespace Dalvonia
                     _FetchBackupTypesThread.Start();
                     _FetchBackupTypesThread.Join();
                     // A failed fetch added no entry: BackupTypesError shows why, and the page stays.
-                    if (!DicRestoreCriteria.ContainsKey(GetDatabaseInfo(dgvDatabases)))
+                    if (!DicRestoreCriteria.ContainsKey(sDatabase))
                         return;
                 }
             }
