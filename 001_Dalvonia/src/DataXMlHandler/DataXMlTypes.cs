@@ -637,7 +637,7 @@ namespace Dalvonia.DataXMlHandler
         {
             // Under these conditions it returns at once; otherwise it also returns without doing
             // anything.
-            if (CoreStaticMembers.oSettings.CPUMode != eunmCPUMode.TurboMode && CoreStaticMembers.oSettings.NumberofCPUCores >= 8 && CoreStaticMembers.oCurrentBackupManagerState == BackupManagerStatus.Scanning)
+            if (CoreStaticMembers.oSettings.CPUMode != enumCPUMode.TurboMode && CoreStaticMembers.oSettings.NumberofCPUCores >= 8 && CoreStaticMembers.oCurrentBackupManagerState == BackupManagerStatus.Scanning)
             {
                 return;
             }

@@ -16,9 +16,9 @@ namespace Dalvonia
         /// <summary>
         /// Throttling follows the configuration: throttled is the smart mode, otherwise turbo.
         /// </summary>
-        public eunmCPUMode CPUMode
+        public enumCPUMode CPUMode
         {
-            get { return _Configurations.ThrottleEnabled ? eunmCPUMode.SmartMode : eunmCPUMode.TurboMode; }
+            get { return _Configurations.ThrottleEnabled ? enumCPUMode.SmartMode : enumCPUMode.TurboMode; }
         }
 
         public int NumberofCPUCores

@@ -3,7 +3,7 @@ namespace Dalvonia.CommonTypes
 	/// <summary>
 	/// Values are set explicitly, so renumbering or reordering members changes any stored mode.
 	/// </summary>
-	public enum eunmCPUMode
+	public enum enumCPUMode
 	{
 		SmartMode = 0,
 		TurboMode = 1
