@@ -30,7 +30,7 @@ namespace Dalvonia.BackupManager
 
         private readonly BackgroundWorker oBackupManagerWorker = new BackgroundWorker();
         private Thread workerThread;
-        private readonly object _backupThreadDict = new object();
+        private readonly object _backupThreadLock = new object();
         private Thread _backupThread;
         private Thread _SyncBackupThread;
         private EventWaitHandle eventRunBackupNow = new AutoResetEvent(false);

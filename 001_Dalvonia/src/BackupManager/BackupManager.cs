@@ -31,7 +31,7 @@ namespace Dalvonia.BackupManager
             CoreStaticMembers.ologger.LogError("OnBackupManager_DoWork thread name: " + workerThread.Name);
             // The lock serializes starts, so two workers cannot both read and replace
             // _backupThread at the same time.
-            lock (_backupThreadDict)
+            lock (_backupThreadLock)
             {
                 CoreStaticMembers.ologger.LogToFile("Starting new backup thread.");
 
@@ -81,10 +81,10 @@ namespace Dalvonia.BackupManager
             {
                 Dictionary<ulong, VersioningInfoEx> blockLevelFiles;
                 CoreStaticMembers.oVersioningManager.GetBlockLevelFiles(out blockLevelFiles);
-                var val = new ColdStorageValidator(Settings.GetInstance()._DalvoniaPaths.DataXMLPath);
+                var coldStorageValidator = new ColdStorageValidator(Settings.GetInstance()._DalvoniaPaths.DataXMLPath);
                 foreach (var item in blockLevelFiles)
                 {
-                    VerifyBlockLevelSingleFileStorage(item.Value, val);
+                    VerifyBlockLevelSingleFileStorage(item.Value, coldStorageValidator);
                 }
 
             }
@@ -98,9 +98,9 @@ namespace Dalvonia.BackupManager
         {
             try
             {
-                // Bit 262144 (0x40000) in m_flags marks the item as purge; it is compared below
+                // The ColdStorageFlag bit (0x40000) in m_flags marks the item as purge; it is compared below
                 // against whether the path now falls under the cold-storage rules.
-                bool isPurge = (info.m_flags & 262144ul) == 262144ul;
+                bool isPurge = (info.m_flags & ColdStorageFlag) == ColdStorageFlag;
 
 
                 var isItemInColdStorage = Settings.ValidateColdStorageitem(coldVal.IsColdStorageFile(info.m_sItemFullPath, !Settings.GetInstance()._Configurations.DontFollowJunctions));
