@@ -80,7 +80,7 @@ namespace Dalvonia
                     // InvalidCredentials becomes BlockedUser only when BlockedUser is "true",
                     // case-insensitively. Otherwise it falls through to completion and the caller
                     // receives the raw result.
-                    if ((int)errorcode == (int)DalvoniaErrorCodes.InvalidCredentials)
+                    if (errorcode == DalvoniaErrorCodes.InvalidCredentials)
                     {
                         XmlNode blockedStausNode = xdocResult.SelectSingleNode("OnlineApi/Response/Message/BlockedUser");
                         if (blockedStausNode != null && !string.IsNullOrEmpty(blockedStausNode.InnerText)
@@ -90,7 +90,7 @@ namespace Dalvonia
                             return;
                         }
                     }
-                    else if (errorcode != DalvoniaErrorCodes.Success && (int)errorcode != (int)DalvoniaErrorCodes.NotAvailableButCanBeActivated)
+                    else if (errorcode != DalvoniaErrorCodes.Success && errorcode != DalvoniaErrorCodes.NotAvailableButCanBeActivated)
                     {
                         OnlineHandlerErrorEvent(errorcode, "");
                         return;
