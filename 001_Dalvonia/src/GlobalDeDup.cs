@@ -125,8 +125,7 @@ namespace Dalvonia
         private string sDecodeFrom64(string encodedData)
         {
             byte[] encodedDataAsBytes = Convert.FromBase64String(encodedData);
-            string result = System.Text.Encoding.UTF8.GetString(encodedDataAsBytes);
-            return result;
+            return System.Text.Encoding.UTF8.GetString(encodedDataAsBytes);
         }
 
         private void oDalvoniaManager_UploadComplete(string fileName, bool succeded, DalvoniaErrorCodes errorCode)
