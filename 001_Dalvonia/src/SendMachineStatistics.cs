@@ -30,7 +30,7 @@ namespace Dalvonia
             oDalvoniaManager.vPrepareActions(new XmlDocument[] { xDocCreateSettingsXMLforOMCall(null, false, false), xdocCreateSendMachineStatisticsActionXML(oMachineInfo) }, true);
         }
 
-        public override bool bComparePolicy(XmlNode xndoDataFromPolicyXML)
+        public override bool bComparePolicy(XmlNode xNodeData)
         {
             throw new NotImplementedException();
         }
