@@ -80,7 +80,7 @@ namespace Dalvonia.SQLBackupManager
         /// </summary>
         public static ulong CalculateHash(string JobID, int BkpType, string DatabaseName)
         {
-            return Convert.ToUInt64(HashGenerator.sComputeHashForString(JobID + "_" + (int)BkpType + "_" + DatabaseName, false));
+            return Convert.ToUInt64(HashGenerator.sComputeHashForString(JobID + "_" + BkpType + "_" + DatabaseName, false));
         }
 
         /// <summary>
@@ -99,8 +99,8 @@ namespace Dalvonia.SQLBackupManager
                     // orders the rows by it.
                     string dateTimeNow = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss");
 
-                    SQLiteCommand insertCmd = new SQLiteCommand(string.Format("INSERT or REPLACE into  Jobs (HashKey, JobID, BackupType, InsertionDate, Finished) VALUES " +
-                        "(@HashKey, @JobID, @BackupType, @InsertionDate, @Finished)", new object[0]), myConnection);
+                    SQLiteCommand insertCmd = new SQLiteCommand("INSERT or REPLACE into  Jobs (HashKey, JobID, BackupType, InsertionDate, Finished) VALUES " +
+                        "(@HashKey, @JobID, @BackupType, @InsertionDate, @Finished)", myConnection);
 
                     insertCmd.Connection = myConnection;
 
@@ -124,12 +124,12 @@ namespace Dalvonia.SQLBackupManager
             int FlagFinished = 1;
             string HashKey = CalculateHash(ID, backupType, DatabaseName).ToString();
                    
-            SQLiteCommand insertCmd = new SQLiteCommand("UPDATE Jobs SET [Finished]=$Finished WHERE [HashKey]=$HashKey",myConnection);
-            insertCmd.Parameters.AddWithValue("$HashKey", HashKey);
-            insertCmd.Parameters.AddWithValue("$Finished", FlagFinished);
+            SQLiteCommand updateCmd = new SQLiteCommand("UPDATE Jobs SET [Finished]=$Finished WHERE [HashKey]=$HashKey",myConnection);
+            updateCmd.Parameters.AddWithValue("$HashKey", HashKey);
+            updateCmd.Parameters.AddWithValue("$Finished", FlagFinished);
 
             lock (TableLock)
-                insertCmd.ExecuteNonQuery();
+                updateCmd.ExecuteNonQuery();
         }
 
         /// <summary>
@@ -183,11 +183,11 @@ namespace Dalvonia.SQLBackupManager
             using (SQLiteDataReader reader = select.ExecuteReader())
             while (reader.Read())
             {
-                Job ibJob = new Job();
-                ibJob.JobID =  reader.GetString(reader.GetOrdinal("JobID"));
-                ibJob.BkpType = (SharedClass.BackupType)reader.GetInt32(reader.GetOrdinal("BackupType"));
+                Job job = new Job();
+                job.JobID =  reader.GetString(reader.GetOrdinal("JobID"));
+                job.BkpType = (SharedClass.BackupType)reader.GetInt32(reader.GetOrdinal("BackupType"));
                 
-                SQLBackupManager.AddJobtoQ(ibJob);
+                SQLBackupManager.AddJobtoQ(job);
             }
         }
 
