@@ -233,12 +233,12 @@ namespace Dalvonia.Scheduler
 
                     // JobID and backup type are packed as one base64 argument with a leading dash,
                     // so the launcher must decode the same "-BackupSQL <id> -SQLType <n>" form.
-                    string prefix = string.Format("-BackupSQL {0} -SQLType {1}", JOBID, iBackupType);
-                    prefix = "-" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(prefix));               
+                    string argument = string.Format("-BackupSQL {0} -SQLType {1}", JOBID, iBackupType);
+                    argument = "-" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(argument));               
 
                     // Every task, whatever isStart, starts the launcher with this argument; the Task
                     // Scheduler rejects a task without an action.
-                    td.Actions.Add(new ExecAction(sDalvoniaLauncherPath, prefix, null));
+                    td.Actions.Add(new ExecAction(sDalvoniaLauncherPath, argument, null));
 
                     if (settings.IsSystemBackup() || settings.IsServerMode())
                     {
@@ -345,8 +345,6 @@ namespace Dalvonia.Scheduler
         /// </summary>
         public static void RemoveAllSQLJobs()
         {
-            SQLTaskScheduler temp = new SQLTaskScheduler();
-
             List<string> allTasks = Policy.GetSQLBackupTasks();
             foreach (string task in allTasks)
             {
@@ -475,10 +473,10 @@ namespace Dalvonia.Scheduler
                     // name that holds an underscore shifts which part is compared with JOBID.
                     System.Text.RegularExpressions.Regex Reg = new System.Text.RegularExpressions.Regex(System.Text.RegularExpressions.Regex.Escape("_") +
                                                         "([^_]*)" + System.Text.RegularExpressions.Regex.Escape("_"));
-                    var TaskString = ts.RootFolder.GetTasks(Reg);
+                    var tasks = ts.RootFolder.GetTasks(Reg);
 
                     string taskName;
-                    foreach (var task in TaskString)
+                    foreach (var task in tasks)
                     {
                         //TaskName_JID_SQLType
                         taskName = task.Name;
@@ -509,9 +507,9 @@ namespace Dalvonia.Scheduler
             {
                 try
                 {
-                    Microsoft.Win32.TaskScheduler.Task tasks = ts.GetTask(sTaskName);
+                    Microsoft.Win32.TaskScheduler.Task task = ts.GetTask(sTaskName);
 
-                    return tasks.NextRunTime;
+                    return task.NextRunTime;
                 }
                 catch
                     {
@@ -526,14 +524,14 @@ namespace Dalvonia.Scheduler
             {
                 try
                 {
-                    Microsoft.Win32.TaskScheduler.Task tasks =
+                    Microsoft.Win32.TaskScheduler.Task task =
                     ts.GetTask(sTaskName);
                     // A task that never ran reports MinValue, which is mapped to the current time
                     // like a failed lookup.
-                    if (tasks.LastRunTime == DateTime.MinValue)
+                    if (task.LastRunTime == DateTime.MinValue)
                         return DateTime.Now;
 
-                    return tasks.LastRunTime;
+                    return task.LastRunTime;
                 }
                 catch
                 {
