@@ -34,11 +34,11 @@ namespace Dalvonia.DataXMlHandler
 
         public SearchDir(string sDir, Dalvonia.BackupManager.BackupList bl)
         {
-            bool b = false;
+            bool bIsFolder = false;
             try
             {
                 if (ZlpIOHelper.DirectoryExists(sDir))
-                    b = true;
+                    bIsFolder = true;
             }
             catch (Exception ex)
             {
@@ -47,7 +47,7 @@ namespace Dalvonia.DataXMlHandler
             // A trailing backslash is added only when the path is an existing folder; a file path
             // or a missing path is kept as given, and any error while checking counts as "not a
             // folder".
-            m_sRootDirectory = b ? PathHelper.AddBS(sDir) : sDir;
+            m_sRootDirectory = bIsFolder ? PathHelper.AddBS(sDir) : sDir;
             m_includedExtensions = new Dictionary<string, bool>(12);
             m_excludedExtensions = new Dictionary<string, bool>(12);
             m_excludedChilds = new Dictionary<string, bool>(12);
@@ -237,7 +237,7 @@ namespace Dalvonia.DataXMlHandler
                 Settings _SettingsInst = Settings.GetInstance();
                 // The hidden check is skipped for paths above 32000 characters, so such items are
                 // filtered only by the path rules.
-                if (sFullItemPath.Length <= 32000 && ((int)ZlpIOHelper.GetFileAttributes(sFullItemPath) & (int)FileAttributes.Hidden) == (int)FileAttributes.Hidden)
+                if (sFullItemPath.Length <= 32000 && (ZlpIOHelper.GetFileAttributes(sFullItemPath) & FileAttributes.Hidden) == FileAttributes.Hidden)
                 {
                     if (!_SettingsInst._Configurations.AllowHiddenFiles)
                         bRetValue = true;
@@ -450,17 +450,17 @@ namespace Dalvonia.DataXMlHandler
                         {
                             // Any access or missing-folder error while listing skips the whole
                             // folder, files included.
-                            ZlpDirectoryInfo[] testin = ZlpIOHelper.GetDirectories(Currdir.FullName, "*");
+                            ZlpDirectoryInfo[] subDirInfos = ZlpIOHelper.GetDirectories(Currdir.FullName, "*");
 
-                            List<string> lststr = new List<string>();
-                            foreach (ZlpDirectoryInfo str in testin)
+                            List<string> lstSubDirs = new List<string>();
+                            foreach (ZlpDirectoryInfo subDir in subDirInfos)
                             {
                                 // Subfolder paths are stored without the long-path prefix; the
                                 // same conversion is applied before they are pushed.
-                                lststr.Add(ZlpIOHelper.ForceRemoveLongPathPrefix(str.FullName));
+                                lstSubDirs.Add(ZlpIOHelper.ForceRemoveLongPathPrefix(subDir.FullName));
                             }
 
-                            subDirs = lststr.ToArray();
+                            subDirs = lstSubDirs.ToArray();
                         }
                         catch (UnauthorizedAccessException)
                         {
