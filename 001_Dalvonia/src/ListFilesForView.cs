@@ -249,13 +249,13 @@ namespace Dalvonia
                         {
                             path = string.Format("{0}/{1}", _PathToBrowse, sPath);
                         }
-                        string temp = path;
+                        string sMatchPath = path;
                         if(_isMobile)
                         {
                             // For mobile views, paths that contain a separator are kept only when
                             // they match AllowedMobilePaths. Entries with no separator always
                             // pass.
-                            if(temp.Contains('/') || temp.Contains('\\') )
+                            if(sMatchPath.Contains('/') || sMatchPath.Contains('\\') )
                             { 
                                 
                                 if(!MobilePathPatterns.AllowedMobilePaths.IsMatch(path))
@@ -267,16 +267,16 @@ namespace Dalvonia
                             // For cloud views, the first path segment is stripped before matching.
                             // For example, "Root/Photos/a.jpg" is checked as "Photos/a.jpg". The
                             // full path is still the one stored.
-                            if(temp.Contains('/'))
-                                temp = temp.Remove(0, temp.IndexOf('/') + 1);
-                            else if (temp.Contains('\\'))
-                                temp = temp.Remove(0, temp.IndexOf('\\') + 1);
+                            if(sMatchPath.Contains('/'))
+                                sMatchPath = sMatchPath.Remove(0, sMatchPath.IndexOf('/') + 1);
+                            else if (sMatchPath.Contains('\\'))
+                                sMatchPath = sMatchPath.Remove(0, sMatchPath.IndexOf('\\') + 1);
 
 
-                            if(temp.Contains('/') || temp.Contains('\\') )
+                            if(sMatchPath.Contains('/') || sMatchPath.Contains('\\') )
                             { 
                                 
-                                if(!MobilePathPatterns.AllowedMobilePaths.IsMatch(temp))
+                                if(!MobilePathPatterns.AllowedMobilePaths.IsMatch(sMatchPath))
                                 continue;
                             }
                         }
@@ -291,11 +291,11 @@ namespace Dalvonia
                         item.FileSize = Convert.ToInt64(node.Attributes.GetNamedItem("Size").Value);
                         try
                         {
-                            long long_modes = Convert.ToInt64(node.Attributes.GetNamedItem("M_Date").Value);
+                            long lModDate = Convert.ToInt64(node.Attributes.GetNamedItem("M_Date").Value);
                             // Zero or negative dates keep MinValue. FromFileTime interprets the
                             // value as Windows FILETIME ticks.
-                            if (long_modes > 0)
-                                item.modDate = DateTime.FromFileTime(long_modes);
+                            if (lModDate > 0)
+                                item.modDate = DateTime.FromFileTime(lModDate);
                         }
                         catch (Exception E)
                         {
