@@ -120,10 +120,10 @@ namespace Dalvonia
         {
             string PurgeFilesDirectory = CoreStaticMembers.oSettings.OnlinePurgeFolderPath;
             {
-                ZlpDirectoryInfo zlpUSerDirectory = new ZlpDirectoryInfo(PurgeFilesDirectory);
+                ZlpDirectoryInfo zlpPurgeDirectory = new ZlpDirectoryInfo(PurgeFilesDirectory);
                 // Every earlier request file is scanned, including ones written by earlier batches
                 // in this same run, so duplicates across batches are also dropped.
-                ZlpFileInfo[] zFiles = zlpUSerDirectory.GetFiles("*.PurgeGSXMl");
+                ZlpFileInfo[] zFiles = zlpPurgeDirectory.GetFiles("*.PurgeGSXMl");
                 foreach (ZlpFileInfo oFile in zFiles)
                 {
                     XmlDocument oPurgeConfirmXml = null;
