@@ -30,10 +30,10 @@ namespace DalvoniaSharedLib
             if (Path.DirectorySeparatorChar == '\\' || (File.GetAttributes(path) & FileAttributes.ReparsePoint) == 0)
                 return "";
             byte[] buffer = new byte[4096];
-            int n = readlink(path, buffer, buffer.Length);
-            if (n <= 0)
+            int nLength = readlink(path, buffer, buffer.Length);
+            if (nLength <= 0)
                 return "";
-            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), Encoding.UTF8.GetString(buffer, 0, n)));
+            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), Encoding.UTF8.GetString(buffer, 0, nLength)));
         }
     }
 }
