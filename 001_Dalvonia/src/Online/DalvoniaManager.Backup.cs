@@ -59,7 +59,7 @@ namespace Dalvonia
                 // A block-level base or delta is always sent.
                 foreach (KeyValuePair<string, string> file in hashes)
                     if (!queued[file.Key].HasAttribute("BlockLevel"))
-                        vAddFile(xAction, file.Key, file.Value, queued[file.Key]);
+                        xAddFile(xAction, file.Key, file.Value, queued[file.Key]);
                 HashSet<string> heldByServer = new HashSet<string>();
                 if (xAction.SelectSingleNode("File") != null)
                 {
@@ -129,7 +129,7 @@ namespace Dalvonia
             vAddAccount(xAction, oMachineInfo);
             try
             {
-                XmlElement xFile = vAddFile(xAction, sPath, sHash, xQueued);
+                XmlElement xFile = xAddFile(xAction, sPath, sHash, xQueued);
                 xFile.SetAttribute("M_Date", File.GetLastWriteTimeUtc(sPath).ToFileTimeUtc().ToString());
                 xFile.InnerText = Convert.ToBase64String(File.ReadAllBytes(sUploadPath(xQueued)));
             }
@@ -152,7 +152,7 @@ namespace Dalvonia
         /// Names the file to the server, with how the pass stores it: ColdStorage="1", BlockLevel="base|delta"
         /// and the file's Size.
         /// </summary>
-        private static XmlElement vAddFile(XmlElement xAction, string sPath, string sHash, XmlElement xQueued)
+        private static XmlElement xAddFile(XmlElement xAction, string sPath, string sHash, XmlElement xQueued)
         {
             XmlElement xFile = (XmlElement)xAction.AppendChild(xAction.OwnerDocument.CreateElement("File"));
             xFile.SetAttribute("Path", sGetRemotePath(sPath));
