@@ -810,7 +810,7 @@ namespace Dalvonia
         /// </summary>
         /// <param name="form"></param>
         /// <param name="direction"></param>
-        public static void FormNudge(Form form, NugeDirection direction = NugeDirection.AllOver)
+        public static void FormNudge(Form form, NudgeDirection direction = NudgeDirection.AllOver)
         {
             if (form == null)
             {
@@ -822,12 +822,12 @@ namespace Dalvonia
             var rand = new Random();
             for (int i = 0; i <= 500; i++)
             {
-                if (direction == NugeDirection.AllOver || direction == NugeDirection.Horizontal)
+                if (direction == NudgeDirection.AllOver || direction == NudgeDirection.Horizontal)
                 {
                     // Random.Next excludes the upper bound, so the offset is 1 to 14 pixels.
                     form.Left = rand.Next(baseLeft + 1, baseLeft + 15);
                 }
-                if (direction == NugeDirection.AllOver || direction == NugeDirection.Vertical)
+                if (direction == NudgeDirection.AllOver || direction == NudgeDirection.Vertical)
                 {
                     form.Top = rand.Next(baseTop + 1, baseTop + 15);
                 }
@@ -836,7 +836,7 @@ namespace Dalvonia
             form.Top = baseTop;
         }
 
-        public enum NugeDirection
+        public enum NudgeDirection
         {
             Horizontal,
             Vertical,
