@@ -35,11 +35,11 @@ namespace Dalvonia
         /// </summary>
         public static bool VerifyExtensionsString(string sMask, ref string sOut)
         {
-            string separator = sMask;
+            string masks = sMask;
 
             // The check runs on the raw input, so a mask holding a path or drive character is
             // rejected before any cleanup.
-            if (!IsValidWinName(separator))
+            if (!IsValidWinName(masks))
             {
                 return false;
             }
@@ -47,23 +47,23 @@ namespace Dalvonia
             // The loops repeat until no double separator is left, because a single Replace pass
             // can leave pairs behind, as with ";;;" becoming ";;". The ';' runs collapse after the
             // commas become ';', so a mixed run such as ",;" collapses too.
-            for (; separator.IndexOf(",,") != -1; separator = separator.Replace(",,", ","));
+            for (; masks.IndexOf(",,") != -1; masks = masks.Replace(",,", ","));
 
-            separator = separator.Replace(",", ";");
+            masks = masks.Replace(",", ";");
 
-            while (separator.IndexOf(";;") != -1)
-                separator = separator.Replace(";;", ";");
+            while (masks.IndexOf(";;") != -1)
+                masks = masks.Replace(";;", ";");
 
-            separator = separator.TrimStart(';');
-            separator = separator.TrimEnd(';');
+            masks = masks.TrimStart(';');
+            masks = masks.TrimEnd(';');
 
             // The mask is rejected when only separators were given, such as ";,;".
-            if (separator.Length == 0)
+            if (masks.Length == 0)
             {
                 return false;
             }
 
-            sOut = separator;
+            sOut = masks;
             return true;
         }
 
