@@ -178,7 +178,7 @@ namespace Dalvonia
 
             while (textSize.Width > maxStringSize.Width && correctFont.Size > 1)
             {
-                float percent = (float)maxStringSize.Width / (float)textSize.Width;
+                float percent = maxStringSize.Width / textSize.Width;
                 // The int cast truncates, so each pass shrinks by at least the ratio. For example,
                 // 12pt text at 150px in a 100px box becomes (int)(12 * 0.667) = 8pt. The size
                 // stops at 1pt, the smallest a Font takes, even when the text is still too wide.
@@ -210,7 +210,7 @@ namespace Dalvonia
             else if (speed >= 1024)
             {
                 // Integer division floors the value. For example, 1536 bits gives "1".
-                speed = System.Convert.ToUInt64(speed) / 1024;
+                speed = speed / 1024;
                 strSpeed = speed.ToString() + " " + GetResourceString("KILOBIT_PER_SECOND");
             }
             else
@@ -297,7 +297,7 @@ namespace Dalvonia
                 else if (FileSize >= 1024)
                 {
                     // Kilobytes are floored to a whole number.
-                    FileSize = System.Convert.ToUInt64(FileSize) / 1024;
+                    FileSize = FileSize / 1024;
                     strSize = FileSize.ToString() + " " + GetResourceString("KILO_BYTE");
                 }
                 else
@@ -340,7 +340,7 @@ namespace Dalvonia
 
             if (TimeInMins > 60)
             {
-                strTime = ((int)(TimeInMins / 60)).ToString() + " " + GetResourceString("HOURS");
+                strTime = (TimeInMins / 60).ToString() + " " + GetResourceString("HOURS");
             }
             else
             {
@@ -370,7 +370,7 @@ namespace Dalvonia
             if (string.IsNullOrEmpty(stPath)) {
                 return stPath;
             }
-            string parent = ZlpPathHelper.GetParentPath(stPath).ToString();
+            string parent = ZlpPathHelper.GetParentPath(stPath);
             if (string.IsNullOrEmpty(parent))
                 return stPath;
             else
