@@ -244,7 +244,7 @@ namespace Dalvonia
             string strSize = "";
 
             // This "TB" is 1024^3 * 1000, a mix of binary GB and a decimal thousand, not 1024^4.
-            const UInt64 TB1 = ((1024UL * 1024) * 1024) * 1000;
+            const UInt64 TB1 = GB * 1000;
 
 
             if (FileSize != UInt64.MaxValue)
@@ -260,7 +260,7 @@ namespace Dalvonia
                         // The remainder is turned into GB and then divided by 1000, so the
                         // fraction is scaled against TB1. For example, TB1 plus 500 GB gives 1 +
                         // 500/1000 = 1.5.
-                        double fractional = (remain / (1024.0 * 1024.0 * 1024.0)) / 1000.0;
+                        double fractional = (remain / (double)GB) / 1000.0;
                         _filesize = _filesize + fractional;
                     }
                     strSize = string.Format("{0:0.##}", _filesize) + " " + GetResourceString("TERA_BYTE");
@@ -275,7 +275,7 @@ namespace Dalvonia
                         _filesize = FileSize / (double)GB;
                         // The fraction is remain in MB divided by 1024. For example, 1 GB plus
                         // 512 MB shows 1.5.
-                        double fractional = (remain / 1048576.0) / 1024.0;
+                        double fractional = (remain / (double)MB) / 1024.0;
                         _filesize = _filesize + fractional;
                     }
                     strSize = string.Format("{0:0.##}", _filesize) + " " + GetResourceString("GIGA_BYTE");
@@ -317,7 +317,7 @@ namespace Dalvonia
             // The division is integer before the result is converted to double, so the MB value is
             // floored. For example, 1,572,864 bytes gives 1MB. Values above 999 MB are divided by
             // 1000, not 1024.
-            double size = sizeInBytes / 1024 / 1024;
+            double size = sizeInBytes / MB;
             var durationText = "MB";
 
             if (size > 999)
