@@ -318,15 +318,15 @@ namespace Dalvonia
             // floored. For example, 1,572,864 bytes gives 1MB. Values above 999 MB are divided by
             // 1000, not 1024.
             double size = sizeInBytes / MB;
-            var durationText = "MB";
+            var unitText = "MB";
 
             if (size > 999)
             {
-                durationText = "GB";
+                unitText = "GB";
                 size = size / 1000;
             }
 
-            return size + durationText;
+            return size + unitText;
         }
 
         /// <summary>
