@@ -542,7 +542,7 @@ namespace Dalvonia
         /// Branded files on disk take priority. Otherwise the image library is used, with a DPI
         /// suffix and a DARK_ prefix added only when a form is given.
         /// </summary>
-        public static Object GetResourceImage(string sObjectName, Form f = null)
+        public static Object GetResourceImage(string sObjectName, Form form = null)
         {
             Settings settingsInstance = Settings.GetInstance();
             bool isDarkTheme = (!Policy.IsLightTheme());
@@ -588,9 +588,9 @@ namespace Dalvonia
 
             if (!isBrandingImage)
             {
-                if (f != null)
+                if (form != null)
                 {
-                    DpiChecker dpiChecker = DpiChecker.Instance(f);
+                    DpiChecker dpiChecker = DpiChecker.Instance(form);
                     // The suffix follows the horizontal DPI bands 97-120, 121-144, 145-168 and
                     // 169-192. At 96 DPI or below, or above 192, the base name is used.
                     if (dpiChecker.dpiHorizontalResolution > 96 && dpiChecker.dpiHorizontalResolution <= 120)//120 dpi scale
@@ -621,7 +621,7 @@ namespace Dalvonia
                 if (DalvoniaImageResource.GetResInstance(ref res))
                 {
                     //fallback if light object not exist in dark resource file
-                    if (isDarkTheme && f != null && res.GetObject(sObjectName) == null)
+                    if (isDarkTheme && form != null && res.GetObject(sObjectName) == null)
                     {
                         sObjectName = sObjectName.Remove(0, darkThemePrefix.Length);
                     }
