@@ -790,7 +790,7 @@ namespace Dalvonia
         {
             try
             {
-                var value = Policy.ReadRegistery(Registry.LocalMachine, 
+                var value = Policy.ReadRegistry(Registry.LocalMachine, 
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Policies\System",
                     "EnableLUA");
                 if (value != null)

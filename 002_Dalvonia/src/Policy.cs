@@ -34,7 +34,7 @@ namespace Dalvonia
         /// <summary>
         /// Returns the value as a string, or null when the key or the value is missing.
         /// </summary>
-        public static string ReadRegistery(RegistryKey root, string subKeyPath, string valueName)
+        public static string ReadRegistry(RegistryKey root, string subKeyPath, string valueName)
         {
             using (RegistryKey key = root.OpenSubKey(subKeyPath))
             {
