@@ -35,11 +35,11 @@ namespace Dalvonia
         /// </summary>
         public static bool VerifyExtensionsString(string sMask, ref string sOut)
         {
-            string separator = sMask;
+            string masks = sMask;
 
             // The check runs on the raw input, so a mask holding a path or drive character is
             // rejected before any cleanup.
-            if (!IsValidWinName(separator))
+            if (!IsValidWinName(masks))
             {
                 return false;
             }
@@ -47,23 +47,23 @@ namespace Dalvonia
             // The loops repeat until no double separator is left, because a single Replace pass
             // can leave pairs behind, as with ";;;" becoming ";;". The ';' runs collapse after the
             // commas become ';', so a mixed run such as ",;" collapses too.
-            for (; separator.IndexOf(",,") != -1; separator = separator.Replace(",,", ","));
+            for (; masks.IndexOf(",,") != -1; masks = masks.Replace(",,", ","));
 
-            separator = separator.Replace(",", ";");
+            masks = masks.Replace(",", ";");
 
-            while (separator.IndexOf(";;") != -1)
-                separator = separator.Replace(";;", ";");
+            while (masks.IndexOf(";;") != -1)
+                masks = masks.Replace(";;", ";");
 
-            separator = separator.TrimStart(';');
-            separator = separator.TrimEnd(';');
+            masks = masks.TrimStart(';');
+            masks = masks.TrimEnd(';');
 
             // The mask is rejected when only separators were given, such as ";,;".
-            if (separator.Length == 0)
+            if (masks.Length == 0)
             {
                 return false;
             }
 
-            sOut = separator;
+            sOut = masks;
             return true;
         }
 
@@ -178,7 +178,7 @@ namespace Dalvonia
 
             while (textSize.Width > maxStringSize.Width && correctFont.Size > 1)
             {
-                float percent = (float)maxStringSize.Width / (float)textSize.Width;
+                float percent = maxStringSize.Width / textSize.Width;
                 // The int cast truncates, so each pass shrinks by at least the ratio. For example,
                 // 12pt text at 150px in a 100px box becomes (int)(12 * 0.667) = 8pt. The size
                 // stops at 1pt, the smallest a Font takes, even when the text is still too wide.
@@ -210,7 +210,7 @@ namespace Dalvonia
             else if (speed >= 1024)
             {
                 // Integer division floors the value. For example, 1536 bits gives "1".
-                speed = System.Convert.ToUInt64(speed) / 1024;
+                speed = speed / 1024;
                 strSpeed = speed.ToString() + " " + GetResourceString("KILOBIT_PER_SECOND");
             }
             else
@@ -244,7 +244,7 @@ namespace Dalvonia
             string strSize = "";
 
             // This "TB" is 1024^3 * 1000, a mix of binary GB and a decimal thousand, not 1024^4.
-            const UInt64 TB1 = ((1024UL * 1024) * 1024) * 1000;
+            const UInt64 TB1 = GB * 1000;
 
 
             if (FileSize != UInt64.MaxValue)
@@ -260,7 +260,7 @@ namespace Dalvonia
                         // The remainder is turned into GB and then divided by 1000, so the
                         // fraction is scaled against TB1. For example, TB1 plus 500 GB gives 1 +
                         // 500/1000 = 1.5.
-                        double fractional = (remain / (1024.0 * 1024.0 * 1024.0)) / 1000.0;
+                        double fractional = (remain / (double)GB) / 1000.0;
                         _filesize = _filesize + fractional;
                     }
                     strSize = string.Format("{0:0.##}", _filesize) + " " + GetResourceString("TERA_BYTE");
@@ -275,7 +275,7 @@ namespace Dalvonia
                         _filesize = FileSize / (double)GB;
                         // The fraction is remain in MB divided by 1024. For example, 1 GB plus
                         // 512 MB shows 1.5.
-                        double fractional = (remain / 1048576.0) / 1024.0;
+                        double fractional = (remain / (double)MB) / 1024.0;
                         _filesize = _filesize + fractional;
                     }
                     strSize = string.Format("{0:0.##}", _filesize) + " " + GetResourceString("GIGA_BYTE");
@@ -297,7 +297,7 @@ namespace Dalvonia
                 else if (FileSize >= 1024)
                 {
                     // Kilobytes are floored to a whole number.
-                    FileSize = System.Convert.ToUInt64(FileSize) / 1024;
+                    FileSize = FileSize / 1024;
                     strSize = FileSize.ToString() + " " + GetResourceString("KILO_BYTE");
                 }
                 else
@@ -317,16 +317,16 @@ namespace Dalvonia
             // The division is integer before the result is converted to double, so the MB value is
             // floored. For example, 1,572,864 bytes gives 1MB. Values above 999 MB are divided by
             // 1000, not 1024.
-            double size = sizeInBytes / 1024 / 1024;
-            var durationText = "MB";
+            double size = sizeInBytes / MB;
+            var unitText = "MB";
 
             if (size > 999)
             {
-                durationText = "GB";
+                unitText = "GB";
                 size = size / 1000;
             }
 
-            return size + durationText;
+            return size + unitText;
         }
 
         /// <summary>
@@ -340,7 +340,7 @@ namespace Dalvonia
 
             if (TimeInMins > 60)
             {
-                strTime = ((int)(TimeInMins / 60)).ToString() + " " + GetResourceString("HOURS");
+                strTime = (TimeInMins / 60).ToString() + " " + GetResourceString("HOURS");
             }
             else
             {
@@ -370,7 +370,7 @@ namespace Dalvonia
             if (string.IsNullOrEmpty(stPath)) {
                 return stPath;
             }
-            string parent = ZlpPathHelper.GetParentPath(stPath).ToString();
+            string parent = ZlpPathHelper.GetParentPath(stPath);
             if (string.IsNullOrEmpty(parent))
                 return stPath;
             else
@@ -542,7 +542,7 @@ namespace Dalvonia
         /// Branded files on disk take priority. Otherwise the image library is used, with a DPI
         /// suffix and a DARK_ prefix added only when a form is given.
         /// </summary>
-        public static Object GetResourceImage(string sObjectName, Form f = null)
+        public static Object GetResourceImage(string sObjectName, Form form = null)
         {
             Settings settingsInstance = Settings.GetInstance();
             bool isDarkTheme = (!Policy.IsLightTheme());
@@ -588,9 +588,9 @@ namespace Dalvonia
 
             if (!isBrandingImage)
             {
-                if (f != null)
+                if (form != null)
                 {
-                    DpiChecker dpiChecker = DpiChecker.Instance(f);
+                    DpiChecker dpiChecker = DpiChecker.Instance(form);
                     // The suffix follows the horizontal DPI bands 97-120, 121-144, 145-168 and
                     // 169-192. At 96 DPI or below, or above 192, the base name is used.
                     if (dpiChecker.dpiHorizontalResolution > 96 && dpiChecker.dpiHorizontalResolution <= 120)//120 dpi scale
@@ -621,7 +621,7 @@ namespace Dalvonia
                 if (DalvoniaImageResource.GetResInstance(ref res))
                 {
                     //fallback if light object not exist in dark resource file
-                    if (isDarkTheme && f != null && res.GetObject(sObjectName) == null)
+                    if (isDarkTheme && form != null && res.GetObject(sObjectName) == null)
                     {
                         sObjectName = sObjectName.Remove(0, darkThemePrefix.Length);
                     }
@@ -790,7 +790,7 @@ namespace Dalvonia
         {
             try
             {
-                var value = Policy.ReadRegistery(Registry.LocalMachine, 
+                var value = Policy.ReadRegistry(Registry.LocalMachine, 
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Policies\System",
                     "EnableLUA");
                 if (value != null)
@@ -810,7 +810,7 @@ namespace Dalvonia
         /// </summary>
         /// <param name="form"></param>
         /// <param name="direction"></param>
-        public static void FormNudge(Form form, NugeDirection direction = NugeDirection.AllOver)
+        public static void FormNudge(Form form, NudgeDirection direction = NudgeDirection.AllOver)
         {
             if (form == null)
             {
@@ -822,12 +822,12 @@ namespace Dalvonia
             var rand = new Random();
             for (int i = 0; i <= 500; i++)
             {
-                if (direction == NugeDirection.AllOver || direction == NugeDirection.Horizontal)
+                if (direction == NudgeDirection.AllOver || direction == NudgeDirection.Horizontal)
                 {
                     // Random.Next excludes the upper bound, so the offset is 1 to 14 pixels.
                     form.Left = rand.Next(baseLeft + 1, baseLeft + 15);
                 }
-                if (direction == NugeDirection.AllOver || direction == NugeDirection.Vertical)
+                if (direction == NudgeDirection.AllOver || direction == NudgeDirection.Vertical)
                 {
                     form.Top = rand.Next(baseTop + 1, baseTop + 15);
                 }
@@ -836,7 +836,7 @@ namespace Dalvonia
             form.Top = baseTop;
         }
 
-        public enum NugeDirection
+        public enum NudgeDirection
         {
             Horizontal,
             Vertical,
