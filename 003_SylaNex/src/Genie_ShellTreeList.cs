@@ -70,7 +70,7 @@ namespace SylaNex
             {
                 m_bForceShowHidden = value;
                 shellTreeView1.ShowHidden = (m_bForceShowHidden) ? ShowHidden.files : ShowHidden.none;
-                TreeNode selTreeNode = (TreeNode)shellTreeView1.m_TreeView.SelectedNode;
+                TreeNode selTreeNode = shellTreeView1.m_TreeView.SelectedNode;
                 ShellItem selItem = shellTreeView1.SelectedFolder;
                 TreeNode rootNode = shellTreeView1.m_TreeView.Nodes[0];
 
@@ -259,7 +259,7 @@ namespace SylaNex
             {
                 if (shellTreeView1 != null)
                 {
-                    shellTreeView1.ReCreateNodeChildren((TreeNode)shellTreeView1.m_TreeView.SelectedNode);
+                    shellTreeView1.ReCreateNodeChildren(shellTreeView1.m_TreeView.SelectedNode);
                 }
             }
             catch (Exception)
@@ -572,7 +572,7 @@ namespace SylaNex
         {
             try
             {
-                TreeNode selTreeNode = (TreeNode)shellTreeView1.m_TreeView.SelectedNode;
+                TreeNode selTreeNode = shellTreeView1.m_TreeView.SelectedNode;
                 ShellItem selItem = shellTreeView1.SelectedFolder;
 
                 ologger.LogToFile(String.Format("Selection has been changed to {0}, Populate LIST ASYNC.", selTreeNode.Name),
