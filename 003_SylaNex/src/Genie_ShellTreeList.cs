@@ -94,8 +94,7 @@ namespace SylaNex
                 ShellItem shItem = args.Item;
                 StateAction action = (StateAction)args.Action;
 
-                ItemCheckChangedEventArgs a = new ItemCheckChangedEventArgs(shItem, action);
-                ItemCheckChanged(this, a);
+                ItemCheckChanged(this, new ItemCheckChangedEventArgs(shItem, action));
             }
         }
 
@@ -134,8 +133,7 @@ namespace SylaNex
         {
             if (SelectionEnumFinished != null)
             {
-                SelectionEnumFinishedArgs a = new SelectionEnumFinishedArgs(args.Selection);
-                SelectionEnumFinished(this, a);
+                SelectionEnumFinished(this, new SelectionEnumFinishedArgs(args.Selection));
             }
         }
 
@@ -206,8 +204,7 @@ namespace SylaNex
             this.Enabled = true;
             if (LoadSaveSelectionFinished != null)
             {
-                SaveLoadSelectionFinishedEventArgs a = new SaveLoadSelectionFinishedEventArgs(args);
-                LoadSaveSelectionFinished(this, a);
+                LoadSaveSelectionFinished(this, new SaveLoadSelectionFinishedEventArgs(args));
             }
         }
 
