@@ -170,7 +170,7 @@ namespace SylaNex
             {
                 // Only SAVE counts as a save. LOAD_SELECTIONS, LOAD_QUEUE_GUI and LOAD_ALL all
                 // make IsLoad() true.
-                m_bSave = (action == ActionType.SAVE) ? true : false;
+                m_bSave = action == ActionType.SAVE;
                 m_fileName = fileName;
                 selectionCount = selCnt;
                 m_Action = action;
@@ -178,7 +178,7 @@ namespace SylaNex
 
             public SaveLoadSelectionFinishedEventArgs(ShellTreeView.SaveLoadSelectionFinishedEventArgs args)
             {
-                m_bSave = (args.Action == ShellTreeView.SaveLoadSelectionFinishedEventArgs.ActionType.SAVE) ? true : false;
+                m_bSave = args.Action == ShellTreeView.SaveLoadSelectionFinishedEventArgs.ActionType.SAVE;
                 m_fileName = args.FileName;
                 selectionCount = args.SelectionCount;
                 m_Action = (ActionType)args.Action;
