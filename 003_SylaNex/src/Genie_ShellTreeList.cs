@@ -310,9 +310,9 @@ namespace SylaNex
         /// failure in the second block skips everything after the failing step, which can leave
         /// sorters and event wiring unset.
         /// </summary>
-        public Genie_ShellTreeList(Color bBackColor, Color fForeColor, Color hBackColor,
+        public Genie_ShellTreeList(Color backColor, Color foreColor, Color headerColor,
             bool bForceShowHidden, System.Resources.ResourceManager resManager,
-            string sLogDir, List<string> list, int dpi, TriStateCheckBoxesListView.TimeFormat timeFormat,
+            string sLogDir, List<string> ignoredDriveLetters, int dpi, TriStateCheckBoxesListView.TimeFormat timeFormat,
             ShellTreeView.HiddenNodeTypes hiddentype = ShellTreeView.HiddenNodeTypes.faulty)
         {
             try
@@ -330,9 +330,9 @@ namespace SylaNex
                 // the colors into the tree and list view constructors.
                 TimeFormat = timeFormat;
                 DPI = dpi;
-                BACKCOLOR = bBackColor;
-                FORECOLOR = fForeColor;
-                headerBackColor = hBackColor;
+                BACKCOLOR = backColor;
+                FORECOLOR = foreColor;
+                headerBackColor = headerColor;
                 InitializeComponent();
 
                 if ((this.shellTreeView1 == null) && (this.shellTreeView1.m_TreeView == null))
@@ -343,8 +343,8 @@ namespace SylaNex
                         System.Console.WriteLine("Failed to InitializComponents ");
                 }
 
-                this.BackColor = bBackColor;
-                this.ForeColor = fForeColor;
+                this.BackColor = backColor;
+                this.ForeColor = foreColor;
 
             }
             catch (Exception e)
@@ -388,12 +388,12 @@ namespace SylaNex
                 // the logger to set at the beginning as before showing the control the tree view does creation
                 shellTreeView1.setLogger(ologger);
 
-                this.shellTreeView1.BackColor = bBackColor;
-                this.shellTreeView1.ForeColor = fForeColor;
+                this.shellTreeView1.BackColor = backColor;
+                this.shellTreeView1.ForeColor = foreColor;
 
                 shellTreeView1.SetHiddenNodeType(hiddentype);
 
-                shellTreeView1.SetIgnoredDriveLetters(list);
+                shellTreeView1.SetIgnoredDriveLetters(ignoredDriveLetters);
 
                 myComputerSorter = new ComputerViewSorter(0);
                 // Must be set before any column click, because OnListColumnClicked calls
@@ -417,8 +417,8 @@ namespace SylaNex
 
                 triStateCheckBoxesListView1.ColumnClick += new ColumnClickEventHandler(OnListColumnClicked);
                 
-                this.triStateCheckBoxesListView1.BackColor = bBackColor;
-                this.triStateCheckBoxesListView1.ForeColor = fForeColor;
+                this.triStateCheckBoxesListView1.BackColor = backColor;
+                this.triStateCheckBoxesListView1.ForeColor = foreColor;
 
                 shellTreeView1.UIInitFinished += new EventHandler(OnUIInitFinished);
 
