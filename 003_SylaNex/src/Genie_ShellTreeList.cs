@@ -449,9 +449,6 @@ namespace SylaNex
 
                 shellTreeView1.ShowHidden = (m_bForceShowHidden) ? ShowHidden.files : ShowHidden.none;
 
-                var m_currentTreeViewNodes = shellTreeView1.m_TreeView.SelectedNode;
-                ShellItem selItem = shellTreeView1.SelectedFolder;
-
                 this.components.Add(shellTreeView1);
             }
             catch (Exception e)
