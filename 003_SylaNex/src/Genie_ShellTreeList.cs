@@ -379,7 +379,7 @@ namespace SylaNex
                 if (System.Environment.OSVersion.Version.Major >= 6 /*OS is Vista or newer*/)
                     MapSpecialFoldersToNames();
 
-                // initialize col);
+                // initialize the column sorter
                 lvwColumnSorter = new ItemComparer(0/*col 0 by default*/);
                 // Sorts by column 0 with Order None until the first header click.
                 this.triStateCheckBoxesListView1.ListViewItemSorter = lvwColumnSorter;
