@@ -711,33 +711,33 @@ namespace SylaNex
         private void MapSpecialFoldersToNames()
         {
             var desktopFolder = ShellItem.Desktop.GetIShellFolder();
-            string sCompDispName;
+            string sDispName;
 
             // COMPUTER
-            sCompDispName = GetDispNameOfGUID(desktopFolder, "::{20d04fe0-3aea-1069-a2d8-08002b30309d}");
-            m_mapSpecialRootToDispName[SpecialRootNodes.Computer] = sCompDispName;
+            sDispName = GetDispNameOfGUID(desktopFolder, "::{20d04fe0-3aea-1069-a2d8-08002b30309d}");
+            m_mapSpecialRootToDispName[SpecialRootNodes.Computer] = sDispName;
 
             // CONTROL PANEL
-            sCompDispName = GetDispNameOfGUID(desktopFolder, "::{21EC2020-3AEA-1069-A2DD-08002B30309D}");
-            m_mapSpecialRootToDispName[SpecialRootNodes.ControlPanel] = sCompDispName;
+            sDispName = GetDispNameOfGUID(desktopFolder, "::{21EC2020-3AEA-1069-A2DD-08002B30309D}");
+            m_mapSpecialRootToDispName[SpecialRootNodes.ControlPanel] = sDispName;
 
             // NETWORK
-            sCompDispName = GetDispNameOfGUID(desktopFolder, "::{F02C1A0D-BE21-4350-88B0-7367FC96EF3C}");
-            m_mapSpecialRootToDispName[SpecialRootNodes.Network] = sCompDispName;
+            sDispName = GetDispNameOfGUID(desktopFolder, "::{F02C1A0D-BE21-4350-88B0-7367FC96EF3C}");
+            m_mapSpecialRootToDispName[SpecialRootNodes.Network] = sDispName;
 
             // RECYCLE BIN
-            sCompDispName = GetDispNameOfGUID(desktopFolder, "::{645FF040-5081-101B-9F08-00AA002F954E}");
-            m_mapSpecialRootToDispName[SpecialRootNodes.RecycleBin] = sCompDispName;
+            sDispName = GetDispNameOfGUID(desktopFolder, "::{645FF040-5081-101B-9F08-00AA002F954E}");
+            m_mapSpecialRootToDispName[SpecialRootNodes.RecycleBin] = sDispName;
 
             //?  User Profile
-            sCompDispName = GetDispNameOfGUID(desktopFolder, "::{59031a47-3f72-44a7-89c5-5595fe6b30ee}");
-            m_mapSpecialRootToDispName[SpecialRootNodes.UserProfile] = sCompDispName;
+            sDispName = GetDispNameOfGUID(desktopFolder, "::{59031a47-3f72-44a7-89c5-5595fe6b30ee}");
+            m_mapSpecialRootToDispName[SpecialRootNodes.UserProfile] = sDispName;
 
             // LIBRARIES
             try
             {
-                sCompDispName = GetDispNameOfGUID(desktopFolder, "::{031E4825-7B94-4dc3-B131-E946B44C8DD5}");
-                m_mapSpecialRootToDispName[SpecialRootNodes.Libraries] = sCompDispName;
+                sDispName = GetDispNameOfGUID(desktopFolder, "::{031E4825-7B94-4dc3-B131-E946B44C8DD5}");
+                m_mapSpecialRootToDispName[SpecialRootNodes.Libraries] = sDispName;
             }
             catch (Exception)
             {
