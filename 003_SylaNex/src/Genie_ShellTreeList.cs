@@ -776,19 +776,19 @@ namespace SylaNex
         public void SetNodeInActionState(bool bChecked, string requestedPath)
         {
 
-            string sPath = "", sPath2 = "";
+            string sNodeInActionPath = "", sListItemPath = "";
             TreeNode selectedNode = null;
 
             try
             {
-                sPath = "";
+                sNodeInActionPath = "";
                 try
                 {
                     if (((ShellTreeView.TreeNodeData)shellTreeView1.m_NodeInAction.Tag).m_item != null)
                     {
                         try
                         {
-                            sPath = ((ShellTreeView.TreeNodeData)shellTreeView1.m_NodeInAction.Tag).m_item.FileSystemPath;
+                            sNodeInActionPath = ((ShellTreeView.TreeNodeData)shellTreeView1.m_NodeInAction.Tag).m_item.FileSystemPath;
                         }
                         catch (Exception)
                         {
@@ -800,14 +800,14 @@ namespace SylaNex
                 { }
 
 
-                sPath2 = "";
+                sListItemPath = "";
                 try
                 {
                     if (((TriStateCheckBoxesListView.ListViewItemData)this.triStateCheckBoxesListView1.SelectedItems[0].Tag).m_CorrespondingTreeNode != null)
                     {
                         try
                         {
-                            sPath2 = ((ShellTreeView.TreeNodeData)
+                            sListItemPath = ((ShellTreeView.TreeNodeData)
                                 ((TriStateCheckBoxesListView.ListViewItemData)this.triStateCheckBoxesListView1.SelectedItems[0].Tag).m_CorrespondingTreeNode.Tag).m_item.FileSystemPath;
                         }
                         catch (Exception)
@@ -821,12 +821,12 @@ namespace SylaNex
                 { }
 
                 // When both candidates match, the tree's node in action wins.
-                if (String.Compare(requestedPath, sPath, true) == 0)
+                if (String.Compare(requestedPath, sNodeInActionPath, true) == 0)
                 {
                     selectedNode = shellTreeView1.m_NodeInAction;
                 }
                 else
-                    if (String.Compare(requestedPath, sPath2, true) == 0)
+                    if (String.Compare(requestedPath, sListItemPath, true) == 0)
                 {
                     try
                     {
