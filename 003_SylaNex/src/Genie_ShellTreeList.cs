@@ -70,7 +70,7 @@ namespace SylaNex
             {
                 m_bForceShowHidden = value;
                 shellTreeView1.ShowHidden = (m_bForceShowHidden) ? ShowHidden.files : ShowHidden.none;
-                TreeNode selTreeNode = (TreeNode)shellTreeView1.m_TreeView.SelectedNode;
+                TreeNode selTreeNode = shellTreeView1.m_TreeView.SelectedNode;
                 ShellItem selItem = shellTreeView1.SelectedFolder;
                 TreeNode rootNode = shellTreeView1.m_TreeView.Nodes[0];
 
@@ -94,8 +94,7 @@ namespace SylaNex
                 ShellItem shItem = args.Item;
                 StateAction action = (StateAction)args.Action;
 
-                ItemCheckChangedEventArgs a = new ItemCheckChangedEventArgs(shItem, action);
-                ItemCheckChanged(this, a);
+                ItemCheckChanged(this, new ItemCheckChangedEventArgs(shItem, action));
             }
         }
 
@@ -134,8 +133,7 @@ namespace SylaNex
         {
             if (SelectionEnumFinished != null)
             {
-                SelectionEnumFinishedArgs a = new SelectionEnumFinishedArgs(args.Selection);
-                SelectionEnumFinished(this, a);
+                SelectionEnumFinished(this, new SelectionEnumFinishedArgs(args.Selection));
             }
         }
 
@@ -172,7 +170,7 @@ namespace SylaNex
             {
                 // Only SAVE counts as a save. LOAD_SELECTIONS, LOAD_QUEUE_GUI and LOAD_ALL all
                 // make IsLoad() true.
-                m_bSave = (action == ActionType.SAVE) ? true : false;
+                m_bSave = action == ActionType.SAVE;
                 m_fileName = fileName;
                 selectionCount = selCnt;
                 m_Action = action;
@@ -180,7 +178,7 @@ namespace SylaNex
 
             public SaveLoadSelectionFinishedEventArgs(ShellTreeView.SaveLoadSelectionFinishedEventArgs args)
             {
-                m_bSave = (args.Action == ShellTreeView.SaveLoadSelectionFinishedEventArgs.ActionType.SAVE) ? true : false;
+                m_bSave = args.Action == ShellTreeView.SaveLoadSelectionFinishedEventArgs.ActionType.SAVE;
                 m_fileName = args.FileName;
                 selectionCount = args.SelectionCount;
                 m_Action = (ActionType)args.Action;
@@ -206,8 +204,7 @@ namespace SylaNex
             this.Enabled = true;
             if (LoadSaveSelectionFinished != null)
             {
-                SaveLoadSelectionFinishedEventArgs a = new SaveLoadSelectionFinishedEventArgs(args);
-                LoadSaveSelectionFinished(this, a);
+                LoadSaveSelectionFinished(this, new SaveLoadSelectionFinishedEventArgs(args));
             }
         }
 
@@ -259,7 +256,7 @@ namespace SylaNex
             {
                 if (shellTreeView1 != null)
                 {
-                    shellTreeView1.ReCreateNodeChildren((TreeNode)shellTreeView1.m_TreeView.SelectedNode);
+                    shellTreeView1.ReCreateNodeChildren(shellTreeView1.m_TreeView.SelectedNode);
                 }
             }
             catch (Exception)
@@ -313,9 +310,9 @@ namespace SylaNex
         /// failure in the second block skips everything after the failing step, which can leave
         /// sorters and event wiring unset.
         /// </summary>
-        public Genie_ShellTreeList(Color bBackColor, Color fForeColor, Color hBackColor,
+        public Genie_ShellTreeList(Color backColor, Color foreColor, Color headerColor,
             bool bForceShowHidden, System.Resources.ResourceManager resManager,
-            string sLogDir, List<string> list, int dpi, TriStateCheckBoxesListView.TimeFormat timeFormat,
+            string sLogDir, List<string> ignoredDriveLetters, int dpi, TriStateCheckBoxesListView.TimeFormat timeFormat,
             ShellTreeView.HiddenNodeTypes hiddentype = ShellTreeView.HiddenNodeTypes.faulty)
         {
             try
@@ -333,9 +330,9 @@ namespace SylaNex
                 // the colors into the tree and list view constructors.
                 TimeFormat = timeFormat;
                 DPI = dpi;
-                BACKCOLOR = bBackColor;
-                FORECOLOR = fForeColor;
-                headerBackColor = hBackColor;
+                BACKCOLOR = backColor;
+                FORECOLOR = foreColor;
+                headerBackColor = headerColor;
                 InitializeComponent();
 
                 if ((this.shellTreeView1 == null) && (this.shellTreeView1.m_TreeView == null))
@@ -346,8 +343,8 @@ namespace SylaNex
                         System.Console.WriteLine("Failed to InitializComponents ");
                 }
 
-                this.BackColor = bBackColor;
-                this.ForeColor = fForeColor;
+                this.BackColor = backColor;
+                this.ForeColor = foreColor;
 
             }
             catch (Exception e)
@@ -382,7 +379,7 @@ namespace SylaNex
                 if (System.Environment.OSVersion.Version.Major >= 6 /*OS is Vista or newer*/)
                     MapSpecialFoldersToNames();
 
-                // initialize col);
+                // initialize the column sorter
                 lvwColumnSorter = new ItemComparer(0/*col 0 by default*/);
                 // Sorts by column 0 with Order None until the first header click.
                 this.triStateCheckBoxesListView1.ListViewItemSorter = lvwColumnSorter;
@@ -391,12 +388,12 @@ namespace SylaNex
                 // the logger to set at the beginning as before showing the control the tree view does creation
                 shellTreeView1.setLogger(ologger);
 
-                this.shellTreeView1.BackColor = bBackColor;
-                this.shellTreeView1.ForeColor = fForeColor;
+                this.shellTreeView1.BackColor = backColor;
+                this.shellTreeView1.ForeColor = foreColor;
 
                 shellTreeView1.SetHiddenNodeType(hiddentype);
 
-                shellTreeView1.SetIgnoredDriveLetters(list);
+                shellTreeView1.SetIgnoredDriveLetters(ignoredDriveLetters);
 
                 myComputerSorter = new ComputerViewSorter(0);
                 // Must be set before any column click, because OnListColumnClicked calls
@@ -420,8 +417,8 @@ namespace SylaNex
 
                 triStateCheckBoxesListView1.ColumnClick += new ColumnClickEventHandler(OnListColumnClicked);
                 
-                this.triStateCheckBoxesListView1.BackColor = bBackColor;
-                this.triStateCheckBoxesListView1.ForeColor = fForeColor;
+                this.triStateCheckBoxesListView1.BackColor = backColor;
+                this.triStateCheckBoxesListView1.ForeColor = foreColor;
 
                 shellTreeView1.UIInitFinished += new EventHandler(OnUIInitFinished);
 
@@ -451,9 +448,6 @@ namespace SylaNex
                 m_bForceShowHidden = bForceShowHidden;
 
                 shellTreeView1.ShowHidden = (m_bForceShowHidden) ? ShowHidden.files : ShowHidden.none;
-
-                var m_currentTreeViewNodes = shellTreeView1.m_TreeView.SelectedNode;
-                ShellItem selItem = shellTreeView1.SelectedFolder;
 
                 this.components.Add(shellTreeView1);
             }
@@ -572,7 +566,7 @@ namespace SylaNex
         {
             try
             {
-                TreeNode selTreeNode = (TreeNode)shellTreeView1.m_TreeView.SelectedNode;
+                TreeNode selTreeNode = shellTreeView1.m_TreeView.SelectedNode;
                 ShellItem selItem = shellTreeView1.SelectedFolder;
 
                 ologger.LogToFile(String.Format("Selection has been changed to {0}, Populate LIST ASYNC.", selTreeNode.Name),
@@ -717,33 +711,33 @@ namespace SylaNex
         private void MapSpecialFoldersToNames()
         {
             var desktopFolder = ShellItem.Desktop.GetIShellFolder();
-            string sCompDispName;
+            string sDispName;
 
             // COMPUTER
-            sCompDispName = GetDispNameOfGUID(desktopFolder, "::{20d04fe0-3aea-1069-a2d8-08002b30309d}");
-            m_mapSpecialRootToDispName[SpecialRootNodes.Computer] = sCompDispName;
+            sDispName = GetDispNameOfGUID(desktopFolder, "::{20d04fe0-3aea-1069-a2d8-08002b30309d}");
+            m_mapSpecialRootToDispName[SpecialRootNodes.Computer] = sDispName;
 
             // CONTROL PANEL
-            sCompDispName = GetDispNameOfGUID(desktopFolder, "::{21EC2020-3AEA-1069-A2DD-08002B30309D}");
-            m_mapSpecialRootToDispName[SpecialRootNodes.ControlPanel] = sCompDispName;
+            sDispName = GetDispNameOfGUID(desktopFolder, "::{21EC2020-3AEA-1069-A2DD-08002B30309D}");
+            m_mapSpecialRootToDispName[SpecialRootNodes.ControlPanel] = sDispName;
 
             // NETWORK
-            sCompDispName = GetDispNameOfGUID(desktopFolder, "::{F02C1A0D-BE21-4350-88B0-7367FC96EF3C}");
-            m_mapSpecialRootToDispName[SpecialRootNodes.Network] = sCompDispName;
+            sDispName = GetDispNameOfGUID(desktopFolder, "::{F02C1A0D-BE21-4350-88B0-7367FC96EF3C}");
+            m_mapSpecialRootToDispName[SpecialRootNodes.Network] = sDispName;
 
             // RECYCLE BIN
-            sCompDispName = GetDispNameOfGUID(desktopFolder, "::{645FF040-5081-101B-9F08-00AA002F954E}");
-            m_mapSpecialRootToDispName[SpecialRootNodes.RecycleBin] = sCompDispName;
+            sDispName = GetDispNameOfGUID(desktopFolder, "::{645FF040-5081-101B-9F08-00AA002F954E}");
+            m_mapSpecialRootToDispName[SpecialRootNodes.RecycleBin] = sDispName;
 
             //?  User Profile
-            sCompDispName = GetDispNameOfGUID(desktopFolder, "::{59031a47-3f72-44a7-89c5-5595fe6b30ee}");
-            m_mapSpecialRootToDispName[SpecialRootNodes.UserProfile] = sCompDispName;
+            sDispName = GetDispNameOfGUID(desktopFolder, "::{59031a47-3f72-44a7-89c5-5595fe6b30ee}");
+            m_mapSpecialRootToDispName[SpecialRootNodes.UserProfile] = sDispName;
 
             // LIBRARIES
             try
             {
-                sCompDispName = GetDispNameOfGUID(desktopFolder, "::{031E4825-7B94-4dc3-B131-E946B44C8DD5}");
-                m_mapSpecialRootToDispName[SpecialRootNodes.Libraries] = sCompDispName;
+                sDispName = GetDispNameOfGUID(desktopFolder, "::{031E4825-7B94-4dc3-B131-E946B44C8DD5}");
+                m_mapSpecialRootToDispName[SpecialRootNodes.Libraries] = sDispName;
             }
             catch (Exception)
             {
@@ -782,19 +776,19 @@ namespace SylaNex
         public void SetNodeInActionState(bool bChecked, string requestedPath)
         {
 
-            string sPath = "", sPath2 = "";
+            string sNodeInActionPath = "", sListItemPath = "";
             TreeNode selectedNode = null;
 
             try
             {
-                sPath = "";
+                sNodeInActionPath = "";
                 try
                 {
                     if (((ShellTreeView.TreeNodeData)shellTreeView1.m_NodeInAction.Tag).m_item != null)
                     {
                         try
                         {
-                            sPath = ((ShellTreeView.TreeNodeData)shellTreeView1.m_NodeInAction.Tag).m_item.FileSystemPath;
+                            sNodeInActionPath = ((ShellTreeView.TreeNodeData)shellTreeView1.m_NodeInAction.Tag).m_item.FileSystemPath;
                         }
                         catch (Exception)
                         {
@@ -806,14 +800,14 @@ namespace SylaNex
                 { }
 
 
-                sPath2 = "";
+                sListItemPath = "";
                 try
                 {
                     if (((TriStateCheckBoxesListView.ListViewItemData)this.triStateCheckBoxesListView1.SelectedItems[0].Tag).m_CorrespondingTreeNode != null)
                     {
                         try
                         {
-                            sPath2 = ((ShellTreeView.TreeNodeData)
+                            sListItemPath = ((ShellTreeView.TreeNodeData)
                                 ((TriStateCheckBoxesListView.ListViewItemData)this.triStateCheckBoxesListView1.SelectedItems[0].Tag).m_CorrespondingTreeNode.Tag).m_item.FileSystemPath;
                         }
                         catch (Exception)
@@ -827,12 +821,12 @@ namespace SylaNex
                 { }
 
                 // When both candidates match, the tree's node in action wins.
-                if (String.Compare(requestedPath, sPath, true) == 0)
+                if (String.Compare(requestedPath, sNodeInActionPath, true) == 0)
                 {
                     selectedNode = shellTreeView1.m_NodeInAction;
                 }
                 else
-                    if (String.Compare(requestedPath, sPath2, true) == 0)
+                    if (String.Compare(requestedPath, sListItemPath, true) == 0)
                 {
                     try
                     {
