@@ -47,9 +47,7 @@ namespace Dalvonia
                     root.AppendChild(AllowCustomEncryption);
 
                     XmlElement PlanType = uinfo.CreateElement("PlanType");
-                    // Written as the underlying integer, so reordering or renumbering the enum
-                    // changes the meaning of files that were already saved.
-                    PlanType.InnerText = ((int)_OnlineSettings.planType).ToString();
+                    PlanType.InnerText = _OnlineSettings.planType.ToString();
                     root.AppendChild(PlanType);
 
                     XmlElement IsTrial = uinfo.CreateElement("IsTrial");
@@ -136,9 +134,7 @@ namespace Dalvonia
                     root.AppendChild(IsCappingEnabled);
 
                     XmlElement AccountFlags = uinfo.CreateElement("AccountFlags");
-                    // Cast to ulong first so the flags are written as a number instead of as enum
-                    // member names.
-                    AccountFlags.InnerText = ((ulong)_OnlineSettings.AccountFlags).ToString();
+                    AccountFlags.InnerText = _OnlineSettings.AccountFlags.ToString();
                     root.AppendChild(AccountFlags);
 
                     XmlElement UserID = uinfo.CreateElement("UserID");
