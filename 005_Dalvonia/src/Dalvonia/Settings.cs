@@ -621,8 +621,8 @@ namespace Dalvonia
 
                     try
                     {
-                        XmlNode nLastTrialExpiredPopupShown = xmlDocument.SelectSingleNode("Config/LastBackupNotConfiguredNotificationDate");
-                        _Configurations.LastBackupNotConfiguredNotificationDate = nLastTrialExpiredPopupShown != null ? DateTime.FromFileTimeUtc(Convert.ToInt64(nLastTrialExpiredPopupShown.InnerText)) : DateTime.MinValue;
+                        XmlNode nLastBackupNotConfiguredNotificationDate = xmlDocument.SelectSingleNode("Config/LastBackupNotConfiguredNotificationDate");
+                        _Configurations.LastBackupNotConfiguredNotificationDate = nLastBackupNotConfiguredNotificationDate != null ? DateTime.FromFileTimeUtc(Convert.ToInt64(nLastBackupNotConfiguredNotificationDate.InnerText)) : DateTime.MinValue;
                     }
                     catch
                     {
@@ -1738,7 +1738,7 @@ namespace Dalvonia
                             try
                             {
                                 currentParentPath = _Configurations.HybridBackupFolder;
-                                bool isNetworkPath2 = currentParentPath.StartsWith("\\");
+                                bool isCurrentNetworkPath = currentParentPath.StartsWith("\\");
 
                                 string parent = ZlpPathHelper.GetParentPath(currentParentPath);
                                 parent = ZlpPathHelper.GetParentPath(parent);
@@ -1747,7 +1747,7 @@ namespace Dalvonia
                                 currentParentPath = parent;
                                 currentParentPath = currentParentPath.Replace("//", "/");
                                 currentParentPath = currentParentPath.Replace("\\\\", "\\");
-                                if (isNetworkPath2)
+                                if (isCurrentNetworkPath)
                                 {
                                     currentParentPath = currentParentPath.TrimStart('\\');
                                     currentParentPath = string.Format(@"\\{0}", currentParentPath);
@@ -2027,9 +2027,9 @@ namespace Dalvonia
                 return true;
 
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                WriteLogException("Exception loading config.xml... ", ex2);
+                WriteLogException("Exception loading config.xml... ", ex);
                 //HINT if something went wrong we force reset (since something happened in config.xml
                 if (!bResetSettings)
                     return LoadConfigXML("", false, true);
