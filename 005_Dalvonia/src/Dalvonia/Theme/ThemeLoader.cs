@@ -70,13 +70,13 @@ namespace Dalvonia.Theme
                 ColorIds id = (ColorIds)field.GetValue(null);
                 if (_colors.ContainsKey(id))
                     continue;
-                string str = field.Name;
+                string fieldName = field.Name;
                 // The enum name splits at its first underscore, so Common_text_box_backcolor reads
                 // /colors/common/text_box_backcolor. Every ColorIds name needs an underscore, or
                 // Substring gets -1 and throws.
-                var firstPart = str.IndexOf('_');
-                var primaryPath = str.Substring(0, firstPart);
-                var secondaryPath = str.Substring(firstPart + 1);
+                var underscoreIndex = fieldName.IndexOf('_');
+                var primaryPath = fieldName.Substring(0, underscoreIndex);
+                var secondaryPath = fieldName.Substring(underscoreIndex + 1);
 
                 string nodePath = String.Format("/colors/{0}/{1}", primaryPath.ToLower(), secondaryPath.ToLower());
                 _colors.Add(id, buildColor(xmlDoc.SelectSingleNode(nodePath)));
@@ -145,8 +145,7 @@ namespace Dalvonia.Theme
                         {
                             // A value of zero means the apps are in dark mode. A value that is not
                             // a DWORD fails the cast and falls through to light.
-                            int i = (int)value;
-                            return i > 0;
+                            return (int)value > 0;
                         }
                     }
                 }
