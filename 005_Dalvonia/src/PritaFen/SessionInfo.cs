@@ -86,7 +86,7 @@ namespace PritaFen.SessionInfo
                     if (proc == null)
                         return returnList;
 
-                    if (!proc.WaitForExit(30 * 1000))
+                    if (!proc.WaitForExit(WaitTimeOut))
                     {
                         try { proc.Kill(); proc.WaitForExit(); }
                         catch (Exception) { }
@@ -236,7 +236,7 @@ namespace PritaFen.SessionInfo
         /// to the application folder. Success means only that the process started: it is not waited
         /// for and its exit code is never read.
         /// </summary>
-        public static bool RunProcessInSystemSession(string process, string argumens)
+        public static bool RunProcessInSystemSession(string process, string arguments)
         {
             int exitCode = -1;
             try
@@ -246,7 +246,7 @@ namespace PritaFen.SessionInfo
                 {   
                     ProcessStartInfo psi = new ProcessStartInfo(ZlpPathHelper.Combine(AppDomain.CurrentDomain.BaseDirectory, process))
                     {
-                        Arguments = argumens
+                        Arguments = arguments
                     };
 
                     Process proc = Process.Start(psi);
