@@ -498,17 +498,17 @@ namespace VSSManager
                     return;
                     
                 // Create thread for disposal with timeout
-                Thread t = new Thread(Dispose);
-                t.Start();
+                Thread disposeThread = new Thread(Dispose);
+                disposeThread.Start();
 
                 // Wait for thread to finish with timeout
-                if (!t.Join(120000)) // 2 minutes timeout
+                if (!disposeThread.Join(120000)) // 2 minutes timeout
                 {
                     WriteLogException("Disposing snapshot timed-out, VSS service may be hanging");
                     
                     try
                     {
-                        t.Abort();
+                        disposeThread.Abort();
                     }
                     catch (Exception ex)
                     {
