@@ -108,7 +108,7 @@ namespace VSSManager
         private readonly SemaphoreSlim _operationSemaphore = new SemaphoreSlim(1, 1);
         
         // Event handlers
-        public event CreatingVSSSnapshot CreatingVssSnapshtEvent;
+        public event CreatingVSSSnapshot CreatingVssSnapshotEvent;
         public event VSSSnapshotCreated SnapshotCreatedEvent;
         public event VSSSnapshotValidated SnapshotValidatedEvent;
         
@@ -195,7 +195,7 @@ namespace VSSManager
                     WriteLog("Begin creating VSS snapshot set");
                     
                     // Invoke the event for UI updates
-                    CreatingVssSnapshtEvent?.Invoke();
+                    CreatingVssSnapshotEvent?.Invoke();
                     
                     // Initialize VSS backup components using Alphaleonis
                     _vssImpl = VssFactoryProvider.Default.GetVssFactory();
