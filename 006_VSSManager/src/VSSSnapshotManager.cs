@@ -108,7 +108,7 @@ namespace VSSManager
         private readonly SemaphoreSlim _operationSemaphore = new SemaphoreSlim(1, 1);
         
         // Event handlers
-        public event CreatingVSSSnapshot CreatingVssSnapshtEvent;
+        public event CreatingVSSSnapshot CreatingVssSnapshotEvent;
         public event VSSSnapshotCreated SnapshotCreatedEvent;
         public event VSSSnapshotValidated SnapshotValidatedEvent;
         
@@ -195,7 +195,7 @@ namespace VSSManager
                     WriteLog("Begin creating VSS snapshot set");
                     
                     // Invoke the event for UI updates
-                    CreatingVssSnapshtEvent?.Invoke();
+                    CreatingVssSnapshotEvent?.Invoke();
                     
                     // Initialize VSS backup components using Alphaleonis
                     _vssImpl = VssFactoryProvider.Default.GetVssFactory();
@@ -498,17 +498,17 @@ namespace VSSManager
                     return;
                     
                 // Create thread for disposal with timeout
-                Thread t = new Thread(Dispose);
-                t.Start();
+                Thread disposeThread = new Thread(Dispose);
+                disposeThread.Start();
 
                 // Wait for thread to finish with timeout
-                if (!t.Join(120000)) // 2 minutes timeout
+                if (!disposeThread.Join(120000)) // 2 minutes timeout
                 {
                     WriteLogException("Disposing snapshot timed-out, VSS service may be hanging");
                     
                     try
                     {
-                        t.Abort();
+                        disposeThread.Abort();
                     }
                     catch (Exception ex)
                     {
