@@ -747,7 +747,7 @@ namespace Dalvonia
                 case DalvoniaSharedLib.DalvoniaErrorCodes.ERR_ONLINE_ACCOUNT_DELETED:
                 case DalvoniaSharedLib.DalvoniaErrorCodes.ERR_ONLINE_ACCOUNT_LOGIN_NOT_EXIST:
                 case DalvoniaSharedLib.DalvoniaErrorCodes.ERR_ONLINE_ACCOUNT_NOT_CONFIRMED:
-                    return (int)LinkBuilder.LINK_DALVONIA2_UNSPECIFIED;
+                    return LinkBuilder.LINK_DALVONIA2_UNSPECIFIED;
                 case DalvoniaSharedLib.DalvoniaErrorCodes.ERR_ONLINE_CONNECTION:
                     return 334;
                 default:

@@ -327,7 +327,7 @@ namespace Dalvonia {
                     if (progressInfo.Count >= 1)
                     {
                         if (!_restoreStatusCount.ContainsKey(id))
-                            _restoreStatusCount.Add(id, (int) (progressInfo.Count - 1));
+                            _restoreStatusCount.Add(id, progressInfo.Count - 1);
                     }
                     else
                     {
@@ -737,8 +737,8 @@ namespace Dalvonia {
                     // The bar is 10 px wider and starts 10 px left of the inner panel, animated
                     // linearly over 200 ms.
                     Transition transition = new Transition(new TransitionType_Linear(200));
-                    transition.add(panelProgressBar, "Width", (object) (newWidth + 10));
-                    transition.add(panelProgressBar, "Left", (object) (panelProgressBarInner.Left - 10));
+                    transition.add(panelProgressBar, "Width", newWidth + 10);
+                    transition.add(panelProgressBar, "Left", panelProgressBarInner.Left - 10);
                     transition.run();
 
                     if (_progressSet == null)
@@ -827,8 +827,8 @@ namespace Dalvonia {
             returnString = String.Format(GHelper.GetResourceString("RESTORE_STATUS_RESTORING", true), fileName);
             string additionalInfo = string.Empty;
 
-            int downloadsLeft = (int) (_restoreWorker.GetCopyQueueCount() + _restoreWorker.GetDeltaQueueCount() +
-                                       ((_downloadBatchEvent == null) ? 0 : _downloadBatchEvent.GetRemainCount()));
+            int downloadsLeft = _restoreWorker.GetCopyQueueCount() + _restoreWorker.GetDeltaQueueCount() +
+                                       ((_downloadBatchEvent == null) ? 0 : _downloadBatchEvent.GetRemainCount());
             // Set here as a side effect. UpdateProgressUI reads it afterwards to zero the cold
             // storage speed.
             _isColdStorageIdle = (downloadsLeft <= 0);
