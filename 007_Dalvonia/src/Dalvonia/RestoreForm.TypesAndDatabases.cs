@@ -107,27 +107,27 @@ namespace Dalvonia
                 }
 
                 //Actual comparison of items including number and strings
-                string xValue = (string)((ListViewItem)itemX).SubItems[col].Tag;
+                string xValue = (string)itemX.SubItems[col].Tag;
                 if (xValue == null)
-                    xValue = ((ListViewItem)itemX).SubItems[col].Text;
-                string yValue = (string)((ListViewItem)itemY).SubItems[col].Tag;
+                    xValue = itemX.SubItems[col].Text;
+                string yValue = (string)itemY.SubItems[col].Tag;
                 if (yValue == null)
-                    yValue = ((ListViewItem)itemY).SubItems[col].Text;
+                    yValue = itemY.SubItems[col].Text;
 
                 //Checking to see if string-data can be converted to number
-                ulong xLongPoly;
+                ulong xNumber;
                 // Numeric comparison is used only when both values parse as ulong. For example "9"
                 // and "10" order as 9 before 10, while as strings "10" sorts first. Negative,
                 // decimal or blank values fail to parse and fall back to the case-insensitive
                 // string comparison.
-                bool xIsNumeric = ulong.TryParse(xValue, out xLongPoly);
-                ulong yLongPoly;
-                bool yIsNumeric = ulong.TryParse(yValue, out yLongPoly);
+                bool xIsNumeric = ulong.TryParse(xValue, out xNumber);
+                ulong yNumber;
+                bool yIsNumeric = ulong.TryParse(yValue, out yNumber);
 
                 //Actual comparisons
                 if (xIsNumeric && yIsNumeric)//is a number
                 {
-                    returnVal = ObjectCompare.Compare(xLongPoly, yLongPoly);
+                    returnVal = ObjectCompare.Compare(xNumber, yNumber);
                 }
                 else//is a string
                 {
@@ -147,7 +147,7 @@ namespace Dalvonia
 
         #endregion
 
-        #region TODIC
+        #region Pages and presets
         public enum Pages : int
         {
             PageAuth = 0,
@@ -286,7 +286,7 @@ namespace Dalvonia
             bool found_checked = false;
             foreach (DataGridViewRow row in dgvDatabases.Rows)
             {
-                if (Convert.ToBoolean(((DataGridViewCheckBoxCell)row.Cells[0]).Value) == true)
+                if (Convert.ToBoolean(((DataGridViewCheckBoxCell)row.Cells[(int)enumDGServerDBsIndex.Checked]).Value) == true)
                 {
                     found_checked = true;
                     break;
@@ -313,7 +313,7 @@ namespace Dalvonia
             // Each checked database in turn becomes the current row.
             foreach (DataGridViewRow row in dgvDatabases.Rows)
             {
-            if (!Convert.ToBoolean(((DataGridViewCheckBoxCell)row.Cells[0]).Value))
+            if (!Convert.ToBoolean(((DataGridViewCheckBoxCell)row.Cells[(int)enumDGServerDBsIndex.Checked]).Value))
                 continue;
             dgvDatabases.CurrentCell = row.Cells[(int)enumDGServerDBsIndex.DatabaseName];
             // A name GetDatabaseInfo cannot read has already sent the user back with its message.
@@ -347,7 +347,7 @@ namespace Dalvonia
             }
             // Column 1 holds the database name string. A name containing this computer's name
             // marks the database as local, which decides whether local drive choices are offered.
-            if (((string)dgvDatabases.SelectedRows[0].Cells[1].Value).Contains(Environment.MachineName))
+            if (((string)dgvDatabases.SelectedRows[0].Cells[(int)enumDGServerDBsIndex.DatabaseName].Value).Contains(Environment.MachineName))
             {
                 IsLocal = true;
             }
@@ -394,9 +394,9 @@ namespace Dalvonia
             GotoPage(Pages.PageResSQLOptions);
         }
 
-        private void BackupTypesError(DalvoniaSharedLib.DalvoniaErrorCodes zCode)
+        private void BackupTypesError(DalvoniaSharedLib.DalvoniaErrorCodes code)
         {
-            BeginInvoke(new ListDatabasesErrorDelegate(ListDatabasesErrorHandler), zCode);
+            BeginInvoke(new ListDatabasesErrorDelegate(ListDatabasesErrorHandler), code);
         }
 
         /// <summary>
@@ -427,7 +427,6 @@ namespace Dalvonia
             try
             {
                 string[] DatabaseInfo = sqlData.CurrentRow.Cells["DatabaseName"].Value.ToString().Split('/');
-                string tSQLVersion = DatabaseInfo[0] + "/" + DatabaseInfo[1];
                 return DatabaseInfo[2];//it starts from 0
             }
             catch (Exception ex)
