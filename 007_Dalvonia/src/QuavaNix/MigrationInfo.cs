@@ -97,16 +97,16 @@ namespace QuavaNix
 
         private void InitFormFonts()
         {
-            string str = GHelper.GetFont();
+            string fontName = GHelper.GetFont();
             // These replace the designer's Arial fonts with the application font at fixed point
             // sizes.
-            this.pnlMigrateInfo.Font = new Font(str, 10f, FontStyle.Regular, GraphicsUnit.Point);
-            this.lblTitle.Font = new Font(str, 16f, FontStyle.Regular, GraphicsUnit.Point);
-            this.btnYes.Font = new Font(str, 10f, FontStyle.Regular, GraphicsUnit.Point);
-            this.btnNo.Font = new Font(str, 10f, FontStyle.Regular, GraphicsUnit.Point);
-            this.lblMigrateInfoFirst.Font = new Font(str, 10f, FontStyle.Regular, GraphicsUnit.Point);
-            this.lblWarningRed.Font = new Font(str, 10f, FontStyle.Regular, GraphicsUnit.Point);
-            this.lblInfoBottom.Font = new Font(str, 10f, FontStyle.Regular, GraphicsUnit.Point);
+            this.pnlMigrateInfo.Font = new Font(fontName, 10f, FontStyle.Regular, GraphicsUnit.Point);
+            this.lblTitle.Font = new Font(fontName, 16f, FontStyle.Regular, GraphicsUnit.Point);
+            this.btnYes.Font = new Font(fontName, 10f, FontStyle.Regular, GraphicsUnit.Point);
+            this.btnNo.Font = new Font(fontName, 10f, FontStyle.Regular, GraphicsUnit.Point);
+            this.lblMigrateInfoFirst.Font = new Font(fontName, 10f, FontStyle.Regular, GraphicsUnit.Point);
+            this.lblWarningRed.Font = new Font(fontName, 10f, FontStyle.Regular, GraphicsUnit.Point);
+            this.lblInfoBottom.Font = new Font(fontName, 10f, FontStyle.Regular, GraphicsUnit.Point);
         }
 
         /// <summary>
@@ -117,10 +117,10 @@ namespace QuavaNix
         private void InitFormDimension()
         {
             base.Size = this.pnlMigrateInfo.Size;
-            int num = base.Height - base.ClientRectangle.Height;
-            int num2 = base.Width - base.ClientRectangle.Width;
-            base.Width += num2;
-            base.Height += num;
+            int borderHeight = base.Height - base.ClientRectangle.Height;
+            int borderWidth = base.Width - base.ClientRectangle.Width;
+            base.Width += borderWidth;
+            base.Height += borderHeight;
             this.pnlMigrateInfo.Location = new Point(0, 0);
         }
 

@@ -97,12 +97,12 @@ namespace QuavaNix
         private void InitFormFonts()
         {
             // lblInfo is not given the application font and keeps the designer's Arial 10.
-            string str = GHelper.GetFont();
-            this.pnlMigrateInfo.Font = new Font(str, 10f, FontStyle.Regular, GraphicsUnit.Point);
-            this.lblTitle.Font = new Font(str, 16f, FontStyle.Regular, GraphicsUnit.Point);
-            this.btnRetry.Font = new Font(str, 10f, FontStyle.Regular, GraphicsUnit.Point);
-            this.btnContinue.Font = new Font(str, 10f, FontStyle.Regular, GraphicsUnit.Point);
-            this.btnShowLog.Font = new Font(str, 10f, FontStyle.Regular, GraphicsUnit.Point);
+            string fontName = GHelper.GetFont();
+            this.pnlMigrateInfo.Font = new Font(fontName, 10f, FontStyle.Regular, GraphicsUnit.Point);
+            this.lblTitle.Font = new Font(fontName, 16f, FontStyle.Regular, GraphicsUnit.Point);
+            this.btnRetry.Font = new Font(fontName, 10f, FontStyle.Regular, GraphicsUnit.Point);
+            this.btnContinue.Font = new Font(fontName, 10f, FontStyle.Regular, GraphicsUnit.Point);
+            this.btnShowLog.Font = new Font(fontName, 10f, FontStyle.Regular, GraphicsUnit.Point);
         }
 
         /// <summary>
@@ -112,10 +112,10 @@ namespace QuavaNix
         private void InitFormDimension()
         {
             base.Size = this.pnlMigrateInfo.Size;
-            int num = base.Height - base.ClientRectangle.Height;
-            int num2 = base.Width - base.ClientRectangle.Width;
-            base.Width += num2;
-            base.Height += num;
+            int borderHeight = base.Height - base.ClientRectangle.Height;
+            int borderWidth = base.Width - base.ClientRectangle.Width;
+            base.Width += borderWidth;
+            base.Height += borderHeight;
             this.pnlMigrateInfo.Location = new Point(0, 0);
         }
 
