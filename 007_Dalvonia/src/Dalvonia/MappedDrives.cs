@@ -205,12 +205,12 @@ namespace Dalvonia
                 hasInstallerCredentials,
                 hasInstallerCredentials ? installerUsername : "(empty)"));
 
-            IntPtr value = IntPtr.Zero;
+            IntPtr currentUserKey = IntPtr.Zero;
             // 131097 is passed as the access mask to both registry opens, so both keys are opened
             // with the same rights.
-            int num = CSWindowsServiceRecoveryProperty.CommonWin32.RegOpenCurrentUser(131097, ref value);
+            int openResult = CSWindowsServiceRecoveryProperty.CommonWin32.RegOpenCurrentUser(131097, ref currentUserKey);
 
-            if (num == 0 && value != IntPtr.Zero)
+            if (openResult == 0 && currentUserKey != IntPtr.Zero)
             {
                 // Network drives are stored under HKCU\Network.
                 string networkPath = "Network";
@@ -371,13 +371,13 @@ namespace Dalvonia
                     totalDrives, succeeded, failed));
 
                 CSWindowsServiceRecoveryProperty.CommonWin32.CloseHandle((IntPtr)hkeyNetwork);
-                CSWindowsServiceRecoveryProperty.CommonWin32.CloseHandle(value);
+                CSWindowsServiceRecoveryProperty.CommonWin32.CloseHandle(currentUserKey);
                 // Returns true even when some or all drives failed to mount; per-drive outcomes
                 // are only in the log.
                 return true;
             }
 
-            SessionLogger.LogString("[ConnectAllMappedDrives] Failed to open HKCU registry. RegOpenCurrentUser result: " + num);
+            SessionLogger.LogString("[ConnectAllMappedDrives] Failed to open HKCU registry. RegOpenCurrentUser result: " + openResult);
             // Failure to open the current-user key also returns true; callers cannot tell it apart
             // from success by the return value.
             return true;
