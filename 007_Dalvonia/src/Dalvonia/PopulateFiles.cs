@@ -347,16 +347,16 @@ namespace Dalvonia
         }
  
         /// <summary>
-        /// parma[0] must be a boxed DalvoniaErrorCodes. Only the restore limit error shows a
+        /// args[0] must be a boxed DalvoniaErrorCodes. Only the restore limit error shows a
         /// message here; other codes only set Failed and FailReason for the caller.
         /// </summary>
-        private void ErrorHandler(Object[] parma)
+        private void ErrorHandler(Object[] args)
         {
-            if (parma != null)
+            if (args != null)
             {
                 if (!_bFailIntegrity)
                 {
-                    DalvoniaSharedLib.DalvoniaErrorCodes err = (DalvoniaSharedLib.DalvoniaErrorCodes)parma[0];
+                    DalvoniaSharedLib.DalvoniaErrorCodes err = (DalvoniaSharedLib.DalvoniaErrorCodes)args[0];
                     FailReason = err;
                     Failed = true;
 
@@ -418,8 +418,8 @@ namespace Dalvonia
 
         private void ListDownloadError(DalvoniaSharedLib.DalvoniaErrorCodes code)
         {
-            Object[] parma = new Object[1]; parma[0] = code;
-            ErrorHandler(parma);
+            Object[] args = new Object[1]; args[0] = code;
+            ErrorHandler(args);
         }
 
         /// <summary>
@@ -565,10 +565,10 @@ namespace Dalvonia
             if (Visible)
             {
                 PopulationProgressUpdateDelegate procDel = ProgressUpdate;
-                object[] parma = new object[] { Count };
+                object[] args = new object[] { Count };
                 // The array is cast to object so it is passed as the single Object[] argument and
                 // not spread as the params list.
-                Invoke(procDel, (Object)parma);
+                Invoke(procDel, (Object)args);
             }
         }
 
