@@ -214,8 +214,8 @@ namespace Dalvonia
             }
             if (dlgAuthentication == null)
                 dlgAuthentication = new Forms.SQLRunNow.ServerAuthentication(sqlServerNames);
-            dR = dlgAuthentication.ShowDialog(this);
-            if (dR != DialogResult.OK)
+            authDialogResult = dlgAuthentication.ShowDialog(this);
+            if (authDialogResult != DialogResult.OK)
                 return;
 
             RestoreOptions options = new RestoreOptions { RL = RestoreOptions.RestoreLocation.NewLocation, RO = RestoreOptions.ReplaceOptions.ReplaceAlways, sAlternativeLocation = sFolder };

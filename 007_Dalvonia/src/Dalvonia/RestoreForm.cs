@@ -468,7 +468,7 @@ namespace Dalvonia
         /// Form for enabling / disabling authentication, which registers SQL Server Instance from the source machine.
         /// </summary>
         protected Forms.SQLRunNow.ServerAuthentication dlgAuthentication = null;
-        System.Windows.Forms.DialogResult dR;
+        System.Windows.Forms.DialogResult authDialogResult;
 
         #region Threads
 

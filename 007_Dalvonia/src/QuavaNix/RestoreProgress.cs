@@ -116,9 +116,9 @@ namespace QuavaNix {
             }
 
             {
-                XmlElement spd = doc.CreateElement("log_path");
-                spd.InnerText = progress.LogPath;
-                response.AppendChild(spd);
+                XmlElement logPath = doc.CreateElement("log_path");
+                logPath.InnerText = progress.LogPath;
+                response.AppendChild(logPath);
             }            
 
             doc.AppendChild(xrootele);            
