@@ -297,7 +297,7 @@ namespace Dalvonia.Forms
                     // Keeps only the newest character: a digit replaces the box, anything else is
                     // dropped and the previous digit stays. E.g. "5" then "7" gives "7", "5" then
                     // "a" gives "5", and pasting "12" gives "2".
-                    digit1.Text = (digitrgx.IsMatch(sDigit1)) ? digit1.Text.Remove(digit1.Text.Length - 1, 1) : sDigit1;
+                    digit1.Text = (nonDigitRegex.IsMatch(sDigit1)) ? digit1.Text.Remove(digit1.Text.Length - 1, 1) : sDigit1;
 
                     if (digit1.Text.Length > 0)
                     {
@@ -329,7 +329,7 @@ namespace Dalvonia.Forms
                 if (digit2.Text.Length > 0)
                 {
                     string sDigit2 = string.Format("{0}", digit2.Text[digit2.Text.Length - 1]);
-                    digit2.Text = (digitrgx.IsMatch(sDigit2)) ? digit2.Text.Remove(digit2.Text.Length - 1, 1) : sDigit2;
+                    digit2.Text = (nonDigitRegex.IsMatch(sDigit2)) ? digit2.Text.Remove(digit2.Text.Length - 1, 1) : sDigit2;
 
                     if (digit2.Text.Length > 0)
                     {
@@ -357,7 +357,7 @@ namespace Dalvonia.Forms
                 if (digit3.Text.Length > 0)
                 {
                     string sDigit3 = string.Format("{0}", digit3.Text[digit3.Text.Length - 1]);
-                    digit3.Text = (digitrgx.IsMatch(sDigit3)) ? digit3.Text.Remove(digit3.Text.Length - 1, 1) : sDigit3;
+                    digit3.Text = (nonDigitRegex.IsMatch(sDigit3)) ? digit3.Text.Remove(digit3.Text.Length - 1, 1) : sDigit3;
 
                     if (digit3.Text.Length > 0)
                     {
@@ -384,8 +384,8 @@ namespace Dalvonia.Forms
 
                 if (digit4.Text.Length > 0)
                 {
-                    string sDigit3 = string.Format("{0}", digit4.Text[digit4.Text.Length - 1]);
-                    digit4.Text = (digitrgx.IsMatch(sDigit3)) ? digit4.Text.Remove(digit4.Text.Length - 1, 1) : sDigit3;
+                    string sDigit4 = string.Format("{0}", digit4.Text[digit4.Text.Length - 1]);
+                    digit4.Text = (nonDigitRegex.IsMatch(sDigit4)) ? digit4.Text.Remove(digit4.Text.Length - 1, 1) : sDigit4;
 
                     if (digit4.Text.Length > 0)
                     {
@@ -455,7 +455,7 @@ namespace Dalvonia.Forms
         /// <summary>
         /// Matches any character that is not an ASCII digit.
         /// </summary>
-        private readonly Regex digitrgx = new Regex("[^0-9]");
+        private readonly Regex nonDigitRegex = new Regex("[^0-9]");
 
         /// <summary>
         /// Last accepted value of each box, compared in TextChanged to decide whether to advance
