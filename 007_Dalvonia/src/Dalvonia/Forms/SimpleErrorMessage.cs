@@ -110,8 +110,7 @@ namespace Dalvonia.Forms
                     {
                         // SQL detail is prefixed with a localized title and a blank line before it
                         // is shown.
-                        string s = GHelper.GetResourceString("SQL_ERROR_TITLE", true) + "\r\n\r\n" + data;
-                        this._GeneralData = s;
+                        this._GeneralData = GHelper.GetResourceString("SQL_ERROR_TITLE", true) + "\r\n\r\n" + data;
 
                     }
 
@@ -410,10 +409,10 @@ namespace Dalvonia.Forms
 
                         // The box height follows the measured text plus 20 pixels of margin, and
                         // MaximumSize is raised with it because the designer caps the height at 0.
-                        Size s = TextRenderer.MeasureText(this.txtErrorSelectable.Text, this.txtErrorSelectable.Font);
+                        Size textSize = TextRenderer.MeasureText(this.txtErrorSelectable.Text, this.txtErrorSelectable.Font);
                         this.txtErrorSelectable.MaximumSize = new Size(this.txtErrorSelectable.MaximumSize.Width,
-                                                                       s.Height + 20);
-                        this.txtErrorSelectable.Height = s.Height + 20;
+                                                                       textSize.Height + 20);
+                        this.txtErrorSelectable.Height = textSize.Height + 20;
 
                         this.txtErrorSelectable.Visible = true;
                         this.lnkSubscribe.Visible = false;
