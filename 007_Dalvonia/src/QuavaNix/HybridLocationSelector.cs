@@ -233,14 +233,14 @@ namespace QuavaNix
 
         private bool IsConnectionSuccessfullyCreated(string path, string password, string username)
         {
-            // The message argument is a resource key. The flag chooses OK/Cancel over OK alone.
+            // The message argument is a resource key. withCancel chooses OK/Cancel over OK alone.
             // The delegate returns true only when the user presses OK. The check thread calls it,
             // so the message is shown on the UI thread.
-            Func<string,bool,bool> promptDelegate = (msg, flag) =>
+            Func<string,bool,bool> promptDelegate = (msg, withCancel) =>
             {
                 return ((DialogResult)Invoke(new Func<DialogResult>(() => GHelper.GMessageBox(
                     GHelper.GetResourceString(msg, true), GHelper.GetResourceString("APP_TITLE", true),
-                    (flag ? MessageBoxButtons.OKCancel : MessageBoxButtons.OK),
+                    (withCancel ? MessageBoxButtons.OKCancel : MessageBoxButtons.OK),
                     MessageBoxIcon.None, MessageBoxDefaultButton.Button1))) == DialogResult.OK);
             };
 
