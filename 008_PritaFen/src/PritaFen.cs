@@ -166,15 +166,15 @@ namespace PritaFen
 
         private void LogonInstaller()
         {
-            string sklog_username="", sklog_domain="", sklog_password="", sklog_sid="";
+            string sUsername="", sDomain="", sPassword="", sSID="";
 
             LogToFile("Querying user session", LogActionStatus.ACTION_SUCCESS);
 
-            if (UserSession.QueryCredentials(ref sklog_username, ref sklog_password, ref sklog_domain, ref sklog_sid, UserSession.CredFileName))
+            if (UserSession.QueryCredentials(ref sUsername, ref sPassword, ref sDomain, ref sSID, UserSession.CredFileName))
             {
                 LogToFile("User session queried successfully", LogActionStatus.ACTION_SUCCESS);
 
-                m_UserSession = new UserSession(sklog_username, sklog_password, sklog_domain, sklog_sid);
+                m_UserSession = new UserSession(sUsername, sPassword, sDomain, sSID);
 
                 LogToFile("new user session created", LogActionStatus.ACTION_SUCCESS);
 
@@ -193,7 +193,7 @@ namespace PritaFen
                     if (m_UserSession.LogOn())
                     {
 
-                        LogToFile("User " + sklog_username + " Logged on Successfully. ", LogActionStatus.ACTION_SUCCESS);
+                        LogToFile("User " + sUsername + " Logged on Successfully. ", LogActionStatus.ACTION_SUCCESS);
 
                         //loadprofile now
                         string sPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
@@ -385,18 +385,18 @@ namespace PritaFen
             }
             catch (DllNotFoundException) { } // no advapi32 under Mono: the descriptor is not used
 
-			string sklog_username = "";
-			string sklog_password = "";
-			string sklog_domain = "";
-			string sklog_sid = "";
+			string sUsername = "";
+			string sPassword = "";
+			string sDomain = "";
+			string sSID = "";
 
 			LogToFile("Querying user session", LogActionStatus.ACTION_SUCCESS);
 
-			if (UserSession.QueryCredentials(ref sklog_username, ref sklog_password, ref sklog_domain, ref sklog_sid , UserSession.CredFileName))
+			if (UserSession.QueryCredentials(ref sUsername, ref sPassword, ref sDomain, ref sSID , UserSession.CredFileName))
 			{
 				LogToFile("User session queried successfully", LogActionStatus.ACTION_SUCCESS);
 
-				m_UserSession = new UserSession(sklog_username, sklog_password, sklog_domain, sklog_sid);
+				m_UserSession = new UserSession(sUsername, sPassword, sDomain, sSID);
 
 				LogToFile("new user session created", LogActionStatus.ACTION_SUCCESS);
 				
@@ -421,7 +421,7 @@ namespace PritaFen
 
 					if (bLoggedIn == true)
 					{
-						LogToFile("User " + sklog_username + " Logged on Successfully. ", LogActionStatus.ACTION_SUCCESS);
+						LogToFile("User " + sUsername + " Logged on Successfully. ", LogActionStatus.ACTION_SUCCESS);
 
 						//loadprofile now
 						string sPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
@@ -1320,18 +1320,18 @@ namespace PritaFen
 			{
 				if (sUsername.Contains("@"))
 				{
-					string[] sklog_combo = sUsername.Split('@');
-					string sklog_user01 = sklog_combo[0];
-					sDomain = sklog_combo[1];
+					string[] accountParts = sUsername.Split('@');
+					string sUserPart = accountParts[0];
+					sDomain = accountParts[1];
 
-					if (string.IsNullOrEmpty(sklog_user01))
+					if (string.IsNullOrEmpty(sUserPart))
 					{
 						sUsername = m_UserSession.m_sUser;
 						sDomain = string.Empty;
 					}
 					else
 					{
-						sUsername = sklog_user01;
+						sUsername = sUserPart;
 					}
 					if (sDomain.Contains("."))
 					{
@@ -1340,18 +1340,18 @@ namespace PritaFen
 				}
 				else if (sUsername.Contains(@"\"))
 				{
-					string[] sklog_combo = sUsername.Split('\\');
-					sDomain = sklog_combo[0];
-					string sklog_user01 = sklog_combo[1];
+					string[] accountParts = sUsername.Split('\\');
+					sDomain = accountParts[0];
+					string sUserPart = accountParts[1];
 
-					if (string.IsNullOrEmpty(sklog_user01))
+					if (string.IsNullOrEmpty(sUserPart))
 					{
 						sUsername = m_UserSession.m_sUser;
 						sDomain = string.Empty;
 					}
 					else
 					{
-						sUsername = sklog_user01;
+						sUsername = sUserPart;
 					}
 					if (sDomain.Contains("."))
 					{
@@ -2418,7 +2418,7 @@ namespace PritaFen
 				return false;
 			}
 
-			string sklog_cmdarg = "\"" + args[0] + "\" \"" + args[1] + "\"";
+			string sCmd = "\"" + args[0] + "\" \"" + args[1] + "\"";
 
             if (Settings.GetInstance().IsSystemBackup())
             {
@@ -2432,7 +2432,7 @@ namespace PritaFen
 
             }
 
-			LogToFile(string.Format("Now will lunch   <{0}>   ", sklog_cmdarg), LogActionStatus.ACTION_FAILED, LogActionType.INFO);
+			LogToFile(string.Format("Now will lunch   <{0}>   ", sCmd), LogActionStatus.ACTION_FAILED, LogActionType.INFO);
 
 			LogToFile("Requester username: " + username, LogActionStatus.ACTION_SUCCESS);
 			LogToFile("Requester domain: " + domain, LogActionStatus.ACTION_SUCCESS);
