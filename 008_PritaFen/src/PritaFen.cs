@@ -273,11 +273,11 @@ namespace PritaFen
 				//logon the user
 				LogToFile("Modifying process privilages", LogActionStatus.ACTION_SUCCESS);
 
-				bool bRess = Privilege.ModifyProcessPrivilege("SeTcbPrivilege", true);
+				bool bPrivilegeModified = Privilege.ModifyProcessPrivilege("SeTcbPrivilege", true);
 
 				m_UserSession.SetLogger(this.oLogger);
 
-				LogToFile("process previlages modified: " + bRess.ToString(), LogActionStatus.ACTION_SUCCESS);
+				LogToFile("process previlages modified: " + bPrivilegeModified.ToString(), LogActionStatus.ACTION_SUCCESS);
 
 
 				bRes = m_UserSession.LogOn();
