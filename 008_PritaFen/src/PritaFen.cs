@@ -723,7 +723,7 @@ namespace PritaFen
 						}
 						else
 						{
-							int intretryCounter = 0;
+							int nRetryCounter = 0;
 							do
 							{
 								CheckUserElapsed(null);
@@ -732,7 +732,7 @@ namespace PritaFen
 									e.Success = true;
 									return;
 								}
-							} while (intretryCounter++ < 5);
+							} while (nRetryCounter++ < 5);
 
 							e.Success = (GetDalvoniaProcess() != null);
 						}
