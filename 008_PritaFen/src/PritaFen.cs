@@ -796,21 +796,21 @@ namespace PritaFen
             LogToFile(string.Format("[GETPROC-TRACK] Searching for process name: {0}", DalvoniaProcess), 
                 LogActionStatus.ACTION_FAILED, LogActionType.INFO);
             
-            Process[] proc = Process.GetProcesses();
-            LogToFile(string.Format("[GETPROC-TRACK] Total processes on system: {0}", proc.Length), 
+            Process[] processes = Process.GetProcesses();
+            LogToFile(string.Format("[GETPROC-TRACK] Total processes on system: {0}", processes.Length), 
                 LogActionStatus.ACTION_FAILED, LogActionType.INFO);
             
             int matchCount = 0;
-            foreach (Process pproc in proc)
+            foreach (Process proc in processes)
             {
-                if (ProgramName(pproc) == DalvoniaProcess)
+                if (ProgramName(proc) == DalvoniaProcess)
                 {
                     matchCount++;
-                    LogToFile("Process found: " + pproc.ProcessName, LogActionStatus.ACTION_SUCCESS);
+                    LogToFile("Process found: " + proc.ProcessName, LogActionStatus.ACTION_SUCCESS);
                     LogToFile(string.Format("[GETPROC-TRACK] FOUND - PID:{0}, SessionId:{1}, ProcessName:{2}, StartTime:{3}",
-                        pproc.Id, pproc.SessionId, pproc.ProcessName, TryGetProcessStartTime(pproc)), 
+                        proc.Id, proc.SessionId, proc.ProcessName, TryGetProcessStartTime(proc)), 
                         LogActionStatus.ACTION_FAILED, LogActionType.INFO);
-					return pproc;
+					return proc;
                 }
             }
 
