@@ -1274,17 +1274,17 @@ namespace PritaFen
 
 		public static void SetKernelObjectDACL(string objectName)
 		{
-			IntPtr pDACL = IntPtr.Zero;
-			CommonWin32.SECURITY_INFORMATION flag =
+			IntPtr pWorldSid = IntPtr.Zero;
+			CommonWin32.SECURITY_INFORMATION securityInfo =
 				CommonWin32.SECURITY_INFORMATION.Dacl;
 
-			SecurityIdentifier si = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
-			si.Translate(typeof(NTAccount));
+			SecurityIdentifier worldSid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+			worldSid.Translate(typeof(NTAccount));
 
 			//convert to pointer 
-			CommonWin32.ConvertStringSidToSid("S-1-1-0", ref pDACL);
+			CommonWin32.ConvertStringSidToSid("S-1-1-0", ref pWorldSid);
 			
-			CommonWin32.SetNamedSecurityInfoW(objectName, CommonWin32.SE_OBJECT_TYPE.SE_KERNEL_OBJECT, flag, pDACL, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
+			CommonWin32.SetNamedSecurityInfoW(objectName, CommonWin32.SE_OBJECT_TYPE.SE_KERNEL_OBJECT, securityInfo, pWorldSid, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
 		}
 
         protected void RunWithUser(string executable, string args, 
