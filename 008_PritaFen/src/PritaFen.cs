@@ -2149,16 +2149,16 @@ namespace PritaFen
 			{
 				//gives well-known SID client proc's rights to start on win2k
 				MutexSecurity mutexSD = new MutexSecurity();
-				SecurityIdentifier auth_users_Sid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+				SecurityIdentifier worldSid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
 
-				MutexAccessRule mutexAR = new MutexAccessRule(auth_users_Sid, MutexRights.Modify | MutexRights.Synchronize, AccessControlType.Allow);
+				MutexAccessRule mutexAR = new MutexAccessRule(worldSid, MutexRights.Modify | MutexRights.Synchronize, AccessControlType.Allow);
 				mutexSD.AddAccessRule(mutexAR);
 
-				string sWCFMutex = (string)Settings.GetInstance().GetValue("mutexs:GUID_MESSAGE_RECIEVER_MUTEX", Settings.SettingsType.REGISTRY);
+				string sMutexName = (string)Settings.GetInstance().GetValue("mutexs:GUID_MESSAGE_RECIEVER_MUTEX", Settings.SettingsType.REGISTRY);
 
 				try
 				{
-					myMutex = new Mutex(false, sWCFMutex, out bCreated, mutexSD);
+					myMutex = new Mutex(false, sMutexName, out bCreated, mutexSD);
 				}
 				catch (Exception e)
 				{
@@ -2168,7 +2168,7 @@ namespace PritaFen
 				//gives well-known SID client proc's rights to start on win2k
 				EventWaitHandleSecurity eventSD = new EventWaitHandleSecurity();
 				eventSD.AddAccessRule(
-					new EventWaitHandleAccessRule(auth_users_Sid,
+					new EventWaitHandleAccessRule(worldSid,
 					EventWaitHandleRights.Modify | EventWaitHandleRights.Synchronize,
 					AccessControlType.Allow));
 
