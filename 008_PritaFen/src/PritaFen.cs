@@ -2254,10 +2254,10 @@ namespace PritaFen
 						BinaryFormatter bf = new BinaryFormatter();
 						bf.Binder = new StringOnlyBinder();
 
-						MapViewStream m = messageMemBlock.MapView(MapAccess.FileMapAllAccess, 0, 2048, "");
-						m.Position = 0;
-						Object sRequest = bf.Deserialize(m);
-						m.Close();
+						MapViewStream viewStream = messageMemBlock.MapView(MapAccess.FileMapAllAccess, 0, 2048, "");
+						viewStream.Position = 0;
+						Object sRequest = bf.Deserialize(viewStream);
+						viewStream.Close();
 
 						cb((string)sRequest);
 					}
