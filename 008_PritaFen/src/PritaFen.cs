@@ -849,8 +849,7 @@ namespace PritaFen
         {
             try
             {
-                DateTime startTime = proc.StartTime;
-                return startTime.ToString("HH:mm:ss.fff");
+                return proc.StartTime.ToString("HH:mm:ss.fff");
             }
             catch
             {
