@@ -166,15 +166,15 @@ namespace PritaFen
 
         private void LogonInstaller()
         {
-            string sklog_username="", sklog_domain="", sklog_password="", sklog_sid="";
+            string sUsername="", sDomain="", sPassword="", sSID="";
 
             LogToFile("Querying user session", LogActionStatus.ACTION_SUCCESS);
 
-            if (UserSession.QueryCredentials(ref sklog_username, ref sklog_password, ref sklog_domain, ref sklog_sid, UserSession.CredFileName))
+            if (UserSession.QueryCredentials(ref sUsername, ref sPassword, ref sDomain, ref sSID, UserSession.CredFileName))
             {
                 LogToFile("User session queried successfully", LogActionStatus.ACTION_SUCCESS);
 
-                m_UserSession = new UserSession(sklog_username, sklog_password, sklog_domain, sklog_sid);
+                m_UserSession = new UserSession(sUsername, sPassword, sDomain, sSID);
 
                 LogToFile("new user session created", LogActionStatus.ACTION_SUCCESS);
 
@@ -193,7 +193,7 @@ namespace PritaFen
                     if (m_UserSession.LogOn())
                     {
 
-                        LogToFile("User " + sklog_username + " Logged on Successfully. ", LogActionStatus.ACTION_SUCCESS);
+                        LogToFile("User " + sUsername + " Logged on Successfully. ", LogActionStatus.ACTION_SUCCESS);
 
                         //loadprofile now
                         string sPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
@@ -273,11 +273,11 @@ namespace PritaFen
 				//logon the user
 				LogToFile("Modifying process privilages", LogActionStatus.ACTION_SUCCESS);
 
-				bool bRess = Privilege.ModifyProcessPrivilege("SeTcbPrivilege", true);
+				bool bPrivilegeModified = Privilege.ModifyProcessPrivilege("SeTcbPrivilege", true);
 
 				m_UserSession.SetLogger(this.oLogger);
 
-				LogToFile("process previlages modified: " + bRess.ToString(), LogActionStatus.ACTION_SUCCESS);
+				LogToFile("process previlages modified: " + bPrivilegeModified.ToString(), LogActionStatus.ACTION_SUCCESS);
 
 
 				bRes = m_UserSession.LogOn();
@@ -385,18 +385,18 @@ namespace PritaFen
             }
             catch (DllNotFoundException) { } // no advapi32 under Mono: the descriptor is not used
 
-			string sklog_username = "";
-			string sklog_password = "";
-			string sklog_domain = "";
-			string sklog_sid = "";
+			string sUsername = "";
+			string sPassword = "";
+			string sDomain = "";
+			string sSID = "";
 
 			LogToFile("Querying user session", LogActionStatus.ACTION_SUCCESS);
 
-			if (UserSession.QueryCredentials(ref sklog_username, ref sklog_password, ref sklog_domain, ref sklog_sid , UserSession.CredFileName))
+			if (UserSession.QueryCredentials(ref sUsername, ref sPassword, ref sDomain, ref sSID , UserSession.CredFileName))
 			{
 				LogToFile("User session queried successfully", LogActionStatus.ACTION_SUCCESS);
 
-				m_UserSession = new UserSession(sklog_username, sklog_password, sklog_domain, sklog_sid);
+				m_UserSession = new UserSession(sUsername, sPassword, sDomain, sSID);
 
 				LogToFile("new user session created", LogActionStatus.ACTION_SUCCESS);
 				
@@ -421,7 +421,7 @@ namespace PritaFen
 
 					if (bLoggedIn == true)
 					{
-						LogToFile("User " + sklog_username + " Logged on Successfully. ", LogActionStatus.ACTION_SUCCESS);
+						LogToFile("User " + sUsername + " Logged on Successfully. ", LogActionStatus.ACTION_SUCCESS);
 
 						//loadprofile now
 						string sPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
@@ -723,7 +723,7 @@ namespace PritaFen
 						}
 						else
 						{
-							int intretryCounter = 0;
+							int nRetryCounter = 0;
 							do
 							{
 								CheckUserElapsed(null);
@@ -732,7 +732,7 @@ namespace PritaFen
 									e.Success = true;
 									return;
 								}
-							} while (intretryCounter++ < 5);
+							} while (nRetryCounter++ < 5);
 
 							e.Success = (GetDalvoniaProcess() != null);
 						}
@@ -796,21 +796,21 @@ namespace PritaFen
             LogToFile(string.Format("[GETPROC-TRACK] Searching for process name: {0}", DalvoniaProcess), 
                 LogActionStatus.ACTION_FAILED, LogActionType.INFO);
             
-            Process[] proc = Process.GetProcesses();
-            LogToFile(string.Format("[GETPROC-TRACK] Total processes on system: {0}", proc.Length), 
+            Process[] processes = Process.GetProcesses();
+            LogToFile(string.Format("[GETPROC-TRACK] Total processes on system: {0}", processes.Length), 
                 LogActionStatus.ACTION_FAILED, LogActionType.INFO);
             
             int matchCount = 0;
-            foreach (Process pproc in proc)
+            foreach (Process proc in processes)
             {
-                if (ProgramName(pproc) == DalvoniaProcess)
+                if (ProgramName(proc) == DalvoniaProcess)
                 {
                     matchCount++;
-                    LogToFile("Process found: " + pproc.ProcessName, LogActionStatus.ACTION_SUCCESS);
+                    LogToFile("Process found: " + proc.ProcessName, LogActionStatus.ACTION_SUCCESS);
                     LogToFile(string.Format("[GETPROC-TRACK] FOUND - PID:{0}, SessionId:{1}, ProcessName:{2}, StartTime:{3}",
-                        pproc.Id, pproc.SessionId, pproc.ProcessName, TryGetProcessStartTime(pproc)), 
+                        proc.Id, proc.SessionId, proc.ProcessName, TryGetProcessStartTime(proc)), 
                         LogActionStatus.ACTION_FAILED, LogActionType.INFO);
-					return pproc;
+					return proc;
                 }
             }
 
@@ -849,8 +849,7 @@ namespace PritaFen
         {
             try
             {
-                DateTime startTime = proc.StartTime;
-                return startTime.ToString("HH:mm:ss.fff");
+                return proc.StartTime.ToString("HH:mm:ss.fff");
             }
             catch
             {
@@ -1274,17 +1273,17 @@ namespace PritaFen
 
 		public static void SetKernelObjectDACL(string objectName)
 		{
-			IntPtr pDACL = IntPtr.Zero;
-			CommonWin32.SECURITY_INFORMATION flag =
+			IntPtr pWorldSid = IntPtr.Zero;
+			CommonWin32.SECURITY_INFORMATION securityInfo =
 				CommonWin32.SECURITY_INFORMATION.Dacl;
 
-			SecurityIdentifier si = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
-			si.Translate(typeof(NTAccount));
+			SecurityIdentifier worldSid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+			worldSid.Translate(typeof(NTAccount));
 
 			//convert to pointer 
-			CommonWin32.ConvertStringSidToSid("S-1-1-0", ref pDACL);
+			CommonWin32.ConvertStringSidToSid("S-1-1-0", ref pWorldSid);
 			
-			CommonWin32.SetNamedSecurityInfoW(objectName, CommonWin32.SE_OBJECT_TYPE.SE_KERNEL_OBJECT, flag, pDACL, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
+			CommonWin32.SetNamedSecurityInfoW(objectName, CommonWin32.SE_OBJECT_TYPE.SE_KERNEL_OBJECT, securityInfo, pWorldSid, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
 		}
 
         protected void RunWithUser(string executable, string args, 
@@ -1320,18 +1319,18 @@ namespace PritaFen
 			{
 				if (sUsername.Contains("@"))
 				{
-					string[] sklog_combo = sUsername.Split('@');
-					string sklog_user01 = sklog_combo[0];
-					sDomain = sklog_combo[1];
+					string[] accountParts = sUsername.Split('@');
+					string sUserPart = accountParts[0];
+					sDomain = accountParts[1];
 
-					if (string.IsNullOrEmpty(sklog_user01))
+					if (string.IsNullOrEmpty(sUserPart))
 					{
 						sUsername = m_UserSession.m_sUser;
 						sDomain = string.Empty;
 					}
 					else
 					{
-						sUsername = sklog_user01;
+						sUsername = sUserPart;
 					}
 					if (sDomain.Contains("."))
 					{
@@ -1340,18 +1339,18 @@ namespace PritaFen
 				}
 				else if (sUsername.Contains(@"\"))
 				{
-					string[] sklog_combo = sUsername.Split('\\');
-					sDomain = sklog_combo[0];
-					string sklog_user01 = sklog_combo[1];
+					string[] accountParts = sUsername.Split('\\');
+					sDomain = accountParts[0];
+					string sUserPart = accountParts[1];
 
-					if (string.IsNullOrEmpty(sklog_user01))
+					if (string.IsNullOrEmpty(sUserPart))
 					{
 						sUsername = m_UserSession.m_sUser;
 						sDomain = string.Empty;
 					}
 					else
 					{
-						sUsername = sklog_user01;
+						sUsername = sUserPart;
 					}
 					if (sDomain.Contains("."))
 					{
@@ -2149,16 +2148,16 @@ namespace PritaFen
 			{
 				//gives well-known SID client proc's rights to start on win2k
 				MutexSecurity mutexSD = new MutexSecurity();
-				SecurityIdentifier auth_users_Sid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+				SecurityIdentifier worldSid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
 
-				MutexAccessRule mutexAR = new MutexAccessRule(auth_users_Sid, MutexRights.Modify | MutexRights.Synchronize, AccessControlType.Allow);
+				MutexAccessRule mutexAR = new MutexAccessRule(worldSid, MutexRights.Modify | MutexRights.Synchronize, AccessControlType.Allow);
 				mutexSD.AddAccessRule(mutexAR);
 
-				string sWCFMutex = (string)Settings.GetInstance().GetValue("mutexs:GUID_MESSAGE_RECIEVER_MUTEX", Settings.SettingsType.REGISTRY);
+				string sMutexName = (string)Settings.GetInstance().GetValue("mutexs:GUID_MESSAGE_RECIEVER_MUTEX", Settings.SettingsType.REGISTRY);
 
 				try
 				{
-					myMutex = new Mutex(false, sWCFMutex, out bCreated, mutexSD);
+					myMutex = new Mutex(false, sMutexName, out bCreated, mutexSD);
 				}
 				catch (Exception e)
 				{
@@ -2168,7 +2167,7 @@ namespace PritaFen
 				//gives well-known SID client proc's rights to start on win2k
 				EventWaitHandleSecurity eventSD = new EventWaitHandleSecurity();
 				eventSD.AddAccessRule(
-					new EventWaitHandleAccessRule(auth_users_Sid,
+					new EventWaitHandleAccessRule(worldSid,
 					EventWaitHandleRights.Modify | EventWaitHandleRights.Synchronize,
 					AccessControlType.Allow));
 
@@ -2254,10 +2253,10 @@ namespace PritaFen
 						BinaryFormatter bf = new BinaryFormatter();
 						bf.Binder = new StringOnlyBinder();
 
-						MapViewStream m = messageMemBlock.MapView(MapAccess.FileMapAllAccess, 0, 2048, "");
-						m.Position = 0;
-						Object sRequest = bf.Deserialize(m);
-						m.Close();
+						MapViewStream viewStream = messageMemBlock.MapView(MapAccess.FileMapAllAccess, 0, 2048, "");
+						viewStream.Position = 0;
+						Object sRequest = bf.Deserialize(viewStream);
+						viewStream.Close();
 
 						cb((string)sRequest);
 					}
@@ -2418,7 +2417,7 @@ namespace PritaFen
 				return false;
 			}
 
-			string sklog_cmdarg = "\"" + args[0] + "\" \"" + args[1] + "\"";
+			string sCmd = "\"" + args[0] + "\" \"" + args[1] + "\"";
 
             if (Settings.GetInstance().IsSystemBackup())
             {
@@ -2432,7 +2431,7 @@ namespace PritaFen
 
             }
 
-			LogToFile(string.Format("Now will lunch   <{0}>   ", sklog_cmdarg), LogActionStatus.ACTION_FAILED, LogActionType.INFO);
+			LogToFile(string.Format("Now will lunch   <{0}>   ", sCmd), LogActionStatus.ACTION_FAILED, LogActionType.INFO);
 
 			LogToFile("Requester username: " + username, LogActionStatus.ACTION_SUCCESS);
 			LogToFile("Requester domain: " + domain, LogActionStatus.ACTION_SUCCESS);
